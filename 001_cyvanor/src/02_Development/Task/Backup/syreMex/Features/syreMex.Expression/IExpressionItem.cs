@@ -1,0 +1,12 @@
+namespace syreMex.Expression
+{
+    public interface IExpressionAnimator : IExpressionItem
+    {
+        IExpressionTextMaterial Material { get; }
+    }
+
+    public interface IExpressionTextMaterial : IExpressionItem
+    {
+        IExpressionItem[] GetAnimator();
+    }
+}

@@ -1,0 +1,11 @@
+namespace NiVE2
+{
+    enum AutomationCodeReadState
+    {
+        None,
+        MainCode,
+        MethodCode,
+        UsingNamespace,
+        Reference,
+    }
+}

@@ -1,0 +1,11 @@
+namespace NiVE2
+{
+    enum ExpressionShowType
+    {
+        Main,
+        Method,
+        Using,
+        Reference,
+        Property
+    }
+}

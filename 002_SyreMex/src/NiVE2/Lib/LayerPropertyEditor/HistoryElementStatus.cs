@@ -1,0 +1,10 @@
+namespace NiVE2
+{
+    enum HistoryElementStatus
+    {
+        None,
+        Normal,
+        Now,
+        Undid
+    }
+}

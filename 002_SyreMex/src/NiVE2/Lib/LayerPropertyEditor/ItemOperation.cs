@@ -1,0 +1,9 @@
+namespace NiVE2
+{
+    enum ItemOperation
+    {
+        None,
+        AddTimeline,
+        RemoveItem
+    }
+}

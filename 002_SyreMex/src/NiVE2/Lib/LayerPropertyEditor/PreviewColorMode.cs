@@ -1,0 +1,11 @@
+namespace NiVE2
+{
+    enum PreviewColorMode
+    {
+        ARGB,
+        A,
+        R,
+        G,
+        B
+    }
+}

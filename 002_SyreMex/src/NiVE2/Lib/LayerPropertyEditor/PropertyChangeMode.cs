@@ -1,0 +1,8 @@
+namespace NiVE2
+{
+    enum PropertyChangeMode
+    {
+        Begin,
+        Current
+    }
+}

@@ -1,0 +1,10 @@
+namespace NiVE2
+{
+    enum RenderQueueState
+    {
+        Waiting,
+        Skip,
+        Error,
+        Complete
+    }
+}

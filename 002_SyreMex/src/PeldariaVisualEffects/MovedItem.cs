@@ -1,0 +1,9 @@
+namespace syreMex
+{
+    enum MovedItem
+    {
+        Media,
+        Start,
+        End,
+    }
+}

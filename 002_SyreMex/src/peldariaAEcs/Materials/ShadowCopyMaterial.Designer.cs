@@ -1,0 +1,12 @@
+namespace syreMex
+{
+    using System.ComponentModel;
+
+    partial class ShadowCopyMaterial
+    {
+        /// <summary> 
+        /// 必要なデザイナ変数です。
+        /// </summary>
+        private IContainer components = null;
+    }
+}
