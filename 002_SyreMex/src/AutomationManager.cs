@@ -6,7 +6,6 @@ using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Utils;
 using NiVE2.Data.Project;
 using NiVE2.Utils;
-using NiVE2.Utils.Drawing;
 using NiVE2.Utils.History;
 using NiVE2.CodeDom.Automation;
 
@@ -104,7 +103,7 @@ namespace NiVE2
                             LayerCollection.RefreshCollection(ks[i].ItemCode);
                         }
                     }), new object[] { refCache, childrenCache, parentSetTimeCache, parentPropertyCache }, new object[] { refCache }),
-                    Core.Resources.HistoryMessage.CutLayer
+                    HistoryMessage.CutLayer
                 ));
 
             return result;
@@ -145,7 +144,7 @@ namespace NiVE2
                        comp.AddLayerRange(l);
                        LayerCollection.RefreshCollection(comp.ItemCode);
                    }), new object[] { composition, result }, new object[] { composition, result }),
-                   Core.Resources.HistoryMessage.PasteLayer
+                   HistoryMessage.PasteLayer
                ));
             return result;
         }
@@ -251,7 +250,7 @@ namespace NiVE2
 
                         LayerCollection.RefreshCollection(pID);
                     }), new object[] { result.ToArray(), refTable }, new object[] { result.ToArray(), refTable, divideTime }),
-                    Core.Resources.HistoryMessage.DivideLayer
+                    HistoryMessage.DivideLayer
                 ));
 
             return result.ToArray();
@@ -341,7 +340,7 @@ namespace NiVE2
                             EffectCollection.RefreshCollection(ks[i].CompositionProperty.ItemCode, ks[i].ItemCode);
                         }
                     }), new object[] { refCache }, new object[] { refCache }),
-                    Core.Resources.HistoryMessage.CutEffect
+                    HistoryMessage.CutEffect
                 ));
 
             return result;
@@ -378,7 +377,7 @@ namespace NiVE2
                         {
                             l.AddEffectRange(e);
                             EffectCollection.RefreshCollection(l.CompositionProperty.ItemCode, l.ItemCode);
-                        }), new object[] { layer, result }, new object[] { layer, result }), Core.Resources.HistoryMessage.PasteEffect));
+                        }), new object[] { layer, result }, new object[] { layer, result }), HistoryMessage.PasteEffect));
             }
 
 
@@ -496,7 +495,7 @@ namespace NiVE2
                                         pm.EndLoad();
 
                                     }), new object[] { manager[i], temp }, new object[] { manager[i], temp }),
-                                    Core.Resources.HistoryMessage.AddKeyFrame)
+                                    HistoryMessage.AddKeyFrame)
                                 );
                         }
                         else
@@ -526,7 +525,7 @@ namespace NiVE2
 
                                         pm.EndLoad();
                                     }), new object[] { manager[i], old }, new object[] { manager[i] }),
-                                    Core.Resources.HistoryMessage.RemoveKeyFrame)
+                                    HistoryMessage.RemoveKeyFrame)
                                 );
                         }
             manager = layer.GetLayerMaterialManager();
@@ -563,7 +562,7 @@ namespace NiVE2
                                         pm.EndLoad();
 
                                     }), new object[] { manager[i], temp }, new object[] { manager[i], temp }),
-                                    Core.Resources.HistoryMessage.AddKeyFrame)
+                                    HistoryMessage.AddKeyFrame)
                                 );
                         }
                         else
@@ -592,7 +591,7 @@ namespace NiVE2
 
                                         pm.EndLoad();
                                     }), new object[] { manager[i], old }, new object[] { manager[i] }),
-                                    Core.Resources.HistoryMessage.RemoveKeyFrame)
+                                    HistoryMessage.RemoveKeyFrame)
                                 );
                         }
 

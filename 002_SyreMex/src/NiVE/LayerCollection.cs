@@ -9,7 +9,6 @@ using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Property;
 using NiVE2.Plugin.Utils;
 using NiVE2.Utils;
-using NiVE2.Utils.Loader;
 using NiVE2.Utils.History;
 using NiVE2.Core;
 

@@ -4,10 +4,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using NiVE2.Plugin.Containers;
 using NiVE2.Plugin.Controls;
 using NiVE2.Plugin.Interface;
-using NiVE2.Utils.Tag;
 using NiVE2.Utils;
 using NiVE2.Utils.History;
 

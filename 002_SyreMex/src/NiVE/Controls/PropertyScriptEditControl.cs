@@ -4,15 +4,11 @@ using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using NiVE2.CodeDom.PropertyScript;
-using NiVE2.Drawing.Filters;
-using NiVE2.Plugin.Containers;
 using NiVE2.Plugin.Controls;
 using NiVE2.Plugin.Interface;
-using NiVE2.Plugin.Obsolete;
 using NiVE2.Plugin.Property;
 using NiVE2.Utils;
 using NiVE2.Utils.History;
-using NiVE2.Utils.Tag;
 
 namespace NiVE2 {
     internal class PropertyScriptEditControl : UserControl, IRenderableControl, ITurnChangeableControl, ICommonControl {

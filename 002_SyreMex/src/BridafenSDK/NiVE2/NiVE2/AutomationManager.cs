@@ -7,7 +7,6 @@ using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Utils;
 using NiVE2.Utils;
 using NiVE2.Utils.History;
-using NiVE2.Utils.Security;
 using NiVE2.Drawing;
 
 namespace NiVE2

@@ -3,6 +3,7 @@ namespace NiVE2
     enum PreviewColorMode
     {
         ARGB,
+        None = ARGB,
         A,
         R,
         G,

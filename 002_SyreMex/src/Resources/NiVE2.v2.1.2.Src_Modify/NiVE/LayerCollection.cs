@@ -14,11 +14,8 @@ using Drawing = System.Drawing;
 using DrawingText = System.Drawing.Text;
 using NiVE2.Plugin;
 using NiVE2.Plugin.Interface;
-using NiVE2.Plugin.Interface.VariousImage;
-using NiVE2.Plugin.Interface.RenderImage;
 using NiVE2.Utils;
 using KLabel = NiVE2.LDListBox.LabelManager;
-using GDI = NiVE2.NativeMethod.GDI;
 using NiVE2.Properties;
 
 namespace NiVE2 {

@@ -9,11 +9,9 @@ using System.Windows.Forms;
 using NiVE2.Core;
 using NiVE2.Data;
 using NiVE2.Drawing;
-using NiVE2.Drawing.Renderers;
 using NiVE2.Utils.History;
 using NiVE2.Data.Project;
 using NiVE2.Utils;
-using NiVE2.Plugin.EffectPlugin;
 
 namespace NiVE2
 {

@@ -1,0 +1,4 @@
+namespace syreMex.History {
+	/// <summary>引数が7つで値を返すメソッド</summary>
+	public delegate TResult Func<T1, T2, T3, T4, T5, T6, T7, TResult>(T1 arg1, T2 arg2, T3 arg3, T4 arg4, T5 arg5, T6 arg6, T7 arg7);
+}
