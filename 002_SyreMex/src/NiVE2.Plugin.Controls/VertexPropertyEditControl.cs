@@ -35,8 +35,8 @@ namespace NiVE2.Plugin.Controls
                 boxes[i].Width = BoxWidth;
                 boxes[i].KeyDown += box_KeyDown;
                 boxes[i].Leave += box_Leave;
-                Controls.Add(boxes[i]);
             }
+            Controls.AddRange(boxes);
             ShowProperty(property);
         }
 
