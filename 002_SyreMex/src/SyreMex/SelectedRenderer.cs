@@ -1,7 +1,6 @@
 using syreMex.Properties;
 using System;
 using syreMex.Plugin.Utils;
-using syreMex.Plugin.Frame;
 using syreMex.Plugin.Interface;
 
 namespace syreMex{

@@ -21,7 +21,7 @@ namespace syreMex
     /// </summary>
     internal class PrecomposeRequestEventArgs : EventArgs
     {
-        private Data.TimeLineData[] ts;
+        private TimeLineData[] ts;
         private Data.CompositionSetting set;
         private bool success;
         private IMediaInput composition;
@@ -31,13 +31,13 @@ namespace syreMex
         /// </summary>
         /// <param name="track">タイムラインデータ</param>
         /// <param name="setting">コンポジションデータ</param>
-        public PrecomposeRequestEventArgs(Data.TimeLineData[] track, Data.CompositionSetting setting)
+        public PrecomposeRequestEventArgs(TimeLineData[] track, Data.CompositionSetting setting)
         {
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter f = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
             f.Serialize(ms, track);
             ms.Position = 0;
-            ts = (Data.TimeLineData[])f.Deserialize(ms);
+            ts = (TimeLineData[])f.Deserialize(ms);
             set = setting;
             ms.Dispose();
         }
@@ -45,7 +45,7 @@ namespace syreMex
         /// <summary>
         /// タイムラインのデータを取得します。
         /// </summary>
-        public Data.TimeLineData[] TrackData
+        public TimeLineData[] TrackData
         {
             get { return ts; }
         }

@@ -106,7 +106,7 @@ namespace syreMex
 		/// 現在のマテリアルの状態をシリアライズします。
 		/// </summary>
 		/// <returns>シリアライズの結果。</returns>
-		public override Data.MaterialData SaveMaterial()
+		public override MaterialData SaveMaterial()
 		{
 			return new Data.OpenGLCompositionMaterialData(base.SaveMaterial())
 			{
@@ -118,7 +118,7 @@ namespace syreMex
 		/// 指定されたデータを元にマテリアルの状態をデシリアライズします。
 		/// </summary>
 		/// <param name="data">読み込むデータ。</param>
-		public override void LoadMaterial(Data.MaterialData data)
+		public override void LoadMaterial(MaterialData data)
 		{
 			Data.OpenGLCompositionMaterialData odata=(Data.OpenGLCompositionMaterialData)data;
 			this.open.LoadElement(odata.OpenGLData);

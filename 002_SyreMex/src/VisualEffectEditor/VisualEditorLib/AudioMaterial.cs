@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using syreMex.Plugin.Controls;
 
-using PropertyEditWindow = syreMex.Plugin.Controls.PropertyEditWindow;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Property;
 using syreMex.Expression;

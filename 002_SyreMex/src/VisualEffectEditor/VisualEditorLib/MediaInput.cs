@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using syreMex.Plugin.Interface;
-using syreMex.Plugin.Effect;
 using syreMex.Plugin.Utils;
 using Plugin = syreMex.Plugin.Utils.PluginUtils;
 
@@ -49,7 +48,7 @@ namespace syreMex.InOut
 
         public Bitmap GetFrame(int index)
         {
-            return Plugin.NullImage(1, 1);
+            return PluginUtils.NullImage(1, 1);
         }
 
         public byte[] GetAudio()

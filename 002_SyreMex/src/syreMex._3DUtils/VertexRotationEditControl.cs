@@ -1,9 +1,9 @@
 using System;
 using System.Windows.Forms;
 using syreMex.Plugin.Interface;
-using syreMex.Plugin.Property;
+using syreMex.Plugin.Controls;
 
-namespace syreMex.Plugin.Controls {
+namespace syreMex._3DUtils {
 	/// <summary>
 	/// X・Y・Z軸まわりの回転(VertexRotationProperty)を軸ごとに回転数と角度で編集するコントロール
 	/// </summary>

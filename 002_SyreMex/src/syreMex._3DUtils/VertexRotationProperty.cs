@@ -1,8 +1,7 @@
 using System;
 using syreMex.Plugin.Interface;
-using syreMex._3DUtils;
 
-namespace syreMex.Plugin.Property {
+namespace syreMex._3DUtils {
 	/// <summary>
 	/// X・Y・Z軸まわりの回転(角度と回転数)のプロパティ
 	/// </summary>

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using syreMex.History;
 using syreMex.Plugin.Interface;
 
-namespace syreMex.Plugin.Controls {
+namespace syreMex.Plugin {
 	/// <summary>
 	/// 複数のプロパティ編集コントロールをまとめ、見出しのクリックで開閉するコントロールです。
 	/// タイムラインの位置などはまとめたコントロールすべてに伝え、それらのヒストリの要求を中継します

@@ -1,10 +1,9 @@
 using System;
 using System.Windows.Forms;
 using syreMex.Plugin.Interface;
-using syreMex.Plugin.Property;
-using syreMex._3DUtils;
+using syreMex.Plugin.Controls;
 
-namespace syreMex.Plugin.Controls {
+namespace syreMex._3DUtils {
 	/// <summary>
 	/// 3次元座標(VertexProperty)を座標ごとに編集するコントロール
 	/// </summary>

@@ -1,9 +1,9 @@
 using System;
 using System.Windows.Forms;
 using syreMex.Plugin.Interface;
-using syreMex.Plugin.Property;
+using syreMex.Plugin.Controls;
 
-namespace syreMex.Plugin.Controls {
+namespace syreMex._3DUtils {
 	/// <summary>
 	/// カメラの視野角とアスペクト比(CameraOptionProperty)を編集するコントロール
 	/// </summary>

@@ -1,8 +1,7 @@
 using System;
 using syreMex.Plugin.Interface;
-using syreMex._3DUtils;
 
-namespace syreMex.Plugin.Property {
+namespace syreMex._3DUtils {
 	/// <summary>
 	/// 3次元座標(Vertex)のプロパティ
 	/// </summary>
