@@ -5,7 +5,7 @@ namespace syreMex.Plugin.Interface {
 	/// タイムラインを使用するエフェクトであることを表します。
 	/// エフェクトメニューでは名前に「T」が付きます
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
+	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class UseTimelineAttribute : Attribute {
 	}
 }
