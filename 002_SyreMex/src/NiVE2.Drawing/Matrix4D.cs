@@ -45,6 +45,27 @@ namespace NiVE2.Drawing
         }
 
         /// <summary>
+        /// 拡大縮小を追加します
+        /// </summary>
+        public void Scale(float x, float y, float z)
+        {
+            float[,] t = Identity();
+            t[0, 0] = x;
+            t[1, 1] = y;
+            t[2, 2] = z;
+            m = Multiply(m, t);
+        }
+
+        /// <summary>
+        /// 別の行列の変換を追加します
+        /// </summary>
+        /// <param name="matrix">この変換の後に行う変換</param>
+        public void Append(Matrix4D matrix)
+        {
+            m = Multiply(m, matrix.m);
+        }
+
+        /// <summary>
         /// X軸、Y軸、Z軸の順の回転を追加します
         /// </summary>
         /// <param name="x">X軸周りの回転角</param>

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 
 namespace NiVE2.Plugin.Interface
 {
@@ -7,6 +8,11 @@ namespace NiVE2.Plugin.Interface
     /// </summary>
     public interface IComposition
     {
+        /// <summary>
+        /// コンポジションの大きさを取得します
+        /// </summary>
+        Size Size { get; }
+
         /// <summary>
         /// 指定した時間に使用されるカメラレイヤーを取得します
         /// </summary>

@@ -1,6 +1,5 @@
 using System;
-using System.Drawing;
-using NiVE2.Drawing;
+using NiVE2.Core;
 
 namespace NiVE2.Plugin.Interface
 {
@@ -8,12 +7,18 @@ namespace NiVE2.Plugin.Interface
     /// 入力プラグインの基本クラス
     /// </summary>
     /// <remarks>
-    /// 1 つのファイルから 1 つ以上の素材 (番号 0 から <see cref="ChildCount"/> - 1) を読み込み、
-    /// 素材ごとに情報・映像のフレーム・音声を渡します。
+    /// 1 つのファイルを読み込み、そこに含まれる素材 (<see cref="InputChild"/>) を
+    /// <see cref="GetChildInput"/> で渡します。素材が 1 つだけの入力は、<see cref="InputChild"/> から派生して
+    /// 自分自身を素材にできます。
     /// </remarks>
     public abstract class InputBase : IDisposable
     {
         private string fileName = "";
+
+        /// <summary>
+        /// プラグインの名前を取得します
+        /// </summary>
+        public abstract string PluginName { get; }
 
         /// <summary>
         /// 対応するファイルの種類を取得します (ファイルを開くダイアログのフィルタの形式。ファイルを使わない入力では null)
@@ -23,7 +28,7 @@ namespace NiVE2.Plugin.Interface
         /// <summary>
         /// 読み込んだファイルの名前を取得します
         /// </summary>
-        public string FileName
+        public virtual string FileName
         {
             get { return fileName; }
         }
@@ -51,66 +56,9 @@ namespace NiVE2.Plugin.Interface
         protected abstract bool Load(string fileName);
 
         /// <summary>
-        /// 読み込んだ素材の数を取得します
+        /// 読み込んだ素材を取得します
         /// </summary>
-        public abstract int ChildCount { get; }
-
-        /// <summary>
-        /// 素材の名前を取得します
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        public abstract string GetMediaName(int childCode);
-
-        /// <summary>
-        /// 素材が映像を持っているかどうかを取得します
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        public abstract bool HaveVideo(int childCode);
-
-        /// <summary>
-        /// 素材が音声を持っているかどうかを取得します
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        public abstract bool HaveAudio(int childCode);
-
-        /// <summary>
-        /// 素材が静止画かどうかを取得します
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        public abstract bool IsImage(int childCode);
-
-        /// <summary>
-        /// 映像の大きさを取得します
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        public abstract Size GetSize(int childCode);
-
-        /// <summary>
-        /// 映像のフレームレートを取得します
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        public abstract double GetFrameRate(int childCode);
-
-        /// <summary>
-        /// 素材の長さ (秒) を取得します
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        public abstract double GetLength(int childCode);
-
-        /// <summary>
-        /// 指定した時間のフレームを取得します
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        /// <param name="time">時間 (秒)</param>
-        public abstract NBitmap GetFrame(int childCode, double time);
-
-        /// <summary>
-        /// 指定した範囲の音声を取得します (形式は 44.1kHz 16bit ステレオの PCM)
-        /// </summary>
-        /// <param name="childCode">素材の番号</param>
-        /// <param name="time">開始時間 (秒)</param>
-        /// <param name="length">長さ (秒)</param>
-        public abstract byte[] GetAudio(int childCode, double time, double length);
+        public abstract InputChild[] GetChildInput();
 
         /// <summary>
         /// 読み込んだファイルを閉じます

@@ -9,7 +9,7 @@ namespace NiVE2.Utils
     /// </summary>
     /// <typeparam name="TKey">キーの型</typeparam>
     /// <typeparam name="TValue">値の型</typeparam>
-    class ReadOnlyDictionary<TKey, TValue> : IEnumerable<KeyValuePair<TKey, TValue>>
+    public class ReadOnlyDictionary<TKey, TValue> : IEnumerable<KeyValuePair<TKey, TValue>>
     {
         private Dictionary<TKey, TValue> dictionary;
 
