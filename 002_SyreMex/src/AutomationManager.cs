@@ -68,7 +68,7 @@ namespace NiVE2
             this.OnHistoryRequest(
                 layer,
                 new HistoryEventArgs(
-                    HistoryFactory.MakeDual(new Action<Dictionary<ICompositionProperty, List<ILayerProperty>>, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, ILayerProperty[]>>, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, double[]>>, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, ReadOnlyDictionary<string, PropertyBase>[]>>>(
+                    HistoryFactory.MakeDual(new Utils.Action<Dictionary<ICompositionProperty, List<ILayerProperty>>, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, ILayerProperty[]>>, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, double[]>>, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, ReadOnlyDictionary<string, PropertyBase>[]>>>(
                     delegate(Dictionary<ICompositionProperty, List<ILayerProperty>> r, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, ILayerProperty[]>> c, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, double[]>> parentSetTime, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, ReadOnlyDictionary<string, PropertyBase>[]>> parentProperty)
                     {
                         ICompositionProperty[] ks = new ICompositionProperty[r.Count];
@@ -133,12 +133,12 @@ namespace NiVE2
             this.OnHistoryRequest(
                data,
                new HistoryEventArgs(
-                   HistoryFactory.MakeDual(new Action<ICompositionProperty, ILayerProperty[]>(
+                   HistoryFactory.MakeDual(new Utils.Action<ICompositionProperty, ILayerProperty[]>(
                    delegate(ICompositionProperty comp, ILayerProperty[] l)
                    {
                        comp.RemoveLayerRange(l);
                        LayerCollection.RefreshCollection(comp.ItemCode);
-                   }), new Action<ICompositionProperty, ILayerProperty[]>(
+                   }), new Utils.Action<ICompositionProperty, ILayerProperty[]>(
                    delegate(ICompositionProperty comp, ILayerProperty[] l)
                    {
                        comp.AddLayerRange(l);
@@ -210,7 +210,7 @@ namespace NiVE2
             this.OnHistoryRequest(
                 layer,
                 new HistoryEventArgs(
-                    HistoryFactory.MakeDual(new Action<ILayerProperty[], Dictionary<ILayerProperty, KeyValuePair<ILayerProperty, double>>>(
+                    HistoryFactory.MakeDual(new Utils.Action<ILayerProperty[], Dictionary<ILayerProperty, KeyValuePair<ILayerProperty, double>>>(
                     delegate(ILayerProperty[] l, Dictionary<ILayerProperty, KeyValuePair<ILayerProperty, double>> o)
                     {
                         int pID = -1;
@@ -230,7 +230,7 @@ namespace NiVE2
 
                         LayerCollection.RefreshCollection(pID);
                     }),
-                    new Action<ILayerProperty[], Dictionary<ILayerProperty, KeyValuePair<ILayerProperty, double>>, double>(
+                    new Utils.Action<ILayerProperty[], Dictionary<ILayerProperty, KeyValuePair<ILayerProperty, double>>, double>(
                     delegate(ILayerProperty[] l, Dictionary<ILayerProperty, KeyValuePair<ILayerProperty, double>> o, double t)
                     {
                         int pID = -1;
@@ -367,12 +367,12 @@ namespace NiVE2
             if (result.Length > 0)
             {
                 EffectCollection.RefreshCollection(layer.CompositionProperty.ItemCode, layer.ItemCode);
-                this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Action<ILayerProperty, IEffectProperty[]>(
+                this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<ILayerProperty, IEffectProperty[]>(
                         delegate(ILayerProperty l, IEffectProperty[] e)
                         {
                             l.RemoveEffectRange(e);
                             EffectCollection.RefreshCollection(l.CompositionProperty.ItemCode, l.ItemCode);
-                        }), new Action<ILayerProperty, IEffectProperty[]>
+                        }), new Utils.Action<ILayerProperty, IEffectProperty[]>
                         (delegate(ILayerProperty l, IEffectProperty[] e)
                         {
                             l.AddEffectRange(e);
@@ -475,7 +475,7 @@ namespace NiVE2
                             manager[i].EndLoad();
                             this.OnHistoryRequest(
                                 this,
-                                new HistoryEventArgs(HistoryFactory.MakeDual(new Action<IPropertyManager, KeyFrame>(
+                                new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<IPropertyManager, KeyFrame>(
                                     delegate(IPropertyManager pm, KeyFrame key)
                                     {
                                         pm.StartLoad();
@@ -485,7 +485,7 @@ namespace NiVE2
                                         pm.EndLoad();
 
                                     }),
-                                    new Action<IPropertyManager, KeyFrame>(
+                                    new Utils.Action<IPropertyManager, KeyFrame>(
                                     delegate(IPropertyManager pm, KeyFrame key)
                                     {
                                         pm.StartLoad();
@@ -506,7 +506,7 @@ namespace NiVE2
                             manager[i].EndLoad();
                             this.OnHistoryRequest(
                                 this,
-                                new HistoryEventArgs(HistoryFactory.MakeDual(new Action<IPropertyManager, KeyFrame[]>(
+                                new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<IPropertyManager, KeyFrame[]>(
                                     delegate(IPropertyManager pm, KeyFrame[] key)
                                     {
                                         pm.StartLoad();
@@ -543,7 +543,7 @@ namespace NiVE2
                             manager[i].EndLoad();
                             this.OnHistoryRequest(
                                 this,
-                                new HistoryEventArgs(HistoryFactory.MakeDual(new Action<IPropertyManager, KeyFrame>(
+                                new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<IPropertyManager, KeyFrame>(
                                     delegate(IPropertyManager pm, KeyFrame key)
                                     {
                                         pm.StartLoad();
@@ -552,7 +552,7 @@ namespace NiVE2
 
                                         pm.EndLoad();
                                     }),
-                                    new Action<IPropertyManager, KeyFrame>(
+                                    new Utils.Action<IPropertyManager, KeyFrame>(
                                     delegate(IPropertyManager pm, KeyFrame key)
                                     {
                                         pm.StartLoad();
@@ -573,7 +573,7 @@ namespace NiVE2
                             manager[i].EndLoad();
                             this.OnHistoryRequest(
                                 this,
-                                new HistoryEventArgs(HistoryFactory.MakeDual(new Action<IPropertyManager, KeyFrame[]>(
+                                new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<IPropertyManager, KeyFrame[]>(
                                     delegate(IPropertyManager pm, KeyFrame[] key)
                                     {
                                         pm.StartLoad();

@@ -92,13 +92,13 @@ namespace NiVE2 {
 			time = Math.Round( time, ReferenceData.MinimumTimeDigit );
 
 			List<int> comp = new List<int>();
-			List<Tuple<ILayerProperty, double>> list = new List<Tuple<ILayerProperty, double>>();
+			List<Utils.Tuple<ILayerProperty, double>> list = new List<Utils.Tuple<ILayerProperty, double>>();
 			for( int i = 0; i < layer.Length; i++ ) {
 				if( layer[i].Position == time ) {
 					continue;
 				}
 
-				list.Add( new Tuple<ILayerProperty, double>( layer[i], layer[i].Position ) );
+				list.Add( new Utils.Tuple<ILayerProperty, double>( layer[i], layer[i].Position ) );
 
 				layer[i].Position = time;
 
@@ -119,7 +119,7 @@ namespace NiVE2 {
 			}
 
 			this.OnHistoryRequest( layer, new HistoryEventArgs( HistoryFactory.MakeDual(
-				new System.Action<Tuple<ILayerProperty, double>[]>( ( x ) => {
+				new System.Action<Utils.Tuple<ILayerProperty, double>[]>( ( x ) => {
 					List<int> c = new List<int>();
 					for( int i = 0; i < x.Length; i++ ) {
 						x[i].Value1.Position = x[i].Value2;
@@ -163,13 +163,13 @@ namespace NiVE2 {
 			time = Math.Round( time, ReferenceData.MinimumTimeDigit );
 
 			List<int> comp = new List<int>();
-			List<Tuple<ILayerProperty, double>> list = new List<Tuple<ILayerProperty, double>>();
+			List<Utils.Tuple<ILayerProperty, double>> list = new List<Utils.Tuple<ILayerProperty, double>>();
 			for( int i = 0; i < layer.Length; i++ ) {
 				if( layer[i].InPoint == time ) {
 					continue;
 				}
 
-				list.Add( new Tuple<ILayerProperty, double>( layer[i], layer[i].InPoint ) );
+				list.Add( new Utils.Tuple<ILayerProperty, double>( layer[i], layer[i].InPoint ) );
 
 				layer[i].InPoint = time;
 
@@ -190,7 +190,7 @@ namespace NiVE2 {
 			}
 
 			this.OnHistoryRequest( layer, new HistoryEventArgs( HistoryFactory.MakeDual(
-				new System.Action<Tuple<ILayerProperty, double>[]>( ( x ) => {
+				new System.Action<Utils.Tuple<ILayerProperty, double>[]>( ( x ) => {
 					List<int> c = new List<int>();
 					for( int i = 0; i < x.Length; i++ ) {
 						x[i].Value1.InPoint = x[i].Value2;
@@ -234,13 +234,13 @@ namespace NiVE2 {
 			time = Math.Round( time, ReferenceData.MinimumTimeDigit );
 
 			List<int> comp = new List<int>();
-			List<Tuple<ILayerProperty, double>> list = new List<Tuple<ILayerProperty, double>>();
+			List<Utils.Tuple<ILayerProperty, double>> list = new List<Utils.Tuple<ILayerProperty, double>>();
 			for( int i = 0; i < layer.Length; i++ ) {
 				if( layer[i].OutPoint == time ) {
 					continue;
 				}
 
-				list.Add( new Tuple<ILayerProperty, double>( layer[i], layer[i].OutPoint ) );
+				list.Add( new Utils.Tuple<ILayerProperty, double>( layer[i], layer[i].OutPoint ) );
 
 				layer[i].OutPoint = time;
 
@@ -261,7 +261,7 @@ namespace NiVE2 {
 			}
 
 			this.OnHistoryRequest( layer, new HistoryEventArgs( HistoryFactory.MakeDual(
-				new System.Action<Tuple<ILayerProperty, double>[]>( ( x ) => {
+				new System.Action<Utils.Tuple<ILayerProperty, double>[]>( ( x ) => {
 					List<int> c = new List<int>();
 					for( int i = 0; i < x.Length; i++ ) {
 						x[i].Value1.OutPoint = x[i].Value2;
@@ -325,7 +325,7 @@ namespace NiVE2 {
 		}
 
 		public void ChangeParent( ILayerProperty[] layer, ILayerProperty newParent, double setTime ) {
-			List<Tuple<ILayerProperty, ILayerProperty, double, ReadOnlyDictionary<string, PropertyBase>>> list = new List<Tuple<ILayerProperty, ILayerProperty, double, ReadOnlyDictionary<string, PropertyBase>>>();
+			List<Utils.Tuple<ILayerProperty, ILayerProperty, double, ReadOnlyDictionary<string, PropertyBase>>> list = new List<Utils.Tuple<ILayerProperty, ILayerProperty, double, ReadOnlyDictionary<string, PropertyBase>>>();
 			List<ILayerProperty> parents = new List<ILayerProperty>();
 			for( int i = 0; i < layer.Length; i++ ) {
 				if( layer[i].Parent == newParent ) {
@@ -340,7 +340,7 @@ namespace NiVE2 {
 					}
 				}
 
-				list.Add( new Tuple<ILayerProperty, ILayerProperty, double, ReadOnlyDictionary<string, PropertyBase>>( layer[i], layer[i].Parent, layer[i].ParentMatrixSetTime, layer[i].ParentProperty ) );
+				list.Add( new Utils.Tuple<ILayerProperty, ILayerProperty, double, ReadOnlyDictionary<string, PropertyBase>>( layer[i], layer[i].Parent, layer[i].ParentMatrixSetTime, layer[i].ParentProperty ) );
 				parents.Add( layer[i] );
 
 				layer[i].Parent = newParent;
@@ -356,7 +356,7 @@ namespace NiVE2 {
 			}
 
 			this.OnHistoryRequest( this, new HistoryEventArgs( HistoryFactory.MakeDual(
-				new Utils.Action<Tuple<ILayerProperty, ILayerProperty, double, ReadOnlyDictionary<string, PropertyBase>>[], int>( ( l, c ) => {
+				new Utils.Action<Utils.Tuple<ILayerProperty, ILayerProperty, double, ReadOnlyDictionary<string, PropertyBase>>[], int>( ( l, c ) => {
 					for( int i = 0; i < l.Length; i++ ) {
 						l[i].Value1.Parent = l[i].Value2;
 						l[i].Value1.SetParentSetTime( l[i].Value3, l[i].Value4 );
@@ -517,13 +517,13 @@ namespace NiVE2 {
 					break;
 			}
 
-			List<Tuple<ICompositionProperty, double>> list = new List<Tuple<ICompositionProperty, double>>();
+			List<Utils.Tuple<ICompositionProperty, double>> list = new List<Utils.Tuple<ICompositionProperty, double>>();
 			for( int i = 0; i < composition.Length; i++ ) {
 				if( composition[i].ResolutionRate == rate ) {
 					continue;
 				}
 
-				list.Add( new Tuple<ICompositionProperty, double>( composition[i], composition[i].ResolutionRate ) );
+				list.Add( new Utils.Tuple<ICompositionProperty, double>( composition[i], composition[i].ResolutionRate ) );
 				composition[i].ResolutionRate = rate;
 			}
 
@@ -532,7 +532,7 @@ namespace NiVE2 {
 			}
 
 			this.OnHistoryRequest( this, new HistoryEventArgs( HistoryFactory.MakeDual(
-				new System.Action<Tuple<ICompositionProperty, double>[]>( ( x ) => {
+				new System.Action<Utils.Tuple<ICompositionProperty, double>[]>( ( x ) => {
 					for( int i = 0; i < x.Length; i++ ) {
 						x[i].Value1.ResolutionRate = x[i].Value2;
 					}

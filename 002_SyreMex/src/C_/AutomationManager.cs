@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using NiVE2.Core;
 using NiVE2.Drawing;
 using NiVE2.Data;
-using NiVE2.Data.Item;
 using NiVE2.Data.Project;
 using NiVE2.Utils;
 using NiVE2.Utils.History;
@@ -17,8 +16,6 @@ using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Utils;
 using NiVE2.CodeDom;
 using NiVE2.CodeDom.Automation;
-using NiVE2.CodeDom.Users;
-using NiVE2.CodeDom.Kernel32;
 using NiVE2.Splash;
 
 
@@ -34,12 +31,12 @@ namespace NiVE2
             var layer = prjcomposition.AddLight();
             LayerCollection.RefreshCollection(prjcomposition.ItemCode);
 
-            Action<ICompositionProperty, ILayerProperty> undo = delegate(ICompositionProperty c, ILayerProperty l)
+            Utils.Action<ICompositionProperty, ILayerProperty> undo = delegate(ICompositionProperty c, ILayerProperty l)
             {
                 c.RemoveLayer(l);
                 LayerCollection.RefreshCollection(c.ItemCode);
             };
-            Action<ICompositionProperty, ILayerProperty> redo = delegate(ICompositionProperty c, ILayerProperty l)
+            Utils.Action<ICompositionProperty, ILayerProperty> redo = delegate(ICompositionProperty c, ILayerProperty l)
             {
                 c.AddLayer(l);
                 LayerCollection.RefreshCollection(c.ItemCode);
@@ -65,12 +62,12 @@ namespace NiVE2
                 var prjeffect = prjlayer.AddEffect(effect);
                 EffectCollection.RefreshCollection(prjlayer.CompositionProperty.ItemCode, prjlayer.ItemCode);
 
-                Action<ILayerProperty, IEffectProperty> undo = delegate(ILayerProperty l, IEffectProperty e)
+                Utils.Action<ILayerProperty, IEffectProperty> undo = delegate(ILayerProperty l, IEffectProperty e)
                 {
                     l.RemoveEffect(e);
                     EffectCollection.RefreshCollection(l.CompositionProperty.ItemCode, l.ItemCode);
                 };
-                Action<ILayerProperty, IEffectProperty> redo = delegate(ILayerProperty l, IEffectProperty e)
+                Utils.Action<ILayerProperty, IEffectProperty> redo = delegate(ILayerProperty l, IEffectProperty e)
                 {
                     l.AddEffect(e);
                     EffectCollection.RefreshCollection(l.CompositionProperty.ItemCode, l.ItemCode);
@@ -475,7 +472,7 @@ namespace NiVE2
 
         InputChild[] OnLoadFileRequest(string itemDirectory, Type plugin, string[] file)
         {
-            if (nc != null)
+            if (LoadFileRequest != null)
             {
                 var e = new RequestValueEventArgs<Dictionary<string, object>, InputChild[]>(new Dictionary<string, object>() 
                     { 
@@ -485,7 +482,7 @@ namespace NiVE2
                     }
                 );
 
-                nc(this, e);
+                LoadFileRequest(this, e);
                 return e.Result;
             }
             return null;
@@ -493,7 +490,7 @@ namespace NiVE2
 
         InputChild[] OnNewColorImageRequest(string itemDirectory, Color color, Size size)
         {
-            if (nd != null)
+            if (NewColorImageRequest != null)
             {
                 var e = new RequestValueEventArgs<Dictionary<string, object>, InputChild[]>(new Dictionary<string, object>() 
                     { 
@@ -503,7 +500,7 @@ namespace NiVE2
                     }
                 );
 
-                nd(this, e);
+                NewColorImageRequest(this, e);
                 return e.Result;
             }
             return null;
@@ -511,7 +508,7 @@ namespace NiVE2
 
         InputChild[] OnNewCompositionRequest(string itemDirectory, CompositionSetting setting)
         {
-            if (ne != null)
+            if (NewCompositionRequest != null)
             {
                 var e = new RequestValueEventArgs<Dictionary<string, object>, InputChild[]>(new Dictionary<string, object>() 
                     { 
@@ -520,7 +517,7 @@ namespace NiVE2
                     }
                 );
 
-                ne(this, e);
+                NewCompositionRequest(this, e);
                 return e.Result;
             }
             return null;
@@ -528,10 +525,10 @@ namespace NiVE2
 
         InputChild[] OnGetInputChildRequest()
         {
-            if (ng != null)
+            if (childItemsRequest != null)
             {
                 var e = new RequestValueEventArgs<InputChild, InputChild[]>(null);
-                ng(this, e);
+                childItemsRequest(this, e);
                 return e.Result;
             }
             return null;
@@ -539,10 +536,10 @@ namespace NiVE2
 
         bool OnInputRemoveCheck(InputChild input)
         {
-            if (nf != null)
+            if (InputRemoveCheck != null)
             {
                 var e = new RequestValueEventArgs<InputChild, bool>(input);
-                nf(this, e);
+                InputRemoveCheck(this, e);
                 return e.Result;
             }
             return true;
@@ -550,9 +547,9 @@ namespace NiVE2
 
         void OnHistoryRequest(object sender,HistoryEventArgs e)
         {
-            if(nh!=null)
+            if(historyHandler!=null)
             {
-                nh(sender, e);
+                historyHandler(sender, e);
             }
         }
 

@@ -34,13 +34,13 @@ namespace NiVE2
 						idata[i].StartLoad();
 						idata[i].Remove(time);
 						idata[i].EndLoad();
-						Action<IPropertyManager, KeyFrame> del = (pm, key) =>
+						Utils.Action<IPropertyManager, KeyFrame> del = (pm, key) =>
 						{
 							pm.StartLoad();
 							pm.Add(key);
 							pm.EndLoad();
 						};
-						Action<IPropertyManager, KeyFrame> ndel = (pm, key) =>
+						Utils.Action<IPropertyManager, KeyFrame> ndel = (pm, key) =>
 						{
 							pm.StartLoad();
 							pm.Remove(key.Time);
@@ -68,13 +68,13 @@ namespace NiVE2
 						idata[i].StartLoad();
 						idata[i].Remove(time);
 						idata[i].EndLoad();
-						Action<IPropertyManager, KeyFrame> del = (pm, key) =>
+						Utils.Action<IPropertyManager, KeyFrame> del = (pm, key) =>
 						{
 							pm.StartLoad();
 							pm.Add(key);
 							pm.EndLoad();
 						};
-						Action<IPropertyManager, KeyFrame> ndel = (pm, key) =>
+						Utils.Action<IPropertyManager, KeyFrame> ndel = (pm, key) =>
 						{
 							pm.StartLoad();
 							pm.Remove(key.Time);
@@ -105,13 +105,13 @@ namespace NiVE2
 						idata[i].StartLoad();
 						idata[i].Remove(time);
 						idata[i].EndLoad();
-						Action<IPropertyManager, KeyFrame> del = (pm, key) =>
+						Utils.Action<IPropertyManager, KeyFrame> del = (pm, key) =>
 						{
 							pm.StartLoad();
 							pm.Add(key);
 							pm.EndLoad();
 						};
-						Action<IPropertyManager, KeyFrame> ndel = (pm, key) =>
+						Utils.Action<IPropertyManager, KeyFrame> ndel = (pm, key) =>
 						{
 							pm.StartLoad();
 							pm.Remove(key.Time);
@@ -416,12 +416,12 @@ namespace NiVE2
 					{
 						LayerCollection.RefreshCollection(comp.ItemCode);
 						IComposition _composition = composition;
-						Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
+						Utils.Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
 						{
 							c.RemoveLayer(l);
 							LayerCollection.RefreshCollection(c.ItemCode);
 						};
-						Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
+						Utils.Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
 						{
 							c.AddLayer(l);
 							LayerCollection.RefreshCollection(c.ItemCode);
@@ -461,12 +461,12 @@ namespace NiVE2
 			ICompositionProperty comp = (ICompositionProperty)composition;
 			ILayerProperty newLayer = comp.AddText();
 			LayerCollection.RefreshCollection(comp.ItemCode);
-			Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
+			Utils.Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
 			{ 
 				c.RemoveLayer(l);
 				LayerCollection.RefreshCollection(c.ItemCode);
 			};
-			Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
+			Utils.Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
 			{
 				c.AddLayer(l);
 				LayerCollection.RefreshCollection(c.ItemCode);
@@ -485,12 +485,12 @@ namespace NiVE2
 			ICompositionProperty comp = (ICompositionProperty)composition;
 			ILayerProperty newLayer = comp.AddShape();
 			LayerCollection.RefreshCollection(comp.ItemCode);
-			Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
+			Utils.Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
 			{ 
 				c.RemoveLayer(l);
 				LayerCollection.RefreshCollection(c.ItemCode);
 			};
-			Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
+			Utils.Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
 			{
 				c.AddLayer(l);
 				LayerCollection.RefreshCollection(c.ItemCode);
@@ -509,12 +509,12 @@ namespace NiVE2
 			ICompositionProperty comp = (ICompositionProperty)composition;
 			ILayerProperty newLayer = comp.AddCamera();
 			LayerCollection.RefreshCollection(comp.ItemCode);
-			Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
+			Utils.Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
 			{ 
 				c.RemoveLayer(l);
 				LayerCollection.RefreshCollection(c.ItemCode);
 			};
-			Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
+			Utils.Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
 			{
 				c.AddLayer(l);
 				LayerCollection.RefreshCollection(c.ItemCode);
@@ -533,12 +533,12 @@ namespace NiVE2
 			ICompositionProperty comp = (ICompositionProperty)composition;
 			ILayerProperty newLayer = comp.AddNullObject();
 			LayerCollection.RefreshCollection(comp.ItemCode);
-			Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
+			Utils.Action<ICompositionProperty, ILayerProperty> del = (c, l) =>
 			{ 
 				c.RemoveLayer(l);
 				LayerCollection.RefreshCollection(c.ItemCode);
 			};
-			Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
+			Utils.Action<ICompositionProperty, ILayerProperty> ndel = (c, l) =>
 			{
 				c.AddLayer(l);
 				LayerCollection.RefreshCollection(c.ItemCode);

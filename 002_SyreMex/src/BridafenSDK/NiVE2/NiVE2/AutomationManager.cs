@@ -30,14 +30,14 @@ namespace NiVE2
 						propManagers[i].Add(key);
 						propManagers[i].EndLoad();
 
-						var remove = new Action<IPropertyManager, KeyFrame>(
+						var remove = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame k)
 							{
 								pm.StartLoad();
 								pm.Remove(k);
 								pm.EndLoad();
 							});
-						var add = new Action<IPropertyManager, KeyFrame>(
+						var add = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame k)
 							{
 								pm.StartLoad();
@@ -56,7 +56,7 @@ namespace NiVE2
 						propManagers[i].ClearKeyFrame();
 						propManagers[i].EndLoad();
 
-						var @do = new Action<IPropertyManager, KeyFrame[]>(
+						var @do = new Utils.Action<IPropertyManager, KeyFrame[]>(
 							delegate(IPropertyManager pm, KeyFrame[] k)
 							{
 								pm.StartLoad();
@@ -162,7 +162,7 @@ namespace NiVE2
 				{
 					if (propManagers[i].Count > 0)
 					{
-						var add = default(Action<IPropertyManager, KeyFrame>);
+						var add = default(Utils.Action<IPropertyManager, KeyFrame>);
 						{
 							var index = propManagers[i].IndexOf(time);
 							var keyFrame = this.MakeKeyFrame(propManagers[i], property, time);
@@ -176,7 +176,7 @@ namespace NiVE2
 								propManagers[i].EndLoad();
 
 								if (add == null)
-									add = new Action<IPropertyManager, KeyFrame>(
+									add = new Utils.Action<IPropertyManager, KeyFrame>(
 										delegate(IPropertyManager pm, KeyFrame key)
 										{
 											pm.StartLoad();
@@ -195,14 +195,14 @@ namespace NiVE2
 								propManagers[i].Add(keyFrame);
 								propManagers[i].EndLoad();
 
-								var undo = new Action<IPropertyManager, KeyFrame>(
+								var undo = new Utils.Action<IPropertyManager, KeyFrame>(
 									delegate(IPropertyManager pm, KeyFrame key)
 									{
 										pm.StartLoad();
 										pm.Remove(key);
 										pm.EndLoad();
 									});
-								var @do = new Action<IPropertyManager, KeyFrame>(
+								var @do = new Utils.Action<IPropertyManager, KeyFrame>(
 									delegate(IPropertyManager pm, KeyFrame key)
 									{
 										pm.StartLoad();
@@ -229,7 +229,7 @@ namespace NiVE2
 							propManagers[i].DefaultProperty = property;
 							propManagers[i].EndLoad();
 
-							var add = new Action<IPropertyManager, PropertyBase>(
+							var add = new Utils.Action<IPropertyManager, PropertyBase>(
 								delegate(IPropertyManager pm, PropertyBase p)
 								{
 									pm.StartLoad();
@@ -257,7 +257,7 @@ namespace NiVE2
 				{
 					if (propManagers[i].Count > 0)
 					{
-						var add = default(Action<IPropertyManager, KeyFrame>);
+						var add = default(Utils.Action<IPropertyManager, KeyFrame>);
 						{
 							var index = propManagers[i].IndexOf(time);
 							var keyFrame = this.MakeKeyFrame(propManagers[i], property, time);
@@ -271,7 +271,7 @@ namespace NiVE2
 								propManagers[i].EndLoad();
 
 								if (add == null)
-									add = new Action<IPropertyManager, KeyFrame>(
+									add = new Utils.Action<IPropertyManager, KeyFrame>(
 										delegate(IPropertyManager pm, KeyFrame key)
 										{
 											pm.StartLoad();
@@ -290,14 +290,14 @@ namespace NiVE2
 								propManagers[i].Add(keyFrame);
 								propManagers[i].EndLoad();
 
-								var undo = new Action<IPropertyManager, KeyFrame>(
+								var undo = new Utils.Action<IPropertyManager, KeyFrame>(
 									delegate(IPropertyManager pm, KeyFrame key)
 									{
 										pm.StartLoad();
 										pm.Remove(key);
 										pm.EndLoad();
 									});
-								var @do = new Action<IPropertyManager, KeyFrame>(
+								var @do = new Utils.Action<IPropertyManager, KeyFrame>(
 									delegate(IPropertyManager pm, KeyFrame key)
 									{
 										pm.StartLoad();
@@ -324,7 +324,7 @@ namespace NiVE2
 							propManagers[i].DefaultProperty = property;
 							propManagers[i].EndLoad();
 
-							var add = new Action<IPropertyManager, PropertyBase>(
+							var add = new Utils.Action<IPropertyManager, PropertyBase>(
 								delegate(IPropertyManager pm, PropertyBase p)
 								{
 									pm.StartLoad();
@@ -364,7 +364,7 @@ namespace NiVE2
 				{
 					if (propManagers[i].Count > 0)
 					{
-						var add = default(Action<IPropertyManager, KeyFrame>);
+						var add = default(Utils.Action<IPropertyManager, KeyFrame>);
 						{
 							var index = propManagers[i].IndexOf(time);
 							var keyFrame = this.MakeKeyFrame(propManagers[i], property, time);
@@ -378,7 +378,7 @@ namespace NiVE2
 								propManagers[i].EndLoad();
 
 								if (add == null)
-									add = new Action<IPropertyManager, KeyFrame>(
+									add = new Utils.Action<IPropertyManager, KeyFrame>(
 										delegate(IPropertyManager pm, KeyFrame key)
 										{
 											pm.StartLoad();
@@ -397,14 +397,14 @@ namespace NiVE2
 								propManagers[i].Add(keyFrame);
 								propManagers[i].EndLoad();
 
-								var undo = new Action<IPropertyManager, KeyFrame>(
+								var undo = new Utils.Action<IPropertyManager, KeyFrame>(
 									delegate(IPropertyManager pm, KeyFrame key)
 									{
 										pm.StartLoad();
 										pm.Remove(key);
 										pm.EndLoad();
 									});
-								var @do = new Action<IPropertyManager, KeyFrame>(
+								var @do = new Utils.Action<IPropertyManager, KeyFrame>(
 									delegate(IPropertyManager pm, KeyFrame key)
 									{
 										pm.StartLoad();
@@ -429,7 +429,7 @@ namespace NiVE2
 							propManagers[i].DefaultProperty = property;
 							propManagers[i].EndLoad();
 
-							var add = new Action<IPropertyManager, PropertyBase>(
+							var add = new Utils.Action<IPropertyManager, PropertyBase>(
 								delegate(IPropertyManager pm, PropertyBase p)
 								{
 									pm.StartLoad();
@@ -537,7 +537,7 @@ namespace NiVE2
 						propManagers[i][index] = keyFrame;
 						propManagers[i].EndLoad();
 
-						var add = new Action<IPropertyManager, KeyFrame>(
+						var add = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();
@@ -556,14 +556,14 @@ namespace NiVE2
 						propManagers[i].Add(keyFrame);
 						propManagers[i].EndLoad();
 
-						var undo = new Action<IPropertyManager, KeyFrame>(
+						var undo = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();
 								pm.Remove(key);
 								pm.EndLoad();
 							});
-						var @do = new Action<IPropertyManager, KeyFrame>(
+						var @do = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();
@@ -598,7 +598,7 @@ namespace NiVE2
 						propManagers[i][index] = keyFrame;
 						propManagers[i].EndLoad();
 
-						var add = new Action<IPropertyManager, KeyFrame>(
+						var add = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();
@@ -617,14 +617,14 @@ namespace NiVE2
 						propManagers[i].Add(keyFrame);
 						propManagers[i].EndLoad();
 
-						var undo = new Action<IPropertyManager, KeyFrame>(
+						var undo = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();
 								pm.Remove(key);
 								pm.EndLoad();
 							});
-						var @do = new Action<IPropertyManager, KeyFrame>(
+						var @do = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();
@@ -669,7 +669,7 @@ namespace NiVE2
 						propManagers[i][index] = keyFrame;
 						propManagers[i].EndLoad();
 
-						var add = new Action<IPropertyManager, KeyFrame>(
+						var add = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();
@@ -688,14 +688,14 @@ namespace NiVE2
 						propManagers[i].Add(keyFrame);
 						propManagers[i].EndLoad();
 
-						var undo = new Action<IPropertyManager, KeyFrame>(
+						var undo = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();
 								pm.Remove(key);
 								pm.EndLoad();
 							});
-						var @do = new Action<IPropertyManager, KeyFrame>(
+						var @do = new Utils.Action<IPropertyManager, KeyFrame>(
 							delegate(IPropertyManager pm, KeyFrame key)
 							{
 								pm.StartLoad();

@@ -18,8 +18,8 @@ namespace NiVE2
         /// </summary>
         public event EventHandler<RequestValueEventArgs<InputChild, InputChild[]>> GetInputChildRequest
         {
-            add { this.ng += value; }
-            remove { this.ng -= value; }
+            add { this.childItemsRequest += value; }
+            remove { this.childItemsRequest -= value; }
         }
 
         /// <summary>
@@ -27,8 +27,8 @@ namespace NiVE2
         /// </summary>
         public event EventHandler<HistoryEventArgs> HistoryRequest
         {
-            add { this.nh += value; }
-            remove { this.nh -= value; }
+            add { this.historyHandler += value; }
+            remove { this.historyHandler -= value; }
         }
 
         /// <summary>
