@@ -25,7 +25,7 @@ namespace syreMex.Animator {
             };
         }
 
-        public syreMex.Data.TextElement ProcessingText(syreMex.Data.TextElement text, IEffectProperty[] property, bool random, int seed, int type) {
+        public TextElement ProcessingText(TextElement text, IEffectProperty[] property, bool random, int seed, int type) {
             float ow = 0;
             for (int i = 0; i < property.Length; i++) {
                 if (property[i].PropertyName == "線幅") {

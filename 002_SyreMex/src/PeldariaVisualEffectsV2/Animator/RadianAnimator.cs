@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Property;
-using syreMex.DataManager;
 using syreMex.Plugin.Controls;
-using syreMex.ExpressionFilter;
 
 namespace syreMex.Animator
 {

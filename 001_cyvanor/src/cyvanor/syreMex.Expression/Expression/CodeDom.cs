@@ -55,6 +55,7 @@ namespace syreMex.Expression
             CSharpCodeProvider provider = new CSharpCodeProvider();
             CompilerParameters parameters = new CompilerParameters();
             parameters.CompilerOptions = "/out:\"" + path + "\"";
+            parameters.OutputAssembly = path;
             if (release)
             {
                 parameters.IncludeDebugInformation = false;
