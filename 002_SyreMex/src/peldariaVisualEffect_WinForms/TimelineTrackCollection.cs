@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Windows.Forms;
-using syreMex.Utils;
 using syreMex.Plugin.Utils;
 using syreMex.Plugin.Interface;
 using syreMex.History;
 using syreMex.Expression;
-using syreMex.Renderer.Interface;
-using syreMex.Renderer.GDI;
-using syreMex.Renderer.Ex2D;
-using syreMex.Renderer.OpenGL;
 using syreMex.Dialog;
 
 namespace syreMex
@@ -270,7 +265,7 @@ namespace syreMex
         /// タイムラインの最大値です。
         /// 実際のスクロールバーのものとは違います。
         /// </summary>
-        public int Maximum
+        public int MaxLength
         {
             get
             {
@@ -638,8 +633,8 @@ namespace syreMex
                             }
                         }
                     }
-                    TimelineTrack track = new TimelineTrack(dataArray[i].TimelineName, timelineCode, input, data.Host, this.tracks,renderType);
-                    track.LoadTimeline(dataArray[i], effectPlugins, data.Host);
+                    TimelineTrack track = new TimelineTrack(dataArray[i].TimelineName, timelineCode, input, host, this.tracks,renderType);
+                    track.LoadTimeline(dataArray[i], effectPlugins, host);
                     track.TimelineCode = timelineCode;
                     track.LoadMaterial(dataArray[i].Material);
                     AddTimeline(ProcessingTrack(track));
@@ -670,7 +665,7 @@ namespace syreMex
         /// <summary>
         /// オーディオトラックがあるかどうかをチェックします。
         /// </summary>
-        public bool ChecAudioTrack()
+        public bool CheckAudioTrack()
         {
             for (int i = 0; i < tracks.Count; i++)
             {
@@ -684,7 +679,7 @@ namespace syreMex
         /// 下にトラックを追加し、挿入します。
         /// </summary>
         /// <param name="input">追加するメディア</param>
-        public void Add(IMediaInput input)
+        public void AddItem(IMediaInput input)
         {
             Random r = new Random();
             bool b = true;
@@ -824,7 +819,7 @@ namespace syreMex
         /// <summary>
         /// 指定されたメディアを使用している、すべてのトラックを削除します。
         /// </summary>
-        public void RemoveAll(IMediaInput input)
+        public void RemoveAllItem(IMediaInput input)
         {
             List<TimelineTrack> removedList = new List<TimelineTrack>();
             for (int i = 0; i < this.tracks.Count; i++)
@@ -881,7 +876,7 @@ namespace syreMex
         /// </summary>
         /// <param name="effect">追加するエフェクト</param>
         /// <param name="addItem">エフェクトが対応していない場合に「対応していません」メッセージを表示しないかどうか</param>
-        public void AddEffect(Type effect, bool addItem)
+        public void AddEffect(Type effect, bool addItem = false)
         {
             for (int i = 0; i < this.selected.Count; i++)
             {
@@ -1019,8 +1014,8 @@ namespace syreMex
                     if ((tracks[i].Info.Type & MediaType.Audio) == MediaType.Audio)
                     {
                         list.Add(tracks[i].GetProcessedAudio());
-                        leftList.Add(((syreMex.Utils.AudioMaterial)tracks[i].GetMaterial()).GetRightGain());
-                        rightList.Add(((syreMex.Utils.AudioMaterial)tracks[i].GetMaterial()).GetLeftGain());
+                        leftList.Add(((AudioMaterial)tracks[i].GetMaterial()).GetRightGain());
+                        rightList.Add(((AudioMaterial)tracks[i].GetMaterial()).GetLeftGain());
                     }
                 }
             }
@@ -1126,7 +1121,7 @@ namespace syreMex
         /// <param name="inputs">メディアプラグインの配列</param>
         /// <param name="effectPlugins">エフェクトプラグインの型の配列</param>
         /// <param name="host">ホスト</param>
-        public void LoadTimeLines(TimeLineData[] timelines, IMediaInput[] inputs, Type[] effectPlugins, IHost host, string basePath)
+        public void LoadTimelines(TimeLineData[] timelines, IMediaInput[] inputs, Type[] effectPlugins, IHost host, string basePath)
         {
             List<TimeLineData> datas = new List<TimeLineData>(timelines);
             datas.Sort((x, y) =>
@@ -1309,7 +1304,7 @@ namespace syreMex
 
         void SetMaximumProperty()
         {
-            this.Maximum = hScrollBar1.Maximum - 8;
+            this.MaxLength = hScrollBar1.Maximum - 8;
         }
 
         void AddTimeline(TimelineTrack track)

@@ -7,7 +7,6 @@ using syreMex.Plugin.Utils;
 using syreMex.Data;
 using syreMex.Plugin.Property;
 using syreMex.Expression;
-using syreMex.Render3.Item.Operator;
 using syreMex.History;
 using syreMex.Properties;
 

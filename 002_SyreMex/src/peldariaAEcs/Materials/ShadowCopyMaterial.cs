@@ -6,7 +6,6 @@ using syreMex.Plugin.Utils;
 using syreMex.Data;
 using syreMex.Plugin.Property;
 using syreMex.Expression;
-using syreMex.Render3.Item.Operator;
 using syreMex.Plugin.Controls;
 using syreMex.History;
 

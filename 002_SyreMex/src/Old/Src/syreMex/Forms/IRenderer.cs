@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using syreMex.History;
 using syreMex.Plugin.Utils;
-using syreMex.Plugin.Frame;
 
 namespace syreMex{
 	/// <summary>
