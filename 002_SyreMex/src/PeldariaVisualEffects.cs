@@ -87,6 +87,10 @@ namespace syreMex.InOut {
 			}
 		}
 
+		public byte[] GetFrameAudio(int index) {
+			return null;
+		}
+
 		public void Dispose() {
 			if(manager != null)
 				manager.Dispose();

@@ -256,5 +256,41 @@ namespace syreMex.Tests
             a.EnableTimeline = false;
             Assert.Equal(0.5f, mb.GetRightGain(), 3);
         }
+            [Fact]
+        public void TheCameraTrackShiftsTheViewAgainstItsPosition()
+        {
+            string path = Path.Combine(dir, "dot.png");
+            using (Bitmap dot = new Bitmap(2, 2, PixelFormat.Format32bppArgb))
+            {
+                using (Graphics g = Graphics.FromImage(dot)) g.Clear(Color.Red);
+                dot.Save(path, ImageFormat.Png);
+            }
+            ImageInput input = new ImageInput();
+            input.Initialize(host);
+            Assert.True(input.LoadFile(path));
+            TimelineTrack image = AddTrack(input, SelectedRenderer.GDI);
+            Find<SizeFOrPointFEditControl>(image.GetMaterial(), "位置").SetKeyFrames(new KeyFrame[] {
+                new KeyFrame(0, new PointFProperty("位置", new PointF(20, 10), 1000f, -1000f, 1000f, -1000f)) });
+            CameraInput cameraInput = new CameraInput();
+            cameraInput.Initialize(host);
+            TimelineTrack camera = AddTrack(cameraInput, SelectedRenderer.GDI);
+            Assert.IsType<GDICameraMaterial>(camera.GetMaterial());
+            // the camera looks at (25,10) instead of the centre (20,10): the dot at (20,10) is seen 5 to the left
+            Find<SizeFOrPointFEditControl>(camera.GetMaterial(), "位置").SetKeyFrames(new KeyFrame[] {
+                new KeyFrame(0, new PointFProperty("位置", new PointF(25, 10), 1000f, -1000f, 1000f, -1000f)) });
+
+            using (GDIRenderer renderer = new GDIRenderer(host.ProjectSize))
+            {
+                camera.PreLoadProperty(0);
+                camera.Expression(new TimelineTrack[] { camera }, 0);
+                camera.SetExpressionProperty();
+                renderer.SetCamera(camera.GetMaterial());
+                using (Bitmap frame = Render(renderer, image, 0))
+                {
+                    Assert.Equal(255, frame.GetPixel(15, 10).R);
+                    Assert.Equal(0, frame.GetPixel(20, 10).A);
+                }
+            }
+        }
     }
 }
