@@ -1675,7 +1675,7 @@ namespace NiVE2
 				}
 				if (wp != null)
 				{
-					sp.Dispose();
+					wp.Dispose();
 				}
 				if (components != null)
 				{

@@ -13,6 +13,7 @@ using Xunit;
 
 namespace NiVE2.Tests
 {
+    [Collection("plugins")]
     public class ProjectTests : IDisposable
     {
         private static readonly string PluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");

@@ -11,6 +11,7 @@ using Xunit;
 namespace syreMex.Tests
 {
     /// <summary>Expressions compiled with the real CodeDom (Mono's mcs) into StartupPath\Assembly.</summary>
+    [Collection("CodeDom")]
     public class ExpressionTests : IDisposable
     {
         /// <summary>An effect's properties as the expression sees them (like an effect row of a track).</summary>

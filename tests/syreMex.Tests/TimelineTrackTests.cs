@@ -6,16 +6,20 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using syreMex.Effect;
+using syreMex.Expression;
 using syreMex.History;
 using syreMex.InOut;
 using syreMex.Plugin.Controls;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Property;
 using syreMex.Plugin.Utils;
+using syreMex._3DUtils;
 using Xunit;
 
 namespace syreMex.Tests
 {
+    /// <summary>Tracks on a TimelineTrackCollection, driven as syreMex.Form1 drives its timeline.</summary>
+    [Collection("CodeDom")]
     public class TimelineTrackTests : IDisposable
     {
         private class Host : IHost
@@ -31,8 +35,9 @@ namespace syreMex.Tests
             public event EventHandler TimelineAddOrRemove;
         }
 
+        private static readonly Vertex Max = new Vertex(1000, 1000, 1000), Min = new Vertex(-1000, -1000, -1000);
         private readonly Host host = new Host();
-        private readonly List<TimelineTrack> tracks = new List<TimelineTrack>();
+        private readonly List<TimelineTrackCollection> timelines = new List<TimelineTrackCollection>();
         private readonly List<HistoryEventArgs> history = new List<HistoryEventArgs>();
         private readonly string dir = Path.Combine(Path.GetTempPath(), "syreMexTrack" + Guid.NewGuid().ToString("N"));
 
@@ -43,19 +48,44 @@ namespace syreMex.Tests
 
         public void Dispose()
         {
-            for (int i = 0; i < tracks.Count; i++) tracks[i].Dispose();
+            foreach (TimelineTrackCollection t in timelines)
+            {
+                t.ClearTimeline();
+                t.Dispose();
+            }
             Directory.Delete(dir, true);
+            if (Directory.Exists(CodeDom.GetAssemblyPath())) CodeDom.DirectoryClear(CodeDom.GetAssemblyPath());
         }
 
-        /// <summary>Adds a track the way TimelineTrackCollection.AddItem does.</summary>
-        private TimelineTrack AddTrack(IMediaInput input, SelectedRenderer renderer)
+        private TimelineTrackCollection NewTimeline(SelectedRenderer renderer)
         {
-            TimelineTrack track = new TimelineTrack(Path.GetFileNameWithoutExtension(input.FileName), tracks.Count + 1, input, host, tracks, renderer);
-            track.Turn = tracks.Count;
-            track.HistoryRequest += delegate(object sender, HistoryEventArgs e) { history.Add(e); };
-            tracks.Add(track);
-            for (int i = 0; i < tracks.Count; i++) tracks[i].RefreshParentList();
-            return track;
+            TimelineTrackCollection timeline = new TimelineTrackCollection();
+            timeline.IHost = host;
+            timeline.HistoryRequest += delegate(object sender, HistoryEventArgs e) { history.Add(e); };
+            timeline.SetRenderer(renderer);
+            timeline.MaxLength = host.ProjectLength;
+            timelines.Add(timeline);
+            return timeline;
+        }
+
+        /// <summary>The tracks of the timeline, top to bottom.</summary>
+        private static List<TimelineTrack> Tracks(Control parent)
+        {
+            List<TimelineTrack> tracks = new List<TimelineTrack>();
+            foreach (Control c in parent.Controls)
+            {
+                if (c is TimelineTrack) tracks.Add((TimelineTrack)c);
+                else tracks.AddRange(Tracks(c));
+            }
+            return tracks;
+        }
+
+        /// <summary>Adds the item at the bottom of the timeline (Form1's "add to timeline") and returns its track.</summary>
+        private static TimelineTrack Add(TimelineTrackCollection timeline, IMediaInput input)
+        {
+            timeline.AddItem(input);
+            List<TimelineTrack> tracks = Tracks(timeline);
+            return tracks[tracks.Count - 1];
         }
 
         private static T Find<T>(Control parent, string propertyName) where T : class, IPropertyEditControl
@@ -77,18 +107,32 @@ namespace syreMex.Tests
             return null;
         }
 
-        /// <summary>Renders one frame of the track as TimelineTrackCollection.GetImage does.</summary>
-        private static Bitmap Render(IRenderer renderer, TimelineTrack track, int frame)
+        private static void SetPoint(Control material, string name, float x, float y)
         {
-            renderer.ClearImage();
-            track.PreLoadProperty(frame);
-            track.Expression(new TimelineTrack[] { track }, frame);
-            track.SetExpressionProperty();
-            if (track.ChackIndex()) renderer.RenderingImage(track.GetProcessedImage(frame), track.GetMaterial(), frame);
-            return renderer.GetImage();
+            Find<SizeFOrPointFEditControl>(material, name).SetKeyFrames(new KeyFrame[] {
+                new KeyFrame(0, new PointFProperty(name, new PointF(x, y), 1000f, -1000f, 1000f, -1000f)) });
         }
 
-        private string WriteWave(string name, short channels, int rate, short bits, byte[] data)
+        private static void SetVertex(Control material, string name, double x, double y, double z)
+        {
+            Find<VertexEditControl>(material, name).SetKeyFrames(new KeyFrame[] { new KeyFrame(0, new VertexProperty(name, new Vertex(x, y, z), Max, Min)) });
+        }
+
+        private ImageInput Image(string name, Color color, int size)
+        {
+            string path = Path.Combine(dir, name);
+            using (Bitmap image = new Bitmap(size, size, PixelFormat.Format32bppArgb))
+            {
+                using (Graphics g = Graphics.FromImage(image)) g.Clear(color);
+                image.Save(path, ImageFormat.Png);
+            }
+            ImageInput input = new ImageInput();
+            input.Initialize(host);
+            Assert.True(input.LoadFile(path));
+            return input;
+        }
+
+        private WaveInput Wave(string name, short channels, int rate, short bits, byte[] data)
         {
             string path = Path.Combine(dir, name);
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
@@ -107,7 +151,10 @@ namespace syreMex.Tests
                 w.Write(data.Length);
                 w.Write(data);
             }
-            return path;
+            WaveInput input = new WaveInput();
+            input.Initialize(host);
+            Assert.True(input.LoadFile(path));
+            return input;
         }
 
         private static short[] Samples(byte[] pcm)
@@ -120,22 +167,13 @@ namespace syreMex.Tests
         [Fact]
         public void ImageTrackIsMovedAndFadedByDefaultTransformKeyFrames()
         {
-            string path = Path.Combine(dir, "red.png");
-            using (Bitmap red = new Bitmap(8, 8, PixelFormat.Format32bppArgb))
-            {
-                using (Graphics g = Graphics.FromImage(red)) g.Clear(Color.Red);
-                red.Save(path, ImageFormat.Png);
-            }
-            ImageInput input = new ImageInput();
-            input.Initialize(host);
-            Assert.True(input.LoadFile(path));
-            TimelineTrack track = AddTrack(input, SelectedRenderer.GDI);
+            TimelineTrackCollection timeline = NewTimeline(SelectedRenderer.GDI);
+            TimelineTrack track = Add(timeline, Image("red.png", Color.Red, 8));
             Assert.IsType<GDIMaterial>(track.GetMaterial());
 
             // the material puts the image's centre (anchor 4,4) at (14,8): its top-left goes to (10,4)
-            Find<SizeFOrPointFEditControl>(track.GetMaterial(), "位置").SetKeyFrames(new KeyFrame[] {
-                new KeyFrame(0, new PointFProperty("位置", new PointF(14, 8), 1000f, -1000f, 1000f, -1000f)) });
-            track.AddEffect(new DefaultTransform());
+            SetPoint(track.GetMaterial(), "位置", 14, 8);
+            timeline.AddEffect(typeof(DefaultTransform));
             EffectTimeline effect = EffectRow(track);
             Assert.Equal(HistoryType.AddEffect, history[history.Count - 1].History.Type);
             Find<SizeFOrPointFEditControl>(effect, "位置").SetKeyFrames(new KeyFrame[] {
@@ -145,44 +183,52 @@ namespace syreMex.Tests
                 new KeyFrame(0, new SingleProperty("不透明度", 100f, 100f, 0f)),
                 new KeyFrame(10, new SingleProperty("不透明度", 50f, 100f, 0f)) });
 
-            using (GDIRenderer renderer = new GDIRenderer(host.ProjectSize))
-            {
-                Bitmap first = Render(renderer, track, 0);
-                Assert.Equal(0, first.GetPixel(9, 6).A);
-                Assert.Equal(Color.Red.ToArgb(), first.GetPixel(11, 6).ToArgb());
-                Assert.Equal(Color.Red.ToArgb(), first.GetPixel(16, 9).ToArgb());
-                Assert.Equal(0, first.GetPixel(19, 6).A);
+            Bitmap first = timeline.GetImage(0, true);
+            Assert.Equal(0, first.GetPixel(9, 6).A);
+            Assert.Equal(Color.Red.ToArgb(), first.GetPixel(11, 6).ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), first.GetPixel(16, 9).ToArgb());
+            Assert.Equal(0, first.GetPixel(19, 6).A);
 
-                // at frame 10 the effect moved the image 4 pixels right inside its frame and faded it to half
-                Bitmap last = Render(renderer, track, 10);
-                Assert.Equal(0, last.GetPixel(11, 6).A);
-                Color c = last.GetPixel(16, 9);
-                Assert.InRange(c.A, 126, 129);
-                Assert.InRange(c.R, 250, 255);
-                Assert.Equal(0, c.G);
-            }
+            // at frame 10 the effect moved the image 4 pixels right inside its frame and faded it to half
+            Bitmap last = timeline.GetImage(10, true);
+            Assert.Equal(0, last.GetPixel(11, 6).A);
+            Color c = last.GetPixel(16, 9);
+            Assert.InRange(c.A, 126, 129);
+            Assert.InRange(c.R, 250, 255);
+            Assert.Equal(0, c.G);
         }
 
         [Fact]
-        public void EffectEditsUndoAndTheTrackSurvivesSaveAndLoad()
+        public void AMaterialExpressionMovesTheImageFrameByFrame()
         {
-            string path = Path.Combine(dir, "blue.png");
-            using (Bitmap blue = new Bitmap(4, 4)) blue.Save(path, ImageFormat.Png);
-            ImageInput input = new ImageInput();
-            input.Initialize(host);
-            input.LoadFile(path);
-            TimelineTrack parent = AddTrack(input, SelectedRenderer.Ex2D);
-            TimelineTrack track = AddTrack(input, SelectedRenderer.Ex2D);
+            TimelineTrackCollection timeline = NewTimeline(SelectedRenderer.GDI);
+            TimelineTrack track = Add(timeline, Image("dot.png", Color.Red, 2));
+            MaterialData data = track.GetMaterial().SaveMaterial();
+            data.EnableExpression = true;
+            data.Expression = new ExpressionData("ExpressionUtils.SetProperty(Property.ThisProperty, new PointProperty(\"位置\", new Point(10 + Property.Index, 10), 1000f, -1000f, 1000f, -1000f));", "", "", "");
+            track.LoadMaterial(data);
+
+            Assert.Equal(255, timeline.GetImage(0, true).GetPixel(10, 10).R);
+            Bitmap moved = timeline.GetImage(5, true);
+            Assert.Equal(0, moved.GetPixel(10, 10).A);
+            Assert.Equal(255, moved.GetPixel(15, 10).R);
+        }
+
+        [Fact]
+        public void TheTracksSurviveSaveAndLoadWithTheirEffectsAndParent()
+        {
+            TimelineTrackCollection timeline = NewTimeline(SelectedRenderer.Ex2D);
+            ImageInput input = Image("blue.png", Color.Blue, 4);
+            TimelineTrack parent = Add(timeline, input);
+            TimelineTrack track = Add(timeline, input);
             Assert.IsType<Ex2DMaterial>(track.GetMaterial());
             track.LoadParent(parent.TimelineCode);
 
-            track.AddEffect(new DefaultTransform());
+            timeline.AddEffect(typeof(DefaultTransform));
             history[history.Count - 1].History.Undo();
             Assert.Null(EffectRow(track));
             history[history.Count - 1].History.Redo();
-            EffectTimeline effect = EffectRow(track);
-            Assert.NotNull(effect);
-            Find<SingleEditControl>(effect, "不透明度").SetKeyFrames(new KeyFrame[] {
+            Find<SingleEditControl>(EffectRow(track), "不透明度").SetKeyFrames(new KeyFrame[] {
                 new KeyFrame(3, new SingleProperty("不透明度", 20f, 100f, 0f)),
                 new KeyFrame(9, new SingleProperty("不透明度", 80f, 100f, 0f)) });
             track.TimelineName = "renamed";
@@ -194,103 +240,121 @@ namespace syreMex.Tests
             drop.Undo();
             Assert.Same(parent, track.GetMaterial().ParentTrack);
 
-            TimeLineData data = track.SaveTimeline();
-            Assert.Equal("renamed", data.TimelineName);
-            Assert.Equal(parent.TimelineCode, data.Material.Parent);
-            TimelineTrack copy = AddTrack(input, SelectedRenderer.Ex2D);
-            copy.LoadTimeline(data, new Type[] { typeof(DefaultTransform) }, host);
-            copy.LoadMaterial(data.Material);
-            copy.LoadParent(data.Material.Parent);
-            Assert.Equal("renamed", copy.TimelineName);
-            Assert.Same(parent, copy.GetMaterial().ParentTrack);
-            copy.PreLoadProperty(6);
-            IEffectProperty opacity = copy.GetEffect()[0].Properties[0];
-            Assert.Equal(50f, ((SingleProperty)opacity).TypeSafeValue, 3);
+            TimelineTrackCollection loaded = NewTimeline(SelectedRenderer.Ex2D);
+            loaded.LoadTimelines(timeline.SaveTimelines(), new IMediaInput[] { input }, new Type[] { typeof(DefaultTransform) }, host, "");
+            List<TimelineTrack> copies = Tracks(loaded);
+            Assert.Equal(2, copies.Count);
+            Assert.Equal("renamed", copies[1].TimelineName);
+            Assert.Same(copies[0], copies[1].GetMaterial().ParentTrack);
+            copies[1].PreLoadProperty(6);
+            Assert.Equal(50f, ((SingleProperty)copies[1].GetEffect()[0].Properties[0]).TypeSafeValue, 3);
         }
 
         [Fact]
-        public void AudioTrackGivesItsFramePcmAndGainsFollowTheParent()
+        public void TwoAudioTracksAreMixedWithTheirGainsAndTheParents()
         {
-            // 8-bit mono at 22050 Hz: converted to 16-bit stereo at 44100 Hz, 1470 samples a frame at 30 fps
+            // 8-bit mono at 22050 Hz, converted to 16-bit stereo at 44100 Hz: +16384 in frame 0, -16384 after
             byte[] data = new byte[22050];
             for (int i = 0; i < data.Length; i++) data[i] = (byte)(i < 735 ? 192 : 64);
-            WaveInput wave = new WaveInput();
-            wave.Initialize(host);
-            Assert.True(wave.LoadFile(WriteWave("a.wav", 1, 22050, 8, data)));
-            Assert.Equal(30, wave.GetLength());
-            TimelineTrack a = AddTrack(wave, SelectedRenderer.GDI);
+            TimelineTrackCollection timeline = NewTimeline(SelectedRenderer.GDI);
+            TimelineTrack a = Add(timeline, Wave("a.wav", 1, 22050, 8, data));
             Assert.IsType<AudioMaterial>(a.GetMaterial());
+            short[] b4000 = new short[44100 * 2];
+            for (int i = 0; i < b4000.Length; i++) b4000[i] = 4000;
+            byte[] pcm = new byte[b4000.Length * 2];
+            Buffer.BlockCopy(b4000, 0, pcm, 0, pcm.Length);
+            TimelineTrack b = Add(timeline, Wave("b.wav", 2, 44100, 16, pcm));
+            Assert.True(timeline.CheckAudioTrack());
 
-            short[] frame0 = Samples(a.GetAudio(0, true));
-            Assert.Equal(1470 * 2, frame0.Length);
-            Assert.Equal(16384, frame0[100]);
-            Assert.Equal(16384, frame0[101]);
-            short[] frame1 = Samples(a.GetAudio(1, true));
-            Assert.Equal(-16384, frame1[100]);
-
-            // outside the track's range the track is silent
-            short[] after = Samples(a.GetAudio(30, true));
-            Assert.Equal(1470 * 2, after.Length);
-            Assert.Equal(0, after[100]);
-
-            WaveInput second = new WaveInput();
-            second.Initialize(host);
-            Assert.True(second.LoadFile(WriteWave("b.wav", 2, 44100, 16, new byte[44100 * 4])));
-            TimelineTrack b = AddTrack(second, SelectedRenderer.GDI);
             AudioMaterialData gains = new AudioMaterialData(new MaterialData());
             gains.Right = new KeyFrame[] { new KeyFrame(0, new SingleProperty("ボリューム:右", 50f, 100f, 0f)) };
-            gains.Left = new KeyFrame[] { new KeyFrame(0, new SingleProperty("ボリューム:左", 100f, 100f, 0f)), new KeyFrame(10, new SingleProperty("ボリューム:左", 0f, 100f, 0f)) };
+            gains.Left = new KeyFrame[] { new KeyFrame(0, new SingleProperty("ボリューム:左", 100f, 100f, 0f)) };
             a.LoadMaterial(gains);
+            gains.Right = new KeyFrame[] { new KeyFrame(0, new SingleProperty("ボリューム:右", 100f, 100f, 0f)) };
+            gains.Left = new KeyFrame[] { new KeyFrame(0, new SingleProperty("ボリューム:左", 50f, 100f, 0f)) };
             b.LoadMaterial(gains);
             b.LoadParent(a.TimelineCode);
 
-            AudioMaterial ma = (AudioMaterial)a.GetMaterial(), mb = (AudioMaterial)b.GetMaterial();
-            foreach (TimelineTrack t in tracks) t.PreLoadProperty(5);
-            foreach (TimelineTrack t in tracks) t.SetExpressionProperty();
-            Assert.Equal(0.5f, ma.GetRightGain(), 3);
-            Assert.Equal(0.5f, ma.GetLeftGain(), 3);
-            Assert.Equal(0.25f, mb.GetRightGain(), 3);
-            Assert.Equal(0.25f, mb.GetLeftGain(), 3);
+            // left = a * 1 + b * 0.5 * 1, right = a * 0.5 + b * 1 * 0.5
+            short[] frame0 = Samples(timeline.GetAudio(0, true));
+            Assert.Equal(1470 * 2, frame0.Length);
+            Assert.Equal(16384 + 2000, frame0[100]);
+            Assert.Equal(8192 + 2000, frame0[101]);
+            short[] frame1 = Samples(timeline.GetAudio(1, true));
+            Assert.Equal(-16384 + 2000, frame1[100]);
+            Assert.Equal(-8192 + 2000, frame1[101]);
 
-            // a disabled parent no longer scales its child
+            // a disabled track is left out, and no longer scales its child
             a.EnableTimeline = false;
-            Assert.Equal(0.5f, mb.GetRightGain(), 3);
+            short[] alone = Samples(timeline.GetAudio(1, true));
+            Assert.Equal(2000, alone[100]);
+            Assert.Equal(4000, alone[101]);
         }
-            [Fact]
+
+        [Fact]
         public void TheCameraTrackShiftsTheViewAgainstItsPosition()
         {
-            string path = Path.Combine(dir, "dot.png");
-            using (Bitmap dot = new Bitmap(2, 2, PixelFormat.Format32bppArgb))
-            {
-                using (Graphics g = Graphics.FromImage(dot)) g.Clear(Color.Red);
-                dot.Save(path, ImageFormat.Png);
-            }
-            ImageInput input = new ImageInput();
-            input.Initialize(host);
-            Assert.True(input.LoadFile(path));
-            TimelineTrack image = AddTrack(input, SelectedRenderer.GDI);
-            Find<SizeFOrPointFEditControl>(image.GetMaterial(), "位置").SetKeyFrames(new KeyFrame[] {
-                new KeyFrame(0, new PointFProperty("位置", new PointF(20, 10), 1000f, -1000f, 1000f, -1000f)) });
+            TimelineTrackCollection timeline = NewTimeline(SelectedRenderer.GDI);
+            TimelineTrack image = Add(timeline, Image("dot.png", Color.Red, 2));
+            SetPoint(image.GetMaterial(), "位置", 20, 10);
             CameraInput cameraInput = new CameraInput();
             cameraInput.Initialize(host);
-            TimelineTrack camera = AddTrack(cameraInput, SelectedRenderer.GDI);
+            TimelineTrack camera = Add(timeline, cameraInput);
             Assert.IsType<GDICameraMaterial>(camera.GetMaterial());
             // the camera looks at (25,10) instead of the centre (20,10): the dot at (20,10) is seen 5 to the left
-            Find<SizeFOrPointFEditControl>(camera.GetMaterial(), "位置").SetKeyFrames(new KeyFrame[] {
-                new KeyFrame(0, new PointFProperty("位置", new PointF(25, 10), 1000f, -1000f, 1000f, -1000f)) });
+            SetPoint(camera.GetMaterial(), "位置", 25, 10);
 
-            using (GDIRenderer renderer = new GDIRenderer(host.ProjectSize))
-            {
-                camera.PreLoadProperty(0);
-                camera.Expression(new TimelineTrack[] { camera }, 0);
-                camera.SetExpressionProperty();
-                renderer.SetCamera(camera.GetMaterial());
-                using (Bitmap frame = Render(renderer, image, 0))
-                {
-                    Assert.Equal(255, frame.GetPixel(15, 10).R);
-                    Assert.Equal(0, frame.GetPixel(20, 10).A);
-                }
-            }
+            Bitmap frame = timeline.GetImage(0, true);
+            Assert.Equal(255, frame.GetPixel(15, 10).R);
+            Assert.Equal(0, frame.GetPixel(20, 10).A);
+        }
+
+        [Fact]
+        public void TheOpenGLRendererDrawsTheTrackWhereItsMaterialAndTheCameraPutIt()
+        {
+            // the 8x8 image is a quad 0.4 wide at the origin; seen from (0,0,2) with 61.5 degrees, 1.0 is about 16.8 pixels
+            TimelineTrackCollection timeline = NewTimeline(SelectedRenderer.OpenGL);
+            TimelineTrack track = Add(timeline, Image("red.png", Color.Red, 8));
+            Assert.IsType<OpenGLMaterial>(track.GetMaterial());
+            Bitmap centred = timeline.GetImage(0, true);
+            Assert.Equal(new Size(40, 20), centred.Size);
+            Assert.Equal(Color.Red.ToArgb(), centred.GetPixel(20, 10).ToArgb());
+            Assert.Equal(0, centred.GetPixel(26, 10).A);
+
+            // moved by (0.5, 0.3, 0): about 8 pixels right and 5 up
+            SetVertex(track.GetMaterial(), "位置", 0.5, 0.3, 0);
+            Bitmap moved = timeline.GetImage(0, true);
+            Assert.Equal(0, moved.GetPixel(20, 10).A);
+            Assert.Equal(Color.Red.ToArgb(), moved.GetPixel(28, 5).ToArgb());
+
+            // a camera at (1,0,2) looking at (1,0,0) sees the image 8 pixels left of the centre
+            CameraInput cameraInput = new CameraInput();
+            cameraInput.Initialize(host);
+            TimelineTrack camera = Add(timeline, cameraInput);
+            Assert.IsType<OpenGLCameraMaterial>(camera.GetMaterial());
+            SetVertex(camera.GetMaterial(), "位置", 1, 0, 2);
+            SetVertex(camera.GetMaterial(), "注視点", 1, 0, 0);
+            Bitmap seen = timeline.GetImage(0, true);
+            Assert.Equal(0, seen.GetPixel(28, 5).A);
+            Assert.Equal(Color.Red.ToArgb(), seen.GetPixel(12, 5).ToArgb());
+        }
+
+        [Fact]
+        public void SwitchingTheRendererKeepsTheTracks()
+        {
+            TimelineTrackCollection timeline = NewTimeline(SelectedRenderer.GDI);
+            ImageInput input = Image("green.png", Color.Lime, 4);
+            TimelineTrack gdi = Add(timeline, input);
+            timeline.SetRenderer(SelectedRenderer.Ex2D);
+            TimelineTrack ex2d = Add(timeline, input);
+            timeline.SetRenderer(SelectedRenderer.OpenGL);
+            TimelineTrack opengl = Add(timeline, input);
+
+            Assert.Equal(new ITimeline[] { gdi, ex2d, opengl }, timeline.GetTimeline());
+            Assert.IsType<GDIMaterial>(gdi.GetMaterial());
+            Assert.IsType<Ex2DMaterial>(ex2d.GetMaterial());
+            Assert.IsType<OpenGLMaterial>(opengl.GetMaterial());
+            Assert.IsType<OpenGLRendererSetting>(timeline.GetRendererSetting());
         }
     }
 }

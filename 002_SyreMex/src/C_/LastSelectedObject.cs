@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using NiVE2.Core;
 using NiVE2.Drawing;
 using NiVE2.Data;
-using NiVE2.Data.Item;
 using NiVE2.Data.Project;
 using NiVE2.Utils;
 using NiVE2.Utils.History;
@@ -15,7 +14,6 @@ using NiVE2.Plugin.Utils;
 using NiVE2.CodeDom;
 using NiVE2.CodeDom.Automation;
 using NiVE2.CodeDom.Users;
-using NiVE2.Splash;
 
 namespace NiVE2
 {

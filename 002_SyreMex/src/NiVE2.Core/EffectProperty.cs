@@ -1,4 +1,5 @@
 using System;
+using NiVE2.CodeDom.Expression;
 using NiVE2.Data;
 using NiVE2.Data.Project;
 using NiVE2.Drawing;
@@ -9,7 +10,7 @@ namespace NiVE2.Core
     /// <summary>
     /// レイヤーにかけたエフェクト (<see cref="IEffectProperty"/> の実装)
     /// </summary>
-    class EffectProperty : IEffectProperty, IEffect
+    class EffectProperty : IEffectProperty, IEffect, IExpressionItem
     {
         private LayerProperty layer;
         private int itemCode;
@@ -19,6 +20,7 @@ namespace NiVE2.Core
         private PropertyManager[] managers;
         private bool enableEffect = true;
         private bool enableExpression;
+        private Expression expression = new Expression();
 
         /// <summary>
         /// プラグインのプロパティの初期値でエフェクトを作成します
@@ -52,6 +54,10 @@ namespace NiVE2.Core
             this.enableEffect = data.EnableEffect;
             this.enableExpression = data.EnableExpression;
             this.managers = (PropertyManager[])DataController.DeepCopy(data.Properties);
+            if (data.Expression != null)
+            {
+                this.expression.LoadData(data.Expression, true);
+            }
         }
 
         public int ItemCode
@@ -93,6 +99,11 @@ namespace NiVE2.Core
             set { enableExpression = value; }
         }
 
+        public Expression Expression
+        {
+            get { return expression; }
+        }
+
         public IPropertyManager[] GetPropertyManager()
         {
             return managers;
@@ -122,6 +133,7 @@ namespace NiVE2.Core
             data.EnableEffect = enableEffect;
             data.EnableExpression = enableExpression;
             data.Properties = (PropertyManager[])DataController.DeepCopy(managers);
+            data.Expression = expression.SaveData();
             return data;
         }
 
@@ -132,7 +144,12 @@ namespace NiVE2.Core
         /// <param name="time">レイヤーの位置からの時間</param>
         public NBitmap ProcessingImage(NBitmap image, double time)
         {
-            return effectBase.ProcessingImage(image, Array.ConvertAll(managers, x => x.GetProperty(time)));
+            PropertyBase[] property = Array.ConvertAll(managers, x => x.GetProperty(time));
+            if (enableExpression && Project.EnableExpression)
+            {
+                property = expression.Execute(property, time);
+            }
+            return effectBase.ProcessingImage(image, property);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using NiVE2.Data;
 using NiVE2.Data.Project;
 using NiVE2.Plugin.Interface;
 
@@ -43,6 +44,11 @@ namespace NiVE2.Core
         /// エクスプレッションを使うかどうかを取得または設定します
         /// </summary>
         bool EnableExpression { get; set; }
+
+        /// <summary>
+        /// プロパティにかけるエクスプレッションを取得します
+        /// </summary>
+        Expression Expression { get; }
 
         /// <summary>
         /// プロパティのマネージャを取得します (プラグインのプロパティと同じ並び)

@@ -1,4 +1,5 @@
 using System;
+using NiVE2.Data;
 using NiVE2.Data.Project;
 using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Utils;
@@ -220,6 +221,26 @@ namespace NiVE2.Core
         /// 素材のプロパティのマネージャを取得します
         /// </summary>
         IPropertyManager[] GetInputMaterialManager();
+
+        /// <summary>
+        /// レイヤーのプロパティの編集コントロールを作成します (マネージャに登録済み)
+        /// </summary>
+        PropertyEditControlBase[] GetLayerMaterialControl();
+
+        /// <summary>
+        /// 素材のプロパティの編集コントロールを作成します (マネージャに登録済み)
+        /// </summary>
+        PropertyEditControlBase[] GetInputMaterialControl();
+
+        /// <summary>
+        /// レイヤーのプロパティにかけるエクスプレッションを取得します
+        /// </summary>
+        Expression LayerMaterialExpression { get; }
+
+        /// <summary>
+        /// 素材のプロパティにかけるエクスプレッションを取得します
+        /// </summary>
+        Expression InputMaterialExpression { get; }
 
         #endregion
 

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using NiVE2.CodeDom.Expression;
 using NiVE2.Core.Input;
 using NiVE2.Data;
 using NiVE2.Data.Project;
 using NiVE2.Drawing;
+using NiVE2.Plugin.Controls;
 using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Property;
 using NiVE2.Plugin.Utils;
@@ -20,7 +22,7 @@ namespace NiVE2.Core
     /// 3D でないレイヤーは Z 成分と X・Y 回転を使いません。
     /// 素材の時間は、位置からの時間に (素材の長さ / デュレーション) を掛けたものです (逆再生では素材の終わりから数えます)。
     /// </remarks>
-    class LayerProperty : ILayerProperty, ILayer
+    class LayerProperty : ILayerProperty, ILayer, IExpressionItem
     {
         private const string AnchorPoint = "アンカーポイント";
         private const string PositionName = "位置";
@@ -53,6 +55,8 @@ namespace NiVE2.Core
         private Dictionary<string, PropertyBase> parentProperty;
 
         private PropertyManager[] layerMaterial;
+        private Expression layerExpression = new Expression();
+        private Expression inputExpression = new Expression();
         private List<EffectProperty> effects = new List<EffectProperty>();
         private int nextEffectCode = 1;
 
@@ -103,6 +107,14 @@ namespace NiVE2.Core
             this.switches = (bool[])data.Switches.Clone();
             this.frameBlendMode = data.FrameBlendMode;
             this.layerMaterial = (PropertyManager[])DataController.DeepCopy(data.LayerMaterial);
+            if (data.LayerMaterialExpression != null)
+            {
+                layerExpression.LoadData(data.LayerMaterialExpression, true);
+            }
+            if (data.InputMaterialExpression != null)
+            {
+                inputExpression.LoadData(data.InputMaterialExpression, true);
+            }
 
             foreach (EffectData effect in data.Effects)
             {
@@ -130,9 +142,6 @@ namespace NiVE2.Core
                     return new PropertyManager[] {
                         new PropertyManager(new VertexProperty(PositionName, new Vertex(center.X, center.Y, -size.Width))),
                         new PropertyManager(new VertexProperty(Target, center)) };
-                case SpecialItemType.Light:
-                    return new PropertyManager[] {
-                        new PropertyManager(new VertexProperty(PositionName, new Vertex(center.X, center.Y, -size.Width))) };
                 default:
                     return new PropertyManager[] {
                         new PropertyManager(new VertexProperty(AnchorPoint, new Vertex(input.Size.Width / 2F, input.Size.Height / 2F, 0))),
@@ -437,16 +446,49 @@ namespace NiVE2.Core
             return new IPropertyManager[0];
         }
 
+        public PropertyEditControlBase[] GetLayerMaterialControl()
+        {
+            return Array.ConvertAll(layerMaterial, manager =>
+            {
+                PropertyBase property = manager.DefaultProperty;
+                PropertyEditControlBase control = property is VertexProperty ?
+                    (PropertyEditControlBase)new VertexPropertyEditControl((VertexProperty)property) :
+                    new RadianPropertyEditControl((RadianProperty)property);
+                manager.AddControl(control);
+                return control;
+            });
+        }
+
+        public PropertyEditControlBase[] GetInputMaterialControl()
+        {
+            return new PropertyEditControlBase[0];
+        }
+
+        public Expression LayerMaterialExpression
+        {
+            get { return layerExpression; }
+        }
+
+        public Expression InputMaterialExpression
+        {
+            get { return inputExpression; }
+        }
+
         /// <summary>
-        /// レイヤーのプロパティを指定した時間の値で取得します
+        /// レイヤーのプロパティを指定した時間の値で取得します (レイヤーのエクスプレッションが有効ならかけます)
         /// </summary>
         /// <param name="time">レイヤーの位置からの時間</param>
         private Dictionary<string, PropertyBase> GetLayerProperties(double time)
         {
-            Dictionary<string, PropertyBase> result = new Dictionary<string, PropertyBase>();
-            foreach (PropertyManager manager in layerMaterial)
+            PropertyBase[] property = Array.ConvertAll(layerMaterial, x => x.GetProperty(time));
+            if (EnableLayerExpression && Project.EnableExpression)
             {
-                result.Add(manager.PropertyName, manager.GetProperty(time));
+                property = layerExpression.Execute(property, time);
+            }
+            Dictionary<string, PropertyBase> result = new Dictionary<string, PropertyBase>();
+            foreach (PropertyBase p in property)
+            {
+                result.Add(p.PropertyName, p);
             }
             return result;
         }
@@ -747,6 +789,8 @@ namespace NiVE2.Core
             data.ParentProperty = parentProperty == null ? null : new Dictionary<string, PropertyBase>(parentProperty);
             data.LayerMaterial = (PropertyManager[])DataController.DeepCopy(layerMaterial);
             data.Effects = CopyEffect(GetEffectProperty());
+            data.LayerMaterialExpression = layerExpression.SaveData();
+            data.InputMaterialExpression = inputExpression.SaveData();
             return data;
         }
     }

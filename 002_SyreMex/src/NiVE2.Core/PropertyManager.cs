@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using NiVE2.CodeDom.PropertyScript;
 using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Utils;
 
@@ -18,6 +19,9 @@ namespace NiVE2.Core
 
         [NonSerialized]
         private List<PropertyEditControlBase> controls;
+
+        [NonSerialized]
+        private ScriptManager scriptManager;
 
         /// <summary>
         /// キーフレームのないマネージャを作成します
@@ -59,6 +63,15 @@ namespace NiVE2.Core
         }
 
         public PropertyBase GetProperty(double time)
+        {
+            PropertyBase result = GetKeyFrameProperty(time);
+            return string.IsNullOrEmpty(script) ? result : ScriptManager.Execute(result, time);
+        }
+
+        /// <summary>
+        /// 指定した時間のプロパティをキーフレームから求めます (スクリプトはかけません)
+        /// </summary>
+        private PropertyBase GetKeyFrameProperty(double time)
         {
             if (keyFrames.Count == 0)
             {
@@ -159,6 +172,18 @@ namespace NiVE2.Core
         public void SetScript(string script)
         {
             this.script = script;
+        }
+
+        public ScriptManager ScriptManager
+        {
+            get
+            {
+                if (scriptManager == null)
+                {
+                    scriptManager = new ScriptManager(this);
+                }
+                return scriptManager;
+            }
         }
 
         public void AddControl(PropertyEditControlBase control)

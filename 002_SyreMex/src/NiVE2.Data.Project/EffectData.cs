@@ -1,4 +1,5 @@
 using System;
+using NiVE2.CodeDom.Expression;
 using NiVE2.Core;
 
 namespace NiVE2.Data.Project
@@ -43,5 +44,10 @@ namespace NiVE2.Data.Project
         /// プロパティとキーフレームを取得または設定します
         /// </summary>
         internal PropertyManager[] Properties { get; set; }
+
+        /// <summary>
+        /// エクスプレッションを取得または設定します
+        /// </summary>
+        internal ExpressionData Expression { get; set; }
     }
 }

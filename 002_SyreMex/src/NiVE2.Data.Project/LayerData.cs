@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using NiVE2.CodeDom.Expression;
 using NiVE2.Core;
 using NiVE2.Core.Input;
 using NiVE2.Plugin.Interface;
@@ -130,5 +131,15 @@ namespace NiVE2.Data.Project
         /// エフェクトを取得または設定します
         /// </summary>
         internal EffectData[] Effects { get; set; }
+
+        /// <summary>
+        /// レイヤーのプロパティのエクスプレッションを取得または設定します
+        /// </summary>
+        internal ExpressionData LayerMaterialExpression { get; set; }
+
+        /// <summary>
+        /// 素材のプロパティのエクスプレッションを取得または設定します
+        /// </summary>
+        internal ExpressionData InputMaterialExpression { get; set; }
     }
 }

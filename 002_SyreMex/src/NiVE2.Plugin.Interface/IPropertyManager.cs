@@ -1,4 +1,5 @@
 using System;
+using NiVE2.CodeDom.PropertyScript;
 using NiVE2.Plugin.Utils;
 
 namespace NiVE2.Plugin.Interface
@@ -107,6 +108,11 @@ namespace NiVE2.Plugin.Interface
         /// </summary>
         /// <param name="script">スクリプト</param>
         void SetScript(string script);
+
+        /// <summary>
+        /// プロパティスクリプトのコンパイルと実行を受け持つオブジェクトを取得します
+        /// </summary>
+        ScriptManager ScriptManager { get; }
 
         /// <summary>
         /// このプロパティを編集するコントロールを登録します

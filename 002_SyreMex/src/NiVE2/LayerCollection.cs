@@ -563,7 +563,7 @@ namespace NiVE2
                     layers[i] = sl[i].Layer.ItemCode;
                     sl[i].EnableVideo = newSw;
                 }
-                OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual((Utils.Action<bool[], int[]>)abc, (Utils.Action<bool, int[]>)delegate (bool en, int[] cl)
+                OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual((Utils.Action<bool[], int[]>)ChangeEnableVideo, (Utils.Action<bool, int[]>)delegate (bool en, int[] cl)
                 {
                     var lc = GetCollection(this.composition.ItemCode);
                     if (lc != null)
@@ -617,7 +617,7 @@ namespace NiVE2
                     layers[i] = sl[i].Layer.ItemCode;
                     sl[i].Shy = newSw;
                 }
-                OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual((Utils.Action<bool[], int[]>)abf, (Utils.Action<bool, int[]>)delegate (bool en, int[] cl)
+                OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual((Utils.Action<bool[], int[]>)ChangeShy, (Utils.Action<bool, int[]>)delegate (bool en, int[] cl)
                 {
                     var lc = GetCollection(this.composition.ItemCode);
                     if (lc != null)

@@ -171,7 +171,9 @@ namespace syreMex
 				case SelectedRenderer.Ex2D:
 					return new Ex2DMaterial(info.Size, tracks, host);
 				default:
-					throw new NotSupportedException("このレンダラーのマテリアルはありません。");
+					if (info.Type == MediaType.Camera)
+						return new OpenGLCameraMaterial(tracks, host);
+					return new OpenGLMaterial(tracks, host);
 			}
 		}
 

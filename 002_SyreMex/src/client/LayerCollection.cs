@@ -27,7 +27,7 @@ namespace NiVE2
 					itemCode[i] = controls[i].Layer.ItemCode;
 					controls[i].EnableMotionBlur = value;
 				}
-				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(abi), new Utils.Action<bool, int[]>((bool en, int[] code) =>
+				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(ChangeMotionBlur), new Utils.Action<bool, int[]>((bool en, int[] code) =>
 				{
 					var collection = GetCollection(composition.ItemCode);
 					if (collection != null)
@@ -68,7 +68,7 @@ namespace NiVE2
 					itemCode[i] = controls[i].Layer.ItemCode;
 					controls[i].EnableHighRenderingQuality = value;
 				}
-				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(abl), new Utils.Action<bool, int[]>((bool en, int[] code) =>
+				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(ChangeEnableHighRenderingQuality), new Utils.Action<bool, int[]>((bool en, int[] code) =>
 				{
 					var collection = GetCollection(composition.ItemCode);
 					if (collection != null)
@@ -109,7 +109,7 @@ namespace NiVE2
 					itemCode[i] = controls[i].Layer.ItemCode;
 					controls[i].EnableEffect = value;
 				}
-				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(abo), new Utils.Action<bool, int[]>((bool en, int[] code) =>
+				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(ChangeEnableEffect), new Utils.Action<bool, int[]>((bool en, int[] code) =>
 				{
 					var collection = GetCollection(composition.ItemCode);
 					if (collection != null)
@@ -150,7 +150,7 @@ namespace NiVE2
 					itemCode[i] = controls[i].Layer.ItemCode;
 					controls[i].EnableAudio = value;
 				}
-				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(abr), new Utils.Action<bool, int[]>((bool en, int[] code) =>
+				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(ChangeEnableAudio), new Utils.Action<bool, int[]>((bool en, int[] code) =>
 				{
 					var collection = GetCollection(composition.ItemCode);
 					if (collection != null)
@@ -191,7 +191,7 @@ namespace NiVE2
 					itemCode[i] = controls[i].Layer.ItemCode;
 					controls[i].Enable3D = value;
 				}
-				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(abu), new Utils.Action<bool, int[]>((bool en, int[] code) =>
+				OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(new Utils.Action<bool[], int[]>(ChangeEnable3D), new Utils.Action<bool, int[]>((bool en, int[] code) =>
 				{
 					var collection = GetCollection(composition.ItemCode);
 					if (collection != null)

@@ -17,6 +17,40 @@ namespace syreMex._3DUtils {
 		}
 
 		/// <summary>
+		/// 単位行列で初期化します
+		/// </summary>
+		public Matrix4D()
+			: this(new double[,] { { 1, 0, 0, 0 }, { 0, 1, 0, 0 }, { 0, 0, 1, 0 }, { 0, 0, 0, 1 } }) {
+		}
+
+		/// <summary>
+		/// 平行移動をこの変換の後に追加します
+		/// </summary>
+		/// <param name="v">移動量</param>
+		public void Translate(Vertex v) {
+			Append(new double[,] { { 1, 0, 0, v.X }, { 0, 1, 0, v.Y }, { 0, 0, 1, v.Z }, { 0, 0, 0, 1 } });
+		}
+
+		/// <summary>
+		/// 各軸の拡大縮小をこの変換の後に追加します
+		/// </summary>
+		/// <param name="v">各軸の倍率</param>
+		public void Scale(Vertex v) {
+			Append(new double[,] { { v.X, 0, 0, 0 }, { 0, v.Y, 0, 0 }, { 0, 0, v.Z, 0 }, { 0, 0, 0, 1 } });
+		}
+
+		/// <summary>
+		/// X軸、Y軸、Z軸の順の回転をこの変換の後に追加します
+		/// </summary>
+		/// <param name="degree">各軸まわりの角度(度)</param>
+		public void Rotate(Vertex degree) {
+			double x = degree.X * Math.PI / 180.0, y = degree.Y * Math.PI / 180.0, z = degree.Z * Math.PI / 180.0;
+			Append(new double[,] { { 1, 0, 0, 0 }, { 0, Math.Cos(x), -Math.Sin(x), 0 }, { 0, Math.Sin(x), Math.Cos(x), 0 }, { 0, 0, 0, 1 } });
+			Append(new double[,] { { Math.Cos(y), 0, Math.Sin(y), 0 }, { 0, 1, 0, 0 }, { -Math.Sin(y), 0, Math.Cos(y), 0 }, { 0, 0, 0, 1 } });
+			Append(new double[,] { { Math.Cos(z), -Math.Sin(z), 0, 0 }, { Math.Sin(z), Math.Cos(z), 0, 0 }, { 0, 0, 1, 0 }, { 0, 0, 0, 1 } });
+		}
+
+		/// <summary>
 		/// 視点、注視点、上方向からビュー行列を作成します (gluLookAt と同じ)
 		/// </summary>
 		/// <param name="eye">視点</param>
@@ -65,6 +99,10 @@ namespace syreMex._3DUtils {
 				}
 			}
 			return result;
+		}
+
+		private void Append(double[,] a) {
+			m = Multiple(new Matrix4D(a), this).m;
 		}
 
 		private static double Dot(Vertex a, Vertex b) {

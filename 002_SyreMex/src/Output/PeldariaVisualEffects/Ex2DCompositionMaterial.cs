@@ -4,7 +4,6 @@ using System.Drawing;
 
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Utils;
-using syreMex.Plugin.Data;
 using syreMex._2DUtils;
 using syreMex.Data;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using System.Drawing;
-using syreMex.Plugin.Frame;
 using syreMex.Plugin.Utils;
 using syreMex.Plugin.Interface;
 

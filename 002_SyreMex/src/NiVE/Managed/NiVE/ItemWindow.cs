@@ -659,7 +659,7 @@ namespace NiVE2
 					collection.RefreshControl();
 				}
 
-				Action<ILayerProperty[], ILayerProperty[][], ICompositionProperty> undo = (l, ch, comp) =>
+				NiVE2.Utils.Action<ILayerProperty[], ILayerProperty[][], ICompositionProperty> undo = (l, ch, comp) =>
 				{
 					comp.AddLayerRange(l);
 					for (int i = 0; i < l.Length; i++)
@@ -669,7 +669,7 @@ namespace NiVE2
 					}
 					LayerCollection.RefreshCollection(comp.ItemCode);
 				};
-				Action<ILayerProperty[], ICompositionProperty> redo = (l, comp) =>
+				NiVE2.Utils.Action<ILayerProperty[], ICompositionProperty> redo = (l, comp) =>
 				{
 					comp.RemoveLayerRange(l);
 					LayerCollection.RefreshCollection(comp.ItemCode);
@@ -679,7 +679,7 @@ namespace NiVE2
 				this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, undoValue,
 						new object[] { layer, composition }), HistoryMessage.RemoveLayerForPrecompose));
 
-				Action<ILayerProperty, ICompositionProperty, InputChild, ItemElementBase> undo2 = (added, comp, child, element) =>
+				NiVE2.Utils.Action<ILayerProperty, ICompositionProperty, InputChild, ItemElementBase> undo2 = (added, comp, child, element) =>
 				{
 					comp.RemoveLayer(added);
 					LayerCollection.RefreshCollection(comp.ItemCode);
@@ -690,7 +690,7 @@ namespace NiVE2
 					this.itemPanel1.Remove(element);
 					this.CheckComposition();
 				};
-				Action<ILayerProperty, ICompositionProperty, InputChild, ItemElementBase, ItemDirectoryElement> redo2 = (added, comp, child, element, directory) =>
+				NiVE2.Utils.Action<ILayerProperty, ICompositionProperty, InputChild, ItemElementBase, ItemDirectoryElement> redo2 = (added, comp, child, element, directory) =>
 				{
 					this.inputChildren.Add(child);
 					this.manager.AddInput(child.Parent);
@@ -744,7 +744,7 @@ namespace NiVE2
 			//アンドゥ･リドゥ
 			if (ib_undo.Count > 0)
 			{
-				Action<InputBase[], ItemElementBase[]> undo = (inputBase, elements) =>
+				NiVE2.Utils.Action<InputBase[], ItemElementBase[]> undo = (inputBase, elements) =>
 				{
 					for (int i = 0; i < elements.Length; i++)
 					{
@@ -756,7 +756,7 @@ namespace NiVE2
 						this.manager.RemoveInput(inputBase[i]);
 					}
 				};
-				Action<InputBase[], ItemElementBase[], ItemDirectoryElement> redo = (inputBase, elements, directory) =>
+				NiVE2.Utils.Action<InputBase[], ItemElementBase[], ItemDirectoryElement> redo = (inputBase, elements, directory) =>
 				{
 					for (int i = 0; i < elements.Length; i++)
 					{
@@ -785,9 +785,9 @@ namespace NiVE2
 			ItemElementBase ie = this.itemPanel1.Add(input, dir);
 			this.inputChildren.Add(input);
 
-			Action<InputBase, ItemElementBase> undo = (inputBase, element) =>
+			NiVE2.Utils.Action<InputBase, ItemElementBase> undo = (inputBase, element) =>
 			{ this.itemPanel1.Remove(element); this.manager.RemoveInput(inputBase); this.inputChildren.Remove((InputChild)inputBase); };
-			Action<InputBase, ItemElementBase, ItemDirectoryElement> redo = (inputBase, element, directory) =>
+			NiVE2.Utils.Action<InputBase, ItemElementBase, ItemDirectoryElement> redo = (inputBase, element, directory) =>
 			{ this.itemPanel1.Add(element, directory); this.manager.AddInput(inputBase); this.inputChildren.Add((InputChild)inputBase); };
 			object[] undoValue = new object[] { input, ie };
 			this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, undoValue,
@@ -804,7 +804,7 @@ namespace NiVE2
 			this.inputChildren.Add(child);
 			this.CheckComposition();
 			
-			Action<InputChild, ItemElementBase> undo = (ichild, element) =>
+			NiVE2.Utils.Action<InputChild, ItemElementBase> undo = (ichild, element) =>
 			{
 				this.inputChildren.Remove(child);
 				this.manager.RemoveInput(child);
@@ -813,7 +813,7 @@ namespace NiVE2
 				this.itemPanel1.Remove(element);
 				this.CheckComposition();
 			};
-			Action<InputChild, ItemElementBase, ItemDirectoryElement> redo = (ichild, element, directory) =>
+			NiVE2.Utils.Action<InputChild, ItemElementBase, ItemDirectoryElement> redo = (ichild, element, directory) =>
 			{
 				this.inputChildren.Add(child);
 				this.manager.AddInput(child.Parent);
@@ -837,10 +837,10 @@ namespace NiVE2
 			return this.itemPanel1.ParseDirectory(path);
 		}
 		
-		public Tuple<string, InputChild>[] GetInputChildWithName()
+		public NiVE2.Utils.Tuple<string, InputChild>[] GetInputChildWithName()
 		{
 			return Array.ConvertAll(Array.FindAll(this.itemPanel1.GetAllItem(), x => x is ItemElement && ((ItemElement)x).Input != null),
-				x => new Tuple<string, InputChild>(x.ItemName, ((ItemElement)x).Input));
+				x => new NiVE2.Utils.Tuple<string, InputChild>(x.ItemName, ((ItemElement)x).Input));
 		}
 
 		public bool InputRemoveCheck(InputChild input)
@@ -918,7 +918,7 @@ namespace NiVE2
 				}
 				if (removeLayers.Count > 0)
 				{
-					Action<Dictionary<ICompositionProperty, ILayerProperty[]>, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, ILayerProperty[]>>> undoLayer = (l, c) =>
+					NiVE2.Utils.Action<Dictionary<ICompositionProperty, ILayerProperty[]>, Dictionary<ICompositionProperty, Dictionary<ILayerProperty, ILayerProperty[]>>> undoLayer = (l, c) =>
 					{
 						ICompositionProperty[] comps = new ICompositionProperty[l.Count];
 						l.Keys.CopyTo(comps, 0);
@@ -980,7 +980,7 @@ namespace NiVE2
 				this.CheckComposition();
 
                 //アンドゥ･リドゥ登録
-                Action<InputChild[], InputChild[], InputBase[], KeyValuePair<ItemElementBase, ItemDirectoryElement>[]> undo = (child, remove2, input, item) =>
+                NiVE2.Utils.Action<InputChild[], InputChild[], InputBase[], KeyValuePair<ItemElementBase, ItemDirectoryElement>[]> undo = (child, remove2, input, item) =>
 				{
 					inputChildren.AddRange(child);
                     removed.AddRange(remove2);
@@ -996,7 +996,7 @@ namespace NiVE2
 					{ itemPanel1.Add(item[i].Key, item[i].Value); }
 					this.CheckComposition();
 				};
-                Action<InputChild[], InputChild[], InputBase[], KeyValuePair<ItemElementBase, ItemDirectoryElement>[]> redo = (child, remove2, input, item) =>
+                NiVE2.Utils.Action<InputChild[], InputChild[], InputBase[], KeyValuePair<ItemElementBase, ItemDirectoryElement>[]> redo = (child, remove2, input, item) =>
 				{
 					for (int i = 0; i < child.Length; i++)
 					{ inputChildren.Remove(child[i]); }

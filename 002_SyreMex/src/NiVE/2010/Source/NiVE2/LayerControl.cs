@@ -12,7 +12,7 @@ using NiVE2.Plugin.Utils;
 
 namespace NiVE2
 {
-    class LayerControl : UserControl, IRenderableControl, ITurnChangeableControl
+    class LayerControl : UserControl, IRenderableControl, ITurnChangeableControl, IManagedControl
     {
         private IContainer components = null;
         private const int InitialWidth = 430;

@@ -10,8 +10,6 @@ using NiVE2.Plugin.Utils;
 using NiVE2.Drawing;
 using NiVE2.Data;
 using NiVE2.Data.Project;
-using NiVE2.Data.Layer;
-using NiVE2.Data.Effect;
 using NiVE2.Utils;
 using NiVE2.Utils.History;
 
@@ -350,7 +348,7 @@ namespace NiVE2
         /// <param name="sourceName"></param>
         public void ChangeInput(ILayerProperty[] layer, InputChild input, string sourceName)
         {
-            List<Tuple<ILayerProperty, ILayerProperty>> changed = new List<Tuple<ILayerProperty, ILayerProperty>>();
+            List<Utils.Tuple<ILayerProperty, ILayerProperty>> changed = new List<Utils.Tuple<ILayerProperty, ILayerProperty>>();
 
             for (int i = 0; i < layer.Length; i++)
             {
@@ -358,7 +356,7 @@ namespace NiVE2
 
                 if (changedLayer != null)
                 {
-                    changed.Add(new Tuple<ILayerProperty, ILayerProperty>(changedLayer, layer[i]));
+                    changed.Add(new Utils.Tuple<ILayerProperty, ILayerProperty>(changedLayer, layer[i]));
                 }
             }
 
@@ -366,7 +364,7 @@ namespace NiVE2
             {
                 RefreshControl();
 
-                Action<Tuple<ILayerProperty, ILayerProperty>[]> remove = delegate(Tuple<ILayerProperty, ILayerProperty>[] v)
+                Action<Utils.Tuple<ILayerProperty, ILayerProperty>[]> remove = delegate(Utils.Tuple<ILayerProperty, ILayerProperty>[] v)
                 {
                     for (int i1 = 0; i1 < v.Length; i1++)
                     {
@@ -377,7 +375,7 @@ namespace NiVE2
                     RefreshCollection(composition.ItemCode);
                 };
 
-                Action<Tuple<ILayerProperty, ILayerProperty>[]> add = delegate(Tuple<ILayerProperty, ILayerProperty>[] v)
+                Action<Utils.Tuple<ILayerProperty, ILayerProperty>[]> add = delegate(Utils.Tuple<ILayerProperty, ILayerProperty>[] v)
                 {
                     for (int i2 = 0; i2 < v.Length; i2++)
                     {

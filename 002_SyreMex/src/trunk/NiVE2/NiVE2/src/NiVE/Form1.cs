@@ -143,6 +143,7 @@ namespace NiVE2 {
             ResourcesHelper.Initialize();
 
             splash.SetText("ウインドウの初期化中...\r\n");
+            Project.Initialize();
             item = new ItemWindow();
             history = new HistoryWindow();
             preview = new PreviewWindow();
@@ -220,8 +221,6 @@ namespace NiVE2 {
             #region InitPlugin
 
             splash.SetText("プラグインのロード中...\r\n");
-
-            Project.Initialize();
 
             #region Input MenuItem
 
@@ -1222,8 +1221,8 @@ namespace NiVE2 {
             if (timeline.SelectComposition != null) {
                 var arry = item.GetInputChildWithName();
                 Array.Resize(ref arry, arry.Length + 2);
-                arry[arry.Length - 2] = new Tuple<string, InputChild>("テキスト", project.Input.GetText());
-                arry[arry.Length - 1] = new Tuple<string, InputChild>("シェイプ", project.Input.GetShape());
+                arry[arry.Length - 2] = new NiVE2.Utils.Tuple<string, InputChild>("テキスト", project.Input.GetText());
+                arry[arry.Length - 1] = new NiVE2.Utils.Tuple<string, InputChild>("シェイプ", project.Input.GetShape());
                 using (var win = new ItemSelectWindow(arry)) {
                     if (win.ShowDialog() == DialogResult.OK) {
                         timeline.SelectComposition.ChangeInput(e.Value, win.SelectedInput, win.SelectedItemName);

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using NiVE2.Core;
+using NiVE2.Core.Input;
+using NiVE2.Utils.History;
+using Xunit;
+
+namespace NiVE2.Tests
+{
+    [Collection("plugins")]
+    public class TimelineControlTests : IDisposable
+    {
+        private static readonly string PluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
+        private readonly List<IHistory> history = new List<IHistory>();
+        private readonly ICompositionProperty composition;
+        private readonly ILayerProperty layer;
+        private readonly TimelinePanel panel;
+
+        public TimelineControlTests()
+        {
+            Directory.CreateDirectory(PluginDirectory);
+            File.Copy(typeof(TestEffect).Assembly.Location, Path.Combine(PluginDirectory, "TestPlugins.dll"), true);
+            Project.Initialize();
+
+            var project = new Project();
+            var input = (CompositionInput)project.AddComposition(typeof(TestRenderer), new CompositionSetting { Name = "comp", Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName });
+            composition = input.Composition;
+            var red = new ColorImageInput(Color.Red, new Size(4, 2));
+            red.Initialize();
+            layer = composition.AddLayer(red, "赤");
+            layer.AddEffect(typeof(TestEffect));
+
+            panel = new TimelinePanel(composition);
+            panel.HistoryRequest += (s, e) => history.Add(e.History);
+        }
+
+        public void Dispose()
+        {
+            panel.Dispose();
+            Directory.Delete(PluginDirectory, true);
+        }
+
+        private static void Fire(Control control, string method, MouseButtons button, int x, int y)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
+        }
+
+        // 目盛りの x の位置: 目盛りの左端 (レイヤー一覧の区切りの右) + 余白8 + フレーム × 1フレームの画素数
+        private int RulerX(int frame)
+        {
+            var su = panel.ScalableControlRenderer;
+            return panel.Collection.SplitterDistance + 1 + 8 + (int)Math.Round(su.FramePerPixel * frame) - su.Position;
+        }
+
+        [Fact]
+        public void ClickingAndDraggingOnTheRulerMovesTheCurrentTimeToTheFrameUnderTheMouse()
+        {
+            Assert.Same(panel, TimelinePanel.GetPanel(composition.ItemCode));
+            var su = panel.ScalableControlRenderer;
+
+            Fire(panel, "OnMouseDown", MouseButtons.Left, RulerX(12) + 1, 5);
+            Assert.Equal(1.2, su.FrameCursor, 4);
+            Fire(panel, "OnMouseMove", MouseButtons.Left, RulerX(30), 60);
+            Assert.Equal(3.0, su.FrameCursor, 4);
+            Fire(panel, "OnMouseUp", MouseButtons.Left, RulerX(30), 60);
+
+            // 離したあとの移動では動かず、左の列 (スイッチの並び) のクリックでも動かない
+            Fire(panel, "OnMouseMove", MouseButtons.None, RulerX(5), 5);
+            Fire(panel, "OnMouseDown", MouseButtons.Left, 3, 5);
+            Assert.Equal(3.0, su.FrameCursor, 4);
+
+            // コンポジションの終わりより後ろは最後のフレーム
+            Fire(panel, "OnMouseDown", MouseButtons.Left, panel.Width - 18, 5);
+            Assert.Equal(3.9, su.FrameCursor, 4);
+        }
+
+        [Fact]
+        public void DoubleClickingAPropertyRowAddsAKeyFrameAtThatFrameAndItsHistoryRemovesIt()
+        {
+            var transform = panel.Collection.FindLayer(layer.ItemCode).LayerPropertyControl.Collections[0];
+            var position = Array.Find(transform.GetContainer(), c => c.PropertyName == "位置");
+            int x = RulerX(15) - panel.Collection.SplitterDistance - 1;
+
+            position.FireMouseDoubleClick(new Point(x, 5), MouseButtons.Left, null);
+            Assert.Equal(1, position.PropertyEditControl.Manager.Count);
+            Assert.Equal(1.5 - layer.Position, position.PropertyEditControl.Manager[0].Time, 4);
+
+            history[history.Count - 1].Undo();
+            Assert.Equal(0, position.PropertyEditControl.Manager.Count);
+            history[history.Count - 1].Redo();
+            Assert.Equal(1, position.PropertyEditControl.Manager.Count);
+
+            // キーフレームの上のダブルクリックは削除
+            position.FireMouseDoubleClick(new Point(x, 5), MouseButtons.Left, null);
+            Assert.Equal(0, position.PropertyEditControl.Manager.Count);
+        }
+
+        [Fact]
+        public void RenamingAnEffectFromItsMenuChangesTheNameAndTheHistoryRestoresIt()
+        {
+            var effect = layer.GetEffectProperty()[0];
+            var effects = panel.Collection.FindLayer(layer.ItemCode).EffectCollection;
+            var effectControl = effects.FindEffect(effect.ItemCode);
+            var menu = effectControl.Control.ContextMenuStrip;
+            // メニューを右クリックで開いたエフェクト (Mono では Show だけでは SourceControl が付かない)
+            typeof(EffectCollection).GetField("lastShowMenuControl", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(effects, effectControl);
+
+            // 名前の入力ダイアログが開いたら、名前を入れて OK で閉じる
+            string opened = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                NameWindow window = null;
+                foreach (Form form in Application.OpenForms)
+                    window = window ?? form as NameWindow;
+                if (window != null)
+                {
+                    timer.Stop();
+                    opened = window.NameText;
+                    window.NameText = "ぼかし";
+                    window.DialogResult = DialogResult.OK;
+                }
+            };
+            timer.Start();
+            foreach (ToolStripItem item in menu.Items)
+            {
+                if (item.Text == "エフェクトのリネーム(&N)...")
+                    item.PerformClick();
+            }
+            timer.Dispose();
+
+            Assert.Equal("テスト", opened);
+            Assert.Equal("ぼかし", effect.ItemName);
+            history[history.Count - 1].Undo();
+            Assert.Equal("テスト", effect.ItemName);
+            history[history.Count - 1].Redo();
+            Assert.Equal("ぼかし", effectControl.ItemName);
+        }
+    }
+}
