@@ -16,6 +16,7 @@ using Xunit;
 namespace NiVE2.Tests
 {
     /// <summary>Expressions and property scripts compiled with the real CodeDom (Mono's mcs) into StartupPath/Assembly.</summary>
+    [Collection("CodeDom")]
     public class ExpressionTests : IDisposable
     {
         private readonly string dir = AssemblyGenerator.GetAssemblyPath();

@@ -66,7 +66,7 @@ namespace NiVE2.Core
         /// メインウィンドウの枠の外に出ているかどうかを取得または設定します
         /// </summary>
         /// <remarks>
-        /// 外に出ているときは位置がスクリーン座標になります。
+        /// 外に出ているときは位置がスクリーン座標になり、メインウィンドウのショートカットキーを転送します。
         /// </remarks>
         public bool OutParentWindow
         {
@@ -166,7 +166,14 @@ namespace NiVE2.Core
             {
                 windowLocation = Location;
             }
-            base.OnLocationChanged(e);
+            try
+            {
+                base.OnLocationChanged(e);
+            }
+            catch (NullReferenceException) when (!IsMdiChild)
+            {
+                // Mono: MdiParent を null にしても MDI の位置のイベントハンドラが残り、MdiParent がないため例外を投げる
+            }
         }
 
         protected override void OnSizeChanged(EventArgs e)
@@ -176,6 +183,19 @@ namespace NiVE2.Core
                 restoreSize = Size;
             }
             base.OnSizeChanged(e);
+        }
+
+        /// <summary>
+        /// メインウィンドウの外に出ているときは、処理されなかったキーをメインウィンドウのメニューのショートカットキーとして渡します
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (base.ProcessCmdKey(ref msg, keyData))
+            {
+                return true;
+            }
+            Form1 main = Owner as Form1;
+            return outParentWindow && main != null && main.ProcessShortcutKey(ref msg);
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)

@@ -12,7 +12,7 @@ namespace NiVE2
     /// </summary>
     /// <remarks>
     /// コードは <see cref="AutomationCode.AutomationTemplate"/> に埋め込んでコンパイルします。
-    /// コンパイルエラーか信頼済みでない型があるときは、メッセージを表示して閉じません。
+    /// コンパイルエラーか信頼済みでない型があるときは、そのメッセージを表示して閉じません。
     /// </remarks>
     class AutomationCodeEditor : Form
     {
@@ -21,6 +21,7 @@ namespace NiVE2
         private TextBox methodCode;
         private TextBox usingNamespace;
         private TextBox reference;
+        private TextBox errorBox;
         private Button button1;
         private Button button2;
 
@@ -35,6 +36,7 @@ namespace NiVE2
         private void InitializeComponent()
         {
             this.tabControl1 = new TabControl();
+            this.errorBox = new TextBox();
             this.button1 = new Button();
             this.button2 = new Button();
             this.SuspendLayout();
@@ -44,10 +46,19 @@ namespace NiVE2
             this.reference = AddPage("参照アセンブリ");
             this.tabControl1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.tabControl1.Location = new Point(12, 12);
-            this.tabControl1.Size = new Size(520, 330);
+            this.tabControl1.Size = new Size(520, 280);
+            this.errorBox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.errorBox.ForeColor = System.Drawing.Color.Red;
+            this.errorBox.Location = new Point(12, 296);
+            this.errorBox.Multiline = true;
+            this.errorBox.Name = "errorBox";
+            this.errorBox.ReadOnly = true;
+            this.errorBox.ScrollBars = ScrollBars.Vertical;
+            this.errorBox.Size = new Size(520, 48);
             this.button1.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.button1.Location = new Point(376, 350);
             this.button1.Size = new Size(75, 23);
+            this.button1.Name = "button1";
             this.button1.Text = "実行";
             this.button1.Click += new EventHandler(this.button1_Click);
             this.button2.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
@@ -59,7 +70,7 @@ namespace NiVE2
             this.AutoScaleDimensions = new SizeF(6F, 12F);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(544, 385);
-            this.Controls.AddRange(new Control[] { this.tabControl1, this.button1, this.button2 });
+            this.Controls.AddRange(new Control[] { this.tabControl1, this.errorBox, this.button1, this.button2 });
             this.MinimizeBox = false;
             this.Name = "AutomationCodeEditor";
             this.ShowInTaskbar = false;
@@ -163,7 +174,7 @@ namespace NiVE2
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                errorBox.Text = ex.Message;
             }
         }
     }

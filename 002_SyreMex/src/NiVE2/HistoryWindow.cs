@@ -28,6 +28,7 @@ namespace NiVE2
         public HistoryWindow()
         {
             InitializeComponent();
+            Size = new Size(210, 150);
             Initialize();
         }
 

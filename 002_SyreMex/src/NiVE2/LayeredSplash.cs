@@ -53,7 +53,7 @@ namespace NiVE2
             {
                 g.FillRectangle(back, ClientRectangle);
                 g.DrawString("PeldariaVisualEffects", title, Brushes.White, 12, 24);
-                g.DrawString("Version " + Application.ProductVersion, Font, Brushes.White, 14, 60);
+                g.DrawString("Version " + typeof(LayeredSplash).Assembly.GetName().Version.ToString(), Font, Brushes.White, 14, 60);
                 Rectangle area = new Rectangle(12, ClientSize.Height / 2, ClientSize.Width - 24, ClientSize.Height / 2 - 12);
                 TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.Bottom |
                     (directionRightToLeft ? TextFormatFlags.Right : TextFormatFlags.Left);

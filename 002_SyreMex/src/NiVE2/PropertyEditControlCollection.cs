@@ -292,6 +292,11 @@ namespace NiVE2
             expression.HistoryRequest += (sender, e) => OnHistoryRequest(e);
             expression.RefreshRequest += (sender, e) => OnRefreshRequest(new Rectangle(e.Value.X, e.Value.Y + expression.Top, e.Value.Width, e.Value.Height));
             Controls.Add(expression);
+            IEffectProperty effect = item as IEffectProperty;
+            if (effect != null)
+            {
+                enableExpression = effect.EnableExpression;
+            }
             LayoutRows();
         }
 

@@ -36,7 +36,7 @@ namespace NiVE2
         public TimelineWindow()
         {
             InitializeComponent();
-            Size = new Size(922, 290);
+            Size = new Size(920, 270);
             Initialize();
         }
 
@@ -101,6 +101,22 @@ namespace NiVE2
             return null;
         }
 
+        /// <summary>
+        /// タブを取り除きます
+        /// </summary>
+        /// <remarks>
+        /// Mono では選択中のタブを取り除くと次に選ばれたタブの中身が表示されないため、先に隣のタブを選んでおきます。
+        /// </remarks>
+        private void RemoveTab(TabPage page)
+        {
+            int index = tabControl1.TabPages.IndexOf(page);
+            if (tabControl1.SelectedTab == page && tabControl1.TabPages.Count > 1)
+            {
+                tabControl1.SelectedIndex = index > 0 ? index - 1 : 1;
+            }
+            tabControl1.TabPages.Remove(page);
+        }
+
         private void OnTabSelected()
         {
             if (TabSelected != null)
@@ -141,7 +157,7 @@ namespace NiVE2
             TabPage page = FindTab(composition);
             if (page != null)
             {
-                tabControl1.TabPages.Remove(page);
+                RemoveTab(page);
                 page.Dispose();
                 OnTabSelected();
             }
@@ -153,10 +169,11 @@ namespace NiVE2
         public void ClearTab()
         {
             RemoveRenderQueueTab();
-            while (tabControl1.TabPages.Count > 0)
+            TabPage[] pages = new TabPage[tabControl1.TabPages.Count];
+            ((System.Collections.ICollection)tabControl1.TabPages).CopyTo(pages, 0);
+            tabControl1.TabPages.Clear();
+            foreach (TabPage page in pages)
             {
-                TabPage page = tabControl1.TabPages[0];
-                tabControl1.TabPages.RemoveAt(0);
                 page.Dispose();
             }
             OnTabSelected();
@@ -234,7 +251,7 @@ namespace NiVE2
                 renderQueue.EndRendering -= renderQueue_EndRendering;
                 page.Controls.Remove(renderQueue);
                 renderQueue = null;
-                tabControl1.TabPages.Remove(page);
+                RemoveTab(page);
                 page.Dispose();
                 OnTabSelected();
             }

@@ -26,6 +26,7 @@ namespace NiVE2
 
         private static void Trouble(Exception exception)
         {
+            Console.Error.WriteLine(exception);
             string saved = null;
             try
             {
