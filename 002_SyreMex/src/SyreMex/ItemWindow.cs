@@ -107,6 +107,7 @@ namespace syreMex
 		/// </summary>
 		public void SetReadItem(ToolStripMenuItem item)
 		{
+			if (item.Owner != null) item.Owner.Items.Remove(item); // Mono の Add は元のメニューから外さないので
 			readMenu.DropDownItems.Add(item);
 		}
 

@@ -2178,7 +2178,8 @@ namespace syreMex
 
         private void niVEWikiWToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start("http://wiki.example/syreMex/");
+            try { System.Diagnostics.Process.Start("http://wiki.example/syreMex/"); }
+            catch (System.ComponentModel.Win32Exception) { System.Diagnostics.Process.Start("xdg-open", "http://wiki.example/syreMex/"); } // Mono は URL を開けない
         }
 
         private void aboutAToolStripMenuItem_Click(object sender, EventArgs e)
