@@ -56,5 +56,15 @@ namespace syreMex.Tests
                 Assert.Equal(new[] { "u3", "u2", "r2", "r3" }, calls.ToArray());
             }
         }
+
+        [Fact]
+        public void NamesTheTimelinesTrackEntries()
+        {
+            // TimelineTrackCollection の上に移動/下に移動/ドラッグは Timeline_TrackMove を積む
+            using (HistoryElement element = new HistoryElement(HistoryFactory.MakeDual(new System.Action(() => { }), new System.Action(() => { }), null, null, HistoryType.Timeline_TrackMove).History, new TrashCan()))
+            {
+                Assert.Equal("トラックの順番の変更", element.Controls[0].Text);
+            }
+        }
     }
 }

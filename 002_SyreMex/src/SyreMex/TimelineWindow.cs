@@ -21,6 +21,9 @@ namespace syreMex
 		{
 			collection = new TimelineTrackCollection();
 			collection.Dock = DockStyle.Fill;
+			// Ctrl を押している間はトラックを複数選択できます(TimelineTrackCollection.DownCtrl)
+			collection.KeyDown += delegate(object sender, KeyEventArgs e) { collection.DownCtrl = e.Control; };
+			collection.KeyUp += delegate(object sender, KeyEventArgs e) { collection.DownCtrl = e.Control; };
 			Controls.Add(collection);
 			Text = "タイムライン";
 			ShowInTaskbar = false;

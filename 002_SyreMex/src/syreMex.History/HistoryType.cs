@@ -71,25 +71,25 @@ namespace syreMex.History {
 		ExpressionEnableChange,
 
 		/// <summary>トラックの追加</summary>
-		Timeline_AddTimeline,
+		Timeline_AddTimeline = AddTimeline,
 		/// <summary>トラックの削除</summary>
-		Timeline_RemoveTimeline,
+		Timeline_RemoveTimeline = RemoveTimeline,
 		/// <summary>すべてのトラックの削除</summary>
-		Timeline_RemoveAllTimeline,
+		Timeline_RemoveAllTimeline = ItemRemove,
 		/// <summary>トラックの切り取り</summary>
-		Timeline_TrackCut,
+		Timeline_TrackCut = TimelineCut,
 		/// <summary>トラックの貼り付け</summary>
-		Timeline_TrackPaste,
+		Timeline_TrackPaste = TimelinePaste,
 		/// <summary>トラックの順番の変更</summary>
-		Timeline_TrackMove,
+		Timeline_TrackMove = TimelineNumberChange,
 		/// <summary>トラックの有効・無効の変更</summary>
-		Timeline_TrackEnabled,
+		Timeline_TrackEnabled = TimelineEnableChange,
 		/// <summary>トラックのメディアの入れ替え</summary>
-		Timeline_ChangeMedia,
+		Timeline_ChangeMedia = TimelineChangeItem,
 		/// <summary>親トラックの削除に伴う変更</summary>
-		Timeline_ParentRemove,
+		Timeline_ParentRemove = MaterialPropertyTrans,
 		/// <summary>エクスプレッションの対象(エフェクト・マテリアル)の項目の変更</summary>
-		ExpressionItemType,
+		ExpressionItemType = ExpressionEnableChange + 1,
 		/// <summary>チェックボックスの変更</summary>
 		CheckBoxType,
 		/// <summary>テキストマテリアルの変更</summary>
