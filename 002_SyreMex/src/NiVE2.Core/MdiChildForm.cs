@@ -198,6 +198,14 @@ namespace NiVE2.Core
             return outParentWindow && main != null && main.ProcessShortcutKey(ref msg);
         }
 
+        /// <summary>
+        /// Mono: Application.DoEvents (プレビューの再生中) はキーを ProcessCmdKey に通さないため、ここで通します
+        /// </summary>
+        protected override bool ProcessKeyPreview(ref Message m)
+        {
+            return (m.Msg == 0x0100 && ProcessCmdKey(ref m, (Keys)m.WParam.ToInt32() | ModifierKeys)) || base.ProcessKeyPreview(ref m);
+        }
+
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             if (e.CloseReason == CloseReason.UserClosing)

@@ -152,7 +152,7 @@ namespace NiVE2
             {
                 e.Graphics.FillRectangle(brush, e.Bounds);
             }
-            TextRenderer.DrawText(e.Graphics, (string)listBox1.Items[e.Index], e.Font, e.Bounds, fore, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(e.Graphics, (string)listBox1.Items[e.Index], e.Font, e.Bounds, fore, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine); // Mono: SingleLine がないと折り返す
         }
 
         private void listBox1_MouseClick(object sender, MouseEventArgs e)

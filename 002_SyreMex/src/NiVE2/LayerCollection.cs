@@ -197,6 +197,7 @@ namespace NiVE2
             this.controls.Remove(layer);
             this.turnChangeablePanel1.RemoveControl(control);
             this.renderablePanel1.RemoveControl(control);
+            if (control.ContainsFocus) this.Focus(); // Mono: 破棄したレイヤーにフォーカスが残るとショートカットキーが届かない
             control.Dispose();
             this.RefreshScrollBarValue();
         }

@@ -318,12 +318,14 @@ namespace NiVE2 {
 
             if (w > 0) {
                 SizeF wh = g.MeasureString(category, Font, new SizeF(w, restHeight), format);
+                wh.Width = Math.Min(wh.Width, w); // Mono: MeasureString ignores the layout width with NoWrap
                 g.DrawString(category, Font, SystemBrushes.ControlText, new RectangleF(new PointF(19, (restHeight - wh.Height) * 0.5f), wh), format);
             }
             w = nameSpliterDistance - 2;
             // 名前
             if (w > 0) {
                 SizeF base_size = g.MeasureString(itemName, Font, new SizeF(w, restHeight), format);
+                base_size.Width = Math.Min(base_size.Width, w); // Mono: MeasureString ignores the layout width with NoWrap
                 g.DrawString(itemName, Font, SystemBrushes.ControlText, new RectangleF(new PointF((level + 1 - Depth) *
                     17 + categorySpliterDistance + 2, (restHeight - base_size.Height) * 0.5f), base_size), format);
             }
@@ -332,6 +334,7 @@ namespace NiVE2 {
             // ディレクトリ
             if (w > 0) {
                 SizeF wh = g.MeasureString(dir, Font, new SizeF(w, restHeight), format);
+                wh.Width = Math.Min(wh.Width, w); // Mono: MeasureString ignores the layout width with NoWrap
 
                 g.DrawString(dir, Font, SystemBrushes.ControlText, new RectangleF(new PointF((level + 1 - Depth) *
                     17 + categorySpliterDistance + nameSpliterDistance + 2, (restHeight - wh.Height) * 0.5f), wh), format);

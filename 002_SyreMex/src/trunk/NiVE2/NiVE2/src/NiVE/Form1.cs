@@ -458,8 +458,8 @@ namespace NiVE2 {
                 SettingManager.Manager.LoadSetting(settingPath);
                 Project.EnableExpression = SettingManager.Manager.EnableExpression;
                 Project.SkipAssemblyCheck = SettingManager.Manager.SkipAssemblyCheck;
-                timer1.Interval = SettingManager.Manager.AutoBackupInterval * 60 * 1000;
             }
+            timer1.Interval = SettingManager.Manager.AutoBackupInterval * 60 * 1000;
         }
 
         /// <summary>
@@ -1722,7 +1722,8 @@ namespace NiVE2 {
         }
 
         private void niVE2WikiWToolStripMenuItem_Click(object sender, EventArgs e) {
-            System.Diagnostics.Process.Start("http://project-wiki.example/");
+            try { System.Diagnostics.Process.Start("http://project-wiki.example/"); }
+            catch (System.ComponentModel.Win32Exception) { System.Diagnostics.Process.Start("xdg-open", "http://project-wiki.example/"); } // Mono は URL を開けない
         }
 
         private void プラグインについてPToolStripMenuItem_Click(object sender, EventArgs e) {
