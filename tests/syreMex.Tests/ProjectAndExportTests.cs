@@ -8,9 +8,6 @@ using syreMex.Plugin.Interface;
 using syreMex.Plugin.Utils;
 using Xunit;
 
-// Form1's start-up clears the expression assemblies in StartupPath\Assembly, the folder the expression tests compile into
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace syreMex.Tests
 {
     public class ProjectAndExportTests : IDisposable

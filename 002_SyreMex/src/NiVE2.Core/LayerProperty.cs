@@ -633,7 +633,7 @@ namespace NiVE2.Core
             int count = source.Length / 4;
             for (int i = 0; i < samples; i++)
             {
-                int index = (int)((GetSourceTime(time + i / Rate) - start) * Rate);
+                int index = (int)Math.Round((GetSourceTime(time + i / Rate) - start) * Rate);
                 Array.Copy(source, Math.Max(Math.Min(index, count - 1), 0) * 4, result, i * 4, 4);
             }
             return result;
