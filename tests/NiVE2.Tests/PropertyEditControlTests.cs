@@ -18,7 +18,7 @@ namespace NiVE2.Tests
         }
 
         // フォーカスが外れたときと同じように確定させる
-        private static void Type(TextBox box, string text)
+        internal static void Type(TextBox box, string text)
         {
             box.Text = text;
             typeof(Control).GetMethod("OnLeave", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });

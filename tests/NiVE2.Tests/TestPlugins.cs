@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using NiVE2.Core;
 using NiVE2.Drawing;
+using NiVE2.Plugin.Controls;
 using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Property;
 using NiVE2.Plugin.Utils;
@@ -36,7 +37,7 @@ namespace NiVE2.Tests
         public override string PluginName { get { return "テスト"; } }
         public override string Category { get { return "テスト分類"; } }
         public override PropertyBase[] GetDefaultProperty() { return new PropertyBase[] { new VertexProperty("量", new Vertex(0, 0, 0)) }; }
-        public override PropertyEditControlBase[] GetControl() { return new PropertyEditControlBase[0]; }
+        public override PropertyEditControlBase[] GetControl() { return new PropertyEditControlBase[] { new VertexPropertyEditControl(new VertexProperty("量", new Vertex(0, 0, 0))) }; }
 
         public override NBitmap ProcessingImage(NBitmap image, PropertyBase[] property)
         {

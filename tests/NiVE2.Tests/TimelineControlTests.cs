@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using NiVE2.Core;
 using NiVE2.Core.Input;
+using NiVE2.Plugin.Property;
 using NiVE2.Utils.History;
 using Xunit;
 
@@ -140,6 +141,34 @@ namespace NiVE2.Tests
             Assert.Equal("テスト", effect.ItemName);
             history[history.Count - 1].Redo();
             Assert.Equal("ぼかし", effectControl.ItemName);
+        }
+
+        [Fact]
+        public void OneEditInTheEffectControlWindowGivesOneEntryAndMovingBackRestoresTheValueAddingNone()
+        {
+            var effect = layer.GetEffectProperty()[0];
+            using (var historyWindow = new HistoryWindow())
+            using (var effectWindow = new EffectEditWindow())
+            {
+                // Form1 と同じく、タイムラインとエフェクトコントロールの履歴をヒストリーに積む
+                EventHandler<HistoryEventArgs> add = (s, e) => historyWindow.AddHistory(e.History, e.Message);
+                panel.HistoryRequest += add;
+                effectWindow.HistoryRequest += add;
+                historyWindow.AddHistory(HistoryFactory.MakeSingle(new NiVE2.Utils.Action(() => { }), null, null), HistoryMessage.NewProject);
+                var linked = panel.Collection.FindLayer(layer.ItemCode).EffectCollection.GetLinkedCollection();
+                effectWindow.SetCollection(linked);
+                var entries = ((ListBox)historyWindow.Controls[0]).Items;
+
+                var gain = ((PropertyEditControlCollection)linked.FindEffect(effect.ItemCode).Control).GetContainer()[0].PropertyEditControl;
+                PropertyEditControlTests.Type((TextBox)gain.Controls[0], "7");
+                Assert.Equal(2, entries.Count);
+
+                historyWindow.Undo();
+                Assert.Equal(0, ((VertexProperty)effect.GetPropertyManager()[0].DefaultProperty).VertexValue.X);
+                Assert.Equal(2, entries.Count);
+                historyWindow.Redo();
+                Assert.Equal(7, ((VertexProperty)effect.GetPropertyManager()[0].DefaultProperty).VertexValue.X);
+            }
         }
     }
 }

@@ -22,6 +22,7 @@ namespace NiVE2.Plugin.Interface
         private int split = 150;
         private bool extend;
         private bool selected;
+        private bool editing;
         private StringFormat format;
 
         /// <summary>
@@ -107,6 +108,14 @@ namespace NiVE2.Plugin.Interface
             }
         }
 
+        /// <summary>
+        /// この編集コントロールで編集した値を書き込んでいる最中か (<see cref="SetProperty"/> の間) を取得します
+        /// </summary>
+        internal bool Editing
+        {
+            get { return editing; }
+        }
+
         #endregion
 
         #region イベント
@@ -181,6 +190,7 @@ namespace NiVE2.Plugin.Interface
                 return;
             }
 
+            editing = true;
             manager.StartLoad();
             if (manager.Count > 0)
             {
@@ -213,6 +223,7 @@ namespace NiVE2.Plugin.Interface
                 manager.DefaultProperty = property;
             }
             manager.EndLoad();
+            editing = false;
         }
 
         /// <summary>

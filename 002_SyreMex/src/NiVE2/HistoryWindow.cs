@@ -19,6 +19,7 @@ namespace NiVE2
 
         private List<IHistory> histories = new List<IHistory>();
         private int now = -1;
+        private bool moving;
 
         /// <summary>
         /// 履歴で元に戻すかやり直したときに発生します
@@ -59,6 +60,10 @@ namespace NiVE2
         /// <param name="message">表示する操作名</param>
         public void AddHistory(IHistory history, string message)
         {
+            if (moving)
+            {
+                return; // 元に戻す・やり直しの最中の変更は積まない
+            }
             while (histories.Count > now + 1)
             {
                 histories.RemoveAt(histories.Count - 1);
@@ -116,6 +121,7 @@ namespace NiVE2
             {
                 return;
             }
+            moving = true;
             while (now > index)
             {
                 histories[now].Undo();
@@ -126,6 +132,7 @@ namespace NiVE2
                 now++;
                 histories[now].Redo();
             }
+            moving = false;
             listBox1.Invalidate();
             if (DoHistory != null)
             {

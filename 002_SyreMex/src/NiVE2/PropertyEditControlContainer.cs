@@ -401,11 +401,11 @@ namespace NiVE2
         }
 
         /// <summary>
-        /// 編集前の値を履歴のために覚えておく
+        /// 編集前の値を履歴のために覚えておく (同じプロパティのほかのコンテナや履歴の復元による変更では覚えない)
         /// </summary>
         private void control_StartLoadProperty(object sender, EventArgs e)
         {
-            if (!restoring && control.Manager != null)
+            if (control.Editing && control.Manager != null)
             {
                 beforeEdit = new object[] { control.Manager, control.Manager.DefaultProperty, control.Manager.GetKeyFrames() };
             }
