@@ -141,5 +141,34 @@ namespace NiVE2.Tests
             history[history.Count - 1].Redo();
             Assert.Equal("ぼかし", effectControl.ItemName);
         }
+
+        // レイヤーのコントロールが描く画素
+        private static string Pixels(Control control)
+        {
+            using (var bitmap = new Bitmap(control.Width, control.Height))
+            {
+                control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
+                var pixels = new System.Text.StringBuilder();
+                for (int y = 0; y < bitmap.Height; y++)
+                    for (int x = 0; x < bitmap.Width; x++)
+                        pixels.Append(bitmap.GetPixel(x, y).ToArgb()).Append(',');
+                return pixels.ToString();
+            }
+        }
+
+        [Fact]
+        public void ARenamedLayerIsShownOnceTheNameColumnHeaderSwitchesToLayerNamesAndItsSourceNameAfterTheNextClick()
+        {
+            var control = panel.Collection.FindLayer(layer.ItemCode);
+            string source = Pixels(control);
+            layer.ItemName = "青い四角";
+            Assert.Equal(source, Pixels(control));
+
+            // 見出し「ソース名」をクリックするとレイヤー名、もう一度でソース名
+            Fire(panel, "OnMouseDown", MouseButtons.Left, 110, 8);
+            Assert.NotEqual(source, Pixels(control));
+            Fire(panel, "OnMouseDown", MouseButtons.Left, 110, 8);
+            Assert.Equal(source, Pixels(control));
+        }
     }
 }

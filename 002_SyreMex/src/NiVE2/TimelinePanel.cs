@@ -24,6 +24,8 @@ namespace NiVE2
         private const int TimelineLeft = 8;
         private const int InitialSplit = 430;
 
+        // レイヤー名の列の見出し: クリックでソース名とレイヤー名の表示を切り替える
+        private static readonly Rectangle NameHeader = new Rectangle(106, 4, 64, 16);
         private static readonly string[] SwitchNames = new string[] { "シャイ", "フレームブレンド", "モーションブラー" };
 
         private ICompositionProperty composition;
@@ -313,6 +315,9 @@ namespace NiVE2
                 g.DrawString(SwitchNames[i].Substring(0, 1), Font, SystemBrushes.ControlText, r.X + 2, r.Y + 2);
             }
 
+            ControlRender.Draw3DRect(g, NameHeader.X, NameHeader.Y, NameHeader.Width, NameHeader.Height, false, false);
+            g.DrawString(collection.ShowLayerName ? "レイヤー名" : "ソース名", Font, SystemBrushes.ControlText, NameHeader.X + 2, NameHeader.Y + 2);
+
             Region clip = g.Clip;
             g.SetClip(new Rectangle(rulerLeft, 0, RulerWidth, HeaderHeight));
             g.FillRectangle(SystemBrushes.ControlLight, rulerLeft, 0, RulerWidth, HeaderHeight);
@@ -356,6 +361,11 @@ namespace NiVE2
                     dragCursor = true;
                     Capture = true;
                     su.FrameCursor = XToTime(e.X);
+                }
+                else if (NameHeader.Contains(e.Location))
+                {
+                    collection.ShowLayerName = !collection.ShowLayerName;
+                    InvalidateHeader();
                 }
                 else
                 {

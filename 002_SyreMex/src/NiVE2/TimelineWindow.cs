@@ -171,6 +171,7 @@ namespace NiVE2
             RemoveRenderQueueTab();
             TabPage[] pages = new TabPage[tabControl1.TabPages.Count];
             ((System.Collections.ICollection)tabControl1.TabPages).CopyTo(pages, 0);
+            ActiveControl = tabControl1; // Mono: フォーカスのあるタブを取り除くと TabControl.OnEnter が消えたタブを読みに行くため、先にフォーカスを外す
             tabControl1.TabPages.Clear();
             foreach (TabPage page in pages)
             {

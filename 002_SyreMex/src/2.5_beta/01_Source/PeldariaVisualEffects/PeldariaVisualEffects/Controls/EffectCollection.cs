@@ -222,6 +222,10 @@ namespace NiVE2
                     {
                         this.controls[i].ShowEffectName = value;
                     }
+                    if (this.linkedCollection != null)
+                    {
+                        this.linkedCollection.ShowEffectName = value;
+                    }
                 }
             }
         }
@@ -2277,6 +2281,7 @@ namespace NiVE2
                 this.linkedCollection = new EffectCollection(this.su, this.last, this.layer);
                 this.linkedCollection.LinkedCollection = this;
                 this.linkedCollection.IsChildCollection = true;
+                this.linkedCollection.ShowEffectName = this.effectName;
                 this.linkedCollection.Disposed += new EventHandler(linkedCollection_Disposed);
                 this.linkedCollection.RealtimePropertyChange += new EventHandler(linkedCollection_RealtimePropertyChange);
                 this.linkedCollection.SelectPropertyChanged += new EventHandler(linkedCollection_SelectPropertyChanged);

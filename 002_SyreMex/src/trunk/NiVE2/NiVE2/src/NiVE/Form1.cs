@@ -125,7 +125,7 @@ namespace NiVE2 {
             borderHeight = SystemInformation.CaptionHeight + menuStrip1.Height + SystemInformation.Border3DSize.Width * 2;
 
             expressionAssemblyDir = AssemblyGenerator.GetAssemblyPath();
-            autoBackupPath = Path.Combine(ReferenceData.SettingPath, "Backup\\");
+            autoBackupPath = Path.Combine(ReferenceData.SettingPath, "Backup");
             settingPath = Path.Combine(ReferenceData.SettingPath, "setting.config");
             shortcutKeyPath = Path.Combine(ReferenceData.SettingPath, "shortcutkey.config");
 
