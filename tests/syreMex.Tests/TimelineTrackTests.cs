@@ -22,8 +22,12 @@ namespace syreMex.Tests
     [Collection("CodeDom")]
     public class TimelineTrackTests : IDisposable
     {
-        private class Host : IHost
+        private class Host : InternalIHost
         {
+            public const string Snippet = "ExpressionUtils.SetProperty(Property.ThisProperty, new PointProperty(\"位置\", new Point(Property.Host.ProjectSize.Width / 2, 10), 1000f, -1000f, 1000f, -1000f));";
+            public string ProjectName { get { return ""; } }
+            public long ProjectCode { get { return 0; } }
+            public SnippetElement[] SnippetElements { get { return new SnippetElement[] { new SnippetElement { SnippetCategory = "位置", SnippetName = "中央", SnippetCode = Snippet } }; } }
             public Size ProjectSize { get { return new Size(40, 20); } }
             public double ProjectFrameRate { get { return 30; } }
             public int ProjectLength { get { return 300; } }
@@ -212,6 +216,28 @@ namespace syreMex.Tests
             Bitmap moved = timeline.GetImage(5, true);
             Assert.Equal(0, moved.GetPixel(10, 10).A);
             Assert.Equal(255, moved.GetPixel(15, 10).R);
+        }
+
+        [Fact]
+        public void TheExpressionEditorOfATrackOffersTheHostsSnippetsAndInsertsOne()
+        {
+            TimelineTrackCollection timeline = NewTimeline(SelectedRenderer.GDI);
+            TimelineTrack track = Add(timeline, Image("dot.png", Color.Red, 2));
+            MaterialData data = track.GetMaterial().SaveMaterial();
+            data.EnableExpression = true;
+            track.LoadMaterial(data);
+            ExpressionEditControl editor = null;
+            foreach (Control c in track.GetMaterial().Controls) editor = c as ExpressionEditControl ?? editor;
+            TextBox code = null;
+            foreach (Control c in editor.Controls) code = c as TextBox ?? code;
+
+            ToolStripMenuItem category = (ToolStripMenuItem)code.ContextMenuStrip.Items[0];
+            Assert.Equal("位置", category.Text);
+            Assert.Equal("中央", category.DropDownItems[0].Text);
+            category.DropDownItems[0].PerformClick();
+            Assert.Equal(Host.Snippet, editor.SaveExpression().Main);
+            // Property.Host is the host: the dot goes to half its width
+            Assert.Equal(255, timeline.GetImage(0, true).GetPixel(20, 10).R);
         }
 
         [Fact]

@@ -112,7 +112,7 @@ namespace syreMex
 				Controls.Add((Control)controls[i]);
 			}
 
-			expression = new ExpressionEditControl(host as IExpressionHost);
+			expression = new ExpressionEditControl(host);
 			expression.HistoryRequest += new EventHandler<HistoryEventArgs>(control_HistoryRequest);
 			expression.ExtendMenu += new EventHandler(control_HeightChanged);
 			expression.Visible = false;

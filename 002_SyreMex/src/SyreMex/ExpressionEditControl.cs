@@ -19,7 +19,7 @@ namespace syreMex {
 		// コードの部分: メイン、メソッド・フィールド、名前空間、参照
 		private const int Main = 0, Method = 1, UsingNamespace = 2, Reference = 3;
 
-		private IExpressionHost host;
+		private IHost host;
 		private Label header;
 		private ComboBox partBox;
 		private Label errorLabel;
@@ -43,7 +43,7 @@ namespace syreMex {
 		/// ホストを指定してコントロールを初期化します
 		/// </summary>
 		/// <param name="host">エクスプレッションに渡すホスト</param>
-		public ExpressionEditControl(IExpressionHost host) {
+		public ExpressionEditControl(IHost host) {
 			this.host = host;
 			SuspendLayout();
 			header = new Label();
@@ -238,6 +238,7 @@ namespace syreMex {
 				item.Click += new EventHandler(snippet_Click);
 				items.Add(item);
 			}
+			codeBox.ContextMenu = null; // Mono: TextBox が持つ既定の編集メニューは ContextMenuStrip より先に出るので外す
 			return menu;
 		}
 

@@ -95,7 +95,7 @@ namespace syreMex
 			propertyMenu = new ContextMenuStrip();
 			propertyMenu.Items.Add(new ToolStripMenuItem("エクスプレッションにコピー(&P)", null, new EventHandler(copyToExpression_Click)));
 
-			expression = new ExpressionEditControl(host as IExpressionHost);
+			expression = new ExpressionEditControl(host);
 			expression.HistoryRequest += new EventHandler<HistoryEventArgs>(control_HistoryRequest);
 			expression.ExtendMenu += new EventHandler(control_HeightChanged);
 			expression.Visible = false;

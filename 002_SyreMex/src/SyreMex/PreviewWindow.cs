@@ -150,6 +150,15 @@ namespace syreMex
 		}
 
 		/// <summary>
+		/// 表示中の画像とフレーム番号を消します(別のプロジェクトにしたとき)
+		/// </summary>
+		public void ClearImage()
+		{
+			ShowImage(null);
+			frameLabel.Text = "";
+		}
+
+		/// <summary>
 		/// 再生中なら止め、止まっていれば再生します
 		/// </summary>
 		public void PlayAndStop()

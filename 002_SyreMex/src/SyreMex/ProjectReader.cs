@@ -18,7 +18,7 @@ namespace syreMex
 		static readonly Type[] PresetInput = new Type[]{
 			typeof(InOut.AudioWrapper),typeof(InOut.ColorImage),typeof(InOut.NullObject),typeof(InOut.CameraInput),
 			typeof(InOut.VFWInput),typeof(InOut.WaveInput),typeof(InOut.ImageInput),typeof(InOut.ProjectInput)};
-		readonly string pluginDir = Application.StartupPath + "\\plugins";
+		readonly string pluginDir = Path.Combine(Application.StartupPath, "plugins");
 
 		InternalIHost ho;
 		ProjectSetting setting;

@@ -132,6 +132,8 @@ namespace syreMex
 			nameLabel.MouseDown += new MouseEventHandler(nameLabel_MouseDown);
 			nameLabel.MouseMove += new MouseEventHandler(nameLabel_MouseMove);
 			nameLabel.MouseUp += new MouseEventHandler(nameLabel_MouseUp);
+			// Mono: ドラッグ中の並べ替えでトラックが付け直されると X のポインタグラブが切れてキャプチャが外れ、MouseUp が届かない。ボタンを押したままならキャプチャし直す
+			nameLabel.MouseCaptureChanged += delegate { if (MouseButtons == MouseButtons.Left && !nameLabel.Capture) nameLabel.Capture = true; };
 			barLabel = new Label();
 			barLabel.BackColor = Color.White;
 			barLabel.Paint += new PaintEventHandler(barLabel_Paint);

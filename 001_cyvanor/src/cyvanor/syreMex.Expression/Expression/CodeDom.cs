@@ -19,7 +19,7 @@ namespace syreMex.Expression
         /// <returns>アセンブリへのパス</returns>
         public static string GetAssemblyPath()
         {
-            return Application.StartupPath + @"\Assembly";
+            return Path.Combine(Application.StartupPath, "Assembly");
         }
 
         /// <summary>

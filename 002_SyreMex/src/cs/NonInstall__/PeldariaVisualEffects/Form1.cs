@@ -120,12 +120,12 @@ namespace syreMex
 
         //起動用
         private bool openProject;
-        private string pluginDir = Application.StartupPath + "\\plugins";
+        private string pluginDir = Path.Combine(Application.StartupPath, "plugins");
         private bool changed;
 
         //エクスプレッション用
         private List<Assembly> asms = new List<Assembly>();
-        private string expDir = Application.StartupPath + "\\Assembly";
+        private string expDir = Path.Combine(Application.StartupPath, "Assembly");
 
         //設定
         private bool resist;
@@ -325,6 +325,7 @@ namespace syreMex
             projectCode = setting.ProjectCode;
             renderer = setting.Renderer;
             timeline.SetRenderer(setting.Renderer);
+            preview.ClearImage();
             SetProject(setting.ProjectSize, setting.FrameRate, setting.Time, setting.ProjectPath, setting.ProjectName, true, unredo);
         }
 
@@ -2157,9 +2158,9 @@ namespace syreMex
         private void ヘルプHToolStripMenuItem1_Click(object sender, EventArgs e)
         {
             #region ヘルプ
-            if (File.Exists(Application.StartupPath + "\\操作説明.txt"))
+            if (File.Exists(Path.Combine(Application.StartupPath, "操作説明.txt")))
             {
-                System.Diagnostics.Process.Start(Application.StartupPath + "\\操作説明.txt");
+                OpenFile(Path.Combine(Application.StartupPath, "操作説明.txt"));
             }
             else MessageBox.Show("付属の操作説明をご覧下さい。それでもわからない場合は、wikiにて質問して下さい。", "ヘルプ", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             #endregion
@@ -2168,9 +2169,9 @@ namespace syreMex
         private void エクスプレッションについてEToolStripMenuItem_Click(object sender, EventArgs e)
         {
             #region エクスプレッションについて
-            if (File.Exists(Application.StartupPath + "\\エクスプレッションについて.txt"))
+            if (File.Exists(Path.Combine(Application.StartupPath, "エクスプレッションについて.txt")))
             {
-                System.Diagnostics.Process.Start(Application.StartupPath + "\\エクスプレッションについて.txt");
+                OpenFile(Path.Combine(Application.StartupPath, "エクスプレッションについて.txt"));
             }
             else MessageBox.Show("付属のエクスプレッションについてをご覧下さい。それでもわからない場合は、wikiにて質問して下さい。", "ヘルプ", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             #endregion
@@ -2178,8 +2179,13 @@ namespace syreMex
 
         private void niVEWikiWToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            try { System.Diagnostics.Process.Start("http://wiki.example/syreMex/"); }
-            catch (System.ComponentModel.Win32Exception) { System.Diagnostics.Process.Start("xdg-open", "http://wiki.example/syreMex/"); } // Mono は URL を開けない
+            OpenFile("http://wiki.example/syreMex/");
+        }
+
+        private static void OpenFile(string path)
+        {
+            try { System.Diagnostics.Process.Start(path); }
+            catch (System.ComponentModel.Win32Exception) { System.Diagnostics.Process.Start("xdg-open", "\"" + path + "\""); } // Mono は URL やテキストファイルを開けない
         }
 
         private void aboutAToolStripMenuItem_Click(object sender, EventArgs e)
