@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using NiVE2.Core;
 using NiVE2.Drawing;
+using NiVE2.Plugin.Controls;
 using NiVE2.Plugin.Interface;
 using NiVE2.Plugin.Property;
 using NiVE2.Plugin.Utils;
@@ -45,6 +46,55 @@ namespace NiVE2.Tests
                 data[i] = (byte)(data[i] + ((VertexProperty)property[0]).VertexValue.X);
             return image;
         }
+    }
+
+    // 追加できるプロパティ: 位置を 1 つ持つ「点」のセットを並べる
+    public class TestAddableEffect : EffectBase
+    {
+        public static PropertyBase[] Points;
+
+        public override string PluginName { get { return "点の並び"; } }
+        public override string Category { get { return "テスト分類"; } }
+        public override PropertyBase[] GetDefaultProperty() { return new PropertyBase[] { new TestPoints() }; }
+        public override PropertyEditControlBase[] GetControl() { return new PropertyEditControlBase[] { new AddablePropertyEditControl(new TestPoints()) }; }
+
+        public override NBitmap ProcessingImage(NBitmap image, PropertyBase[] property)
+        {
+            Points = ((AddablePropertyBase)property[0]).Properties;
+            return image;
+        }
+    }
+
+    [Serializable]
+    public class TestPoints : AddablePropertyBase
+    {
+        public TestPoints() : base("点") { }
+        public override Type[] PropertyTypes { get { return new[] { typeof(TestPoint) }; } }
+        public override string[] PropertyPreset { get { return new[] { "横", "縦" }; } }
+        public override PropertySetBase CreateProperty(Type type) { return new TestPoint(new Vertex(0, 0, 0)); }
+        public override PropertySetBase[] GetPropertyPreset(string name)
+        {
+            return new[] { new TestPoint(new Vertex(0, 0, 0)), name == "横" ? new TestPoint(new Vertex(10, 0, 0)) : new TestPoint(new Vertex(0, 10, 0)) };
+        }
+        public override PropertyInterpolationType SupportInterpolationType { get { return PropertyInterpolationType.None; } }
+        public override PropertyBase Copy() { return new TestPoints(); }
+        public override bool Equals(object obj) { return obj is TestPoints; }
+        public override int GetHashCode() { return 0; }
+    }
+
+    [Serializable]
+    public class TestPoint : PropertySetBase
+    {
+        private readonly PropertyBase[] properties;
+
+        public TestPoint(Vertex position) : base("点") { properties = new PropertyBase[] { new VertexProperty("位置", position) }; }
+        public Vertex Position { get { return ((VertexProperty)properties[0]).VertexValue; } }
+        public override PropertyBase[] Properties { get { return properties; } }
+        public override PropertyEditControlBase[] GetControl() { return new PropertyEditControlBase[] { new VertexPropertyEditControl((VertexProperty)properties[0]) }; }
+        public override PropertyInterpolationType SupportInterpolationType { get { return PropertyInterpolationType.None; } }
+        public override PropertyBase Copy() { return new TestPoint(Position); }
+        public override bool Equals(object obj) { return obj is TestPoint && properties[0].Equals(((TestPoint)obj).properties[0]); }
+        public override int GetHashCode() { return properties[0].GetHashCode(); }
     }
 
     [Obsolete]

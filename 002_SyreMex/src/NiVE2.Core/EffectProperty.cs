@@ -34,7 +34,7 @@ namespace NiVE2.Core
             this.itemCode = itemCode;
             this.effectBase = effectBase;
             this.itemName = effectBase.PluginName;
-            this.managers = Array.ConvertAll(effectBase.GetDefaultProperty(), x => new PropertyManager(x));
+            this.managers = Array.ConvertAll(effectBase.GetDefaultProperty(), x => x is AddablePropertyBase ? new AddablePropertyManager((AddablePropertyBase)x) : new PropertyManager(x));
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace NiVE2.Core
             }
         }
 
-        public PropertyBase GetProperty(double time)
+        public virtual PropertyBase GetProperty(double time)
         {
             PropertyBase result = GetKeyFrameProperty(time);
             return string.IsNullOrEmpty(script) ? result : ScriptManager.Execute(result, time);

@@ -8,6 +8,8 @@ namespace NiVE2.Plugin.Interface
     [Serializable]
     public abstract class AddablePropertyBase : PropertyBase
     {
+        private PropertyBase[] properties = new PropertyBase[0];
+
         /// <summary>
         /// プロパティを作成します
         /// </summary>
@@ -18,9 +20,16 @@ namespace NiVE2.Plugin.Interface
         }
 
         /// <summary>
-        /// 追加されているプロパティセットを取得します
+        /// 追加されているプロパティセットを並び順で取得します
         /// </summary>
-        public abstract PropertyBase[] Properties { get; }
+        /// <remarks>
+        /// エフェクトに渡すときに、プログラムがその時間の値を持つプロパティセットを入れます。
+        /// </remarks>
+        public PropertyBase[] Properties
+        {
+            get { return properties; }
+            internal set { properties = value; }
+        }
 
         /// <summary>
         /// 追加できるプロパティセットの型を取得します

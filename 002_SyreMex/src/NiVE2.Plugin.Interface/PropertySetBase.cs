@@ -27,6 +27,10 @@ namespace NiVE2.Plugin.Interface
         /// <summary>
         /// まとめているプロパティを取得します
         /// </summary>
+        /// <remarks>
+        /// 保持している配列を返します。エフェクトに渡すときは、プログラムが複製 (<see cref="PropertyBase.Copy"/>) の
+        /// この配列にその時間の値を入れます。
+        /// </remarks>
         public abstract PropertyBase[] Properties { get; }
 
         /// <summary>

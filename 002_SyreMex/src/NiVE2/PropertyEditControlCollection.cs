@@ -195,7 +195,7 @@ namespace NiVE2
 
         public int Turn
         {
-            get { return turn; }
+            get { return propertySet != null ? propertySet.Turn : turn; }
             set
             {
                 if (turn != value)
