@@ -136,6 +136,19 @@ namespace NiVE2.Tests
         }
 
         [Fact]
+        public void ANamedPresetsSetsComeBackInTheirOrderOnRedo()
+        {
+            var menu = (ContextMenuStrip)typeof(AddablePropertyEditControlCollection).GetField("addMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(row);
+            Click(((ToolStripMenuItem)menu.Items[1]).DropDownItems, "横");
+            Assert.Equal(new[] { 0f, 10f }, PointsAt(1));
+
+            history[history.Count - 1].Undo();
+            Assert.Empty(manager.GetPropertySet());
+            history[history.Count - 1].Redo();
+            Assert.Equal(new[] { 0f, 10f }, PointsAt(1));
+        }
+
+        [Fact]
         public void APropertyPresetFileSavedFromASetLoadsItBackWithItsKeyFrames()
         {
             AddPoint();

@@ -12,7 +12,8 @@ namespace NiVE2.Plugin.Interface
     /// <remarks>
     /// 追加されたプロパティセットを並び順で持ち、セットの各プロパティをそれぞれの <see cref="PropertyManager"/> で管理します。
     /// ある時間のプロパティは、既定のプロパティの複製にその時間の値のプロパティセットを入れたものです。
-    /// <see cref="SavePropertySet"/> のデータはセットとマネージャそのもので、識別番号が空いていれば
+    /// <see cref="SavePropertySet"/> のデータはセットとマネージャそのものと保存したときの並び順 (セットの <see cref="PropertySetBase.Turn"/> は
+    /// あとの追加・削除で変わるため) で、識別番号が空いていれば
     /// <see cref="LoadPropertySet"/> はそれをそのまま戻し (履歴から戻しても同じマネージャ)、使われていれば複製して新しい識別番号を付けます。
     /// </remarks>
     [Serializable]
@@ -83,7 +84,7 @@ namespace NiVE2.Plugin.Interface
 
         public object SavePropertySet(int propertyCode)
         {
-            return new object[] { sets.Find(x => x.PropertyCode == propertyCode), managers[propertyCode] };
+            return new object[] { sets.Find(x => x.PropertyCode == propertyCode), managers[propertyCode], GetTurn(propertyCode) };
         }
 
         public int LoadPropertySet(object data)
@@ -98,7 +99,7 @@ namespace NiVE2.Plugin.Interface
                 saved = (object[])DataController.DeepCopy(saved);
             }
             PropertySetBase property = (PropertySetBase)saved[0];
-            return Insert(property, (PropertyManager[])saved[1], property.Turn);
+            return Insert(property, (PropertyManager[])saved[1], (int)saved[2]);
         }
 
         public int GetTurn(int propertyCode)

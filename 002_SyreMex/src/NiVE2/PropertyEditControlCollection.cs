@@ -429,11 +429,7 @@ namespace NiVE2
                     ((ITurnChangeableControl)row).Selected = false;
                 }
             }
-            if (!selected)
-            {
-                selected = true;
-                Invalidate(new Rectangle(0, 0, Width, HeaderHeight));
-            }
+            // 親に先に知らせる (追加できるプロパティの行は、まだ選択されていない行だけを選択の一覧に入れる)
             if (keyFrame)
             {
                 if (SelectKeyFrameChanged != null)
@@ -444,6 +440,11 @@ namespace NiVE2
             else if (SelectPropertyChanged != null)
             {
                 SelectPropertyChanged(this, EventArgs.Empty);
+            }
+            if (!selected)
+            {
+                selected = true;
+                Invalidate(new Rectangle(0, 0, Width, HeaderHeight));
             }
         }
 
