@@ -9,7 +9,7 @@ namespace syreMex
 	/// <summary>
 	/// トラックの並び(TimelineTrackCollection)を持つウインドウです。Form1 からの呼び出しをそのまま渡します
 	/// </summary>
-	class TimelineWindow : Form
+	class TimelineWindow : Form, IMessageFilter
 	{
 		TimelineTrackCollection collection;
 		readonly Size referenceSize = new Size(755, 212);
@@ -24,6 +24,10 @@ namespace syreMex
 			// Ctrl を押している間はトラックを複数選択できます(TimelineTrackCollection.DownCtrl)
 			collection.KeyDown += delegate(object sender, KeyEventArgs e) { collection.DownCtrl = e.Control; };
 			collection.KeyUp += delegate(object sender, KeyEventArgs e) { collection.DownCtrl = e.Control; };
+			// Ctrl のショートカットで開いたダイアログで Ctrl を離すと KeyUp が来ない(Mono ではこのウインドウの Deactivate も来ない)ので、
+			// クリックのたびに今の Ctrl で置き直します(PreFilterMessage)
+			Application.AddMessageFilter(this);
+			Disposed += delegate { Application.RemoveMessageFilter(this); };
 			Controls.Add(collection);
 			Text = "タイムライン";
 			ShowInTaskbar = false;
@@ -107,6 +111,12 @@ namespace syreMex
 		public CopyData Copy() { return collection.Copy(); }
 		public void Paste(CopyData data, Type[] effectPlugins, IMediaInput[] inputs) { collection.Paste(data, effectPlugins, inputs); }
 		public void Delete() { collection.Delete(); }
+
+		public bool PreFilterMessage(ref Message m)
+		{
+			if (m.Msg == 0x201) collection.DownCtrl = (ModifierKeys & Keys.Control) != 0; // WM_LBUTTONDOWN
+			return false;
+		}
 
 		/// <summary>
 		/// 閉じるボタンでは隠すだけにします(ウインドウメニューからまた表示します)
