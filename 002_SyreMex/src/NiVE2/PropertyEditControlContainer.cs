@@ -29,7 +29,6 @@ namespace NiVE2
         private PropertyEditControlCollection owner;
         private int turn;
         private bool shown = true;
-        private bool restoring;
         private object[] beforeEdit;
 
         private KeyFrame selectedKey;
@@ -274,14 +273,12 @@ namespace NiVE2
             IPropertyManager manager = control.Manager;
             if (time != dragKey.Time && manager.IndexOf(time) < 0)
             {
-                restoring = true;
                 manager.StartLoad();
                 manager.Remove(dragKey);
                 dragKey = new KeyFrame(time, dragKey.Property, dragKey.Type);
                 selectedKey = dragKey;
                 manager.Add(dragKey);
                 manager.EndLoad();
-                restoring = false;
                 OnRefreshRequest(new Rectangle(0, 0, -1, control.Height));
                 OnPropertyChanged();
             }
@@ -370,7 +367,6 @@ namespace NiVE2
 
         private void SetKeyFrame(IPropertyManager manager, KeyFrame remove, KeyFrame add)
         {
-            restoring = true;
             manager.StartLoad();
             if (remove != null)
             {
@@ -385,7 +381,6 @@ namespace NiVE2
                 manager.Add(add);
             }
             manager.EndLoad();
-            restoring = false;
             OnRefreshRequest(new Rectangle(0, 0, -1, control.Height));
             OnPropertyChanged();
         }
@@ -416,7 +411,7 @@ namespace NiVE2
         /// </summary>
         private void control_EndLoadProperty(object sender, EventArgs e)
         {
-            if (!restoring && beforeEdit != null)
+            if (beforeEdit != null)
             {
                 IPropertyManager manager = control.Manager;
                 object[] after = new object[] { manager, manager.DefaultProperty, manager.GetKeyFrames() };
@@ -450,12 +445,10 @@ namespace NiVE2
 
         private void RestoreProperty(IPropertyManager manager, PropertyBase defaultProperty, KeyFrame[] keyFrames)
         {
-            restoring = true;
             manager.StartLoad();
             manager.DefaultProperty = defaultProperty;
             manager.SetKeyFrames(keyFrames);
             manager.EndLoad();
-            restoring = false;
             selectedKey = null;
             OnRefreshRequest(new Rectangle(0, 0, -1, control.Height));
             OnPropertyChanged();
