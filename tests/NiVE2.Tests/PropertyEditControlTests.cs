@@ -56,6 +56,36 @@ namespace NiVE2.Tests
         }
 
         [Fact]
+        public void ABoxLeftUnchangedBetweenKeyFramesAddsNoKey()
+        {
+            // 1/3 は丸めて表示されるので、表示した文字列を読み直すと値が変わる
+            var manager = new PropertyManager(new VertexProperty("位置", new Vertex(0, 0, 0)));
+            manager.Add(new KeyFrame(0, new VertexProperty("位置", new Vertex(0, 0, 0)), PropertyInterpolationType.Linear));
+            manager.Add(new KeyFrame(3, new VertexProperty("位置", new Vertex(1, 0, 0)), PropertyInterpolationType.Linear));
+            var angles = new PropertyManager(new RadianProperty("Z回転", 0));
+            angles.Add(new KeyFrame(0, new RadianProperty("Z回転", 0), PropertyInterpolationType.Linear));
+            angles.Add(new KeyFrame(3, new RadianProperty("Z回転", 1), PropertyInterpolationType.Linear));
+            using (var control = new VertexPropertyEditControl((VertexProperty)manager.DefaultProperty))
+            using (var radian = new RadianPropertyEditControl((RadianProperty)angles.DefaultProperty))
+            {
+                manager.AddControl(control);
+                angles.AddControl(radian);
+                manager.ChangeProperty(1);
+                angles.ChangeProperty(1);
+
+                Type(Box(control, 0), Box(control, 0).Text);
+                Type(Box(radian, 0), Box(radian, 0).Text);
+                Assert.Equal(2, manager.Count);
+                Assert.Equal(2, angles.Count);
+
+                Type(Box(control, 0), "0.5");
+                Type(Box(radian, 0), "0.5");
+                Assert.Equal(new VertexProperty("位置", new Vertex(0.5f, 0, 0)), manager[1].Property);
+                Assert.Equal(new RadianProperty("Z回転", 0.5f), angles[1].Property);
+            }
+        }
+
+        [Fact]
         public void NestedLoadsNotifyOnceAtTheEnd()
         {
             var property = new VertexProperty("位置", new Vertex(0, 0, 0));

@@ -72,7 +72,7 @@ namespace NiVE2.Plugin.Controls
             {
                 ShowProperty(property);
             }
-            else if (property.Angle != value)
+            else if (box.Text != property.Angle.ToString())
             {
                 property.Angle = value;
                 SetProperty(property);

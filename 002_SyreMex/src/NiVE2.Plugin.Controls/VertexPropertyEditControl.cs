@@ -100,7 +100,8 @@ namespace NiVE2.Plugin.Controls
             Vertex v = property.VertexValue;
             float[] xyz = new float[] { v.X, v.Y, v.Z };
             int index = Array.IndexOf(boxes, box);
-            if (xyz[index] != value)
+            // 表示は桁を丸めるので、値ではなく表示した文字列と比べる (書き換えていなければ確定しない)
+            if (box.Text != xyz[index].ToString())
             {
                 xyz[index] = value;
                 property.VertexValue = new Vertex(xyz[0], xyz[1], xyz[2]);
