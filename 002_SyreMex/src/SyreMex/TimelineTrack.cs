@@ -134,6 +134,8 @@ namespace syreMex
 			nameLabel.MouseUp += new MouseEventHandler(nameLabel_MouseUp);
 			// Mono: ドラッグ中の並べ替えでトラックが付け直されると X のポインタグラブが切れてキャプチャが外れ、MouseUp が届かない。ボタンを押したままならキャプチャし直す
 			nameLabel.MouseCaptureChanged += delegate { if (MouseButtons == MouseButtons.Left && !nameLabel.Capture) nameLabel.Capture = true; };
+			// 切れた通知は後から来て、トラックや親にも届くとラベルはキャプチャしたままとされ、次の付け直しで切れても通知が来ない。ドラッグ中なら付け直されたときにつかみ直す
+			ParentChanged += delegate { if (Parent != null && nameLabel.Capture && MouseButtons == MouseButtons.Left) { nameLabel.Capture = false; nameLabel.Capture = true; } };
 			barLabel = new Label();
 			barLabel.BackColor = Color.White;
 			barLabel.Paint += new PaintEventHandler(barLabel_Paint);
