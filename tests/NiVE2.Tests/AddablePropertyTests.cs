@@ -18,7 +18,6 @@ namespace NiVE2.Tests
     [Collection("plugins")]
     public class AddablePropertyTests : IDisposable
     {
-        private static readonly string PluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
         private readonly string file = Path.Combine(Path.GetTempPath(), "nive2-" + Guid.NewGuid().ToString("N") + ".nvpp");
         private readonly List<IHistory> history = new List<IHistory>();
         private readonly ICompositionProperty composition;
@@ -28,12 +27,10 @@ namespace NiVE2.Tests
 
         public AddablePropertyTests()
         {
-            Directory.CreateDirectory(PluginDirectory);
-            File.Copy(typeof(TestAddableEffect).Assembly.Location, Path.Combine(PluginDirectory, "TestPlugins.dll"), true);
-            Project.Initialize();
+            TestProject.InstallPlugins();
 
             var project = new Project();
-            composition = ((CompositionInput)project.AddComposition(typeof(TestRenderer), new CompositionSetting { Name = "comp", Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName })).Composition;
+            composition = TestProject.AddComposition(project, "comp").Composition;
             var red = new ColorImageInput(Color.Red, new Size(4, 2));
             red.Initialize();
             var layer = composition.AddLayer(red, "赤");
@@ -48,7 +45,7 @@ namespace NiVE2.Tests
         public void Dispose()
         {
             panel.Dispose();
-            Directory.Delete(PluginDirectory, true);
+            TestProject.RemovePlugins();
             File.Delete(file);
         }
 

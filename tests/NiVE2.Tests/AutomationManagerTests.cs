@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using NiVE2.CodeDom.Automation;
 using NiVE2.Core;
 using NiVE2.Core.Input;
@@ -17,18 +16,14 @@ namespace NiVE2.Tests
     [Collection("plugins")]
     public class AutomationManagerTests : IDisposable
     {
-        private static readonly string PluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
-
         public AutomationManagerTests()
         {
-            Directory.CreateDirectory(PluginDirectory);
-            File.Copy(typeof(TestEffect).Assembly.Location, Path.Combine(PluginDirectory, "TestPlugins.dll"), true);
-            Project.Initialize();
+            TestProject.InstallPlugins();
         }
 
         public void Dispose()
         {
-            Directory.Delete(PluginDirectory, true);
+            TestProject.RemovePlugins();
         }
 
         // レイヤーごとに「イン-アウト 位置のキーフレーム数 1秒の位置 エフェクト数」(並び順によらない)
@@ -48,7 +43,7 @@ namespace NiVE2.Tests
         public void EditsChangeTheModelAndTheirHistoryEntriesUndoAndRedoThem()
         {
             var project = new Project();
-            var composition = (CompositionInput)project.AddComposition(typeof(TestRenderer), new CompositionSetting { Name = "comp", Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName });
+            var composition = TestProject.AddComposition(project, "comp");
             project.Input.AddInput(composition);
             var red = new ColorImageInput(Color.Red, new Size(4, 2));
             red.Initialize();

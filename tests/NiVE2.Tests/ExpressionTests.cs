@@ -27,8 +27,7 @@ namespace NiVE2.Tests
         {
             existed = Directory.Exists(dir);
             var project = new Project();
-            var setting = new CompositionSetting { Name = "Main", Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName };
-            var composition = ((CompositionInput)project.AddComposition(typeof(TestRenderer), setting)).Composition;
+            var composition = TestProject.AddComposition(project, "Main").Composition;
             var red = new ColorImageInput(Color.Red, new Size(4, 2));
             red.Initialize();
             project.Input.AddInput(red);

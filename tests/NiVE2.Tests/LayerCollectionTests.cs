@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using NiVE2.Core;
 using NiVE2.Core.Input;
@@ -13,7 +12,6 @@ namespace NiVE2.Tests
     [Collection("plugins")]
     public class LayerCollectionTests : IDisposable
     {
-        private static readonly string PluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
         private readonly List<IHistory> history = new List<IHistory>();
         private readonly ICompositionProperty composition;
         private readonly ColorImageInput red;
@@ -21,12 +19,10 @@ namespace NiVE2.Tests
 
         public LayerCollectionTests()
         {
-            Directory.CreateDirectory(PluginDirectory);
-            File.Copy(typeof(TestEffect).Assembly.Location, Path.Combine(PluginDirectory, "TestPlugins.dll"), true);
-            Project.Initialize();
+            TestProject.InstallPlugins();
 
             var project = new Project();
-            composition = ((CompositionInput)project.AddComposition(typeof(TestRenderer), new CompositionSetting { Name = "comp", Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName })).Composition;
+            composition = TestProject.AddComposition(project, "comp").Composition;
             red = new ColorImageInput(Color.Red, new Size(4, 2));
             red.Initialize();
             project.Input.AddInput(red);
@@ -39,7 +35,7 @@ namespace NiVE2.Tests
         public void Dispose()
         {
             panel.Dispose();
-            Directory.Delete(PluginDirectory, true);
+            TestProject.RemovePlugins();
         }
 
         // 並び順のレイヤーの番号と、一覧に並んだレイヤーのコントロールの数 (どのレイヤーにもコントロールがある)

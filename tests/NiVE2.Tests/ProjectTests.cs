@@ -16,32 +16,23 @@ namespace NiVE2.Tests
     [Collection("plugins")]
     public class ProjectTests : IDisposable
     {
-        private static readonly string PluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
         private readonly string work = Path.Combine(Path.GetTempPath(), "nive2-" + Guid.NewGuid().ToString("N"));
 
         public ProjectTests()
         {
             Directory.CreateDirectory(work);
-            Directory.CreateDirectory(PluginDirectory);
-            File.Copy(typeof(TestRenderer).Assembly.Location, Path.Combine(PluginDirectory, "TestPlugins.dll"), true);
-            Project.Initialize();
+            TestProject.InstallPlugins();
         }
 
         public void Dispose()
         {
-            if (Directory.Exists(PluginDirectory))
-                Directory.Delete(PluginDirectory, true);
+            TestProject.RemovePlugins();
             Directory.Delete(work, true);
-        }
-
-        private static CompositionSetting Setting(string name)
-        {
-            return new CompositionSetting { Name = name, Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName };
         }
 
         private static CompositionInput AddComposition(Project project, string name)
         {
-            var input = (CompositionInput)project.AddComposition(typeof(TestRenderer), Setting(name));
+            var input = TestProject.AddComposition(project, name);
             project.Input.AddInput(input);
             return input;
         }
@@ -69,7 +60,7 @@ namespace NiVE2.Tests
         [Fact]
         public void InitializeRegistersThePluginClassesOfTheDllsInThePluginsFolder()
         {
-            File.WriteAllText(Path.Combine(PluginDirectory, "broken.dll"), "not an assembly");
+            File.WriteAllText(Path.Combine(TestProject.PluginDirectory, "broken.dll"), "not an assembly");
             Project.Initialize();
 
             Assert.Equal("テストレンダラ", Project.RendererInfo[typeof(TestRenderer).FullName].PluginName);
@@ -80,7 +71,7 @@ namespace NiVE2.Tests
             Assert.False(Project.ObsoletePlugin.ContainsKey(typeof(TestEffect).FullName));
             Assert.NotNull(Project.FindAssembly(typeof(TestEffect).Assembly.GetName()));
 
-            Directory.Delete(PluginDirectory, true);
+            Directory.Delete(TestProject.PluginDirectory, true);
             Project.Initialize();
             Assert.Equal(0, Project.EffectPlugin.Count + Project.RendererPlugin.Count + Project.InputPlugin.Count);
         }
@@ -115,7 +106,7 @@ namespace NiVE2.Tests
 
             var compositions = loaded.GetComposition();
             Assert.Equal(new[] { "Inner", "Main" }, Array.ConvertAll(compositions, c => c.ItemName));
-            Assert.Equal(Setting("Main"), compositions[1].Setting);
+            Assert.Equal(TestProject.Setting("Main"), compositions[1].Setting);
             Assert.Equal(3, loaded.Input.GetAllInputChild().Length);
             Assert.Equal(SpecialItemType.Empty, compositions[0].GetLayerProperty()[0].SpecialItemType);
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using NiVE2.Core;
+using NiVE2.Core.Input;
 using NiVE2.Drawing;
 using NiVE2.Plugin.Controls;
 using NiVE2.Plugin.Interface;
@@ -12,6 +13,36 @@ using NiVE2.Plugin.Utils;
 namespace NiVE2.Tests
 {
     // Plug-ins for the project tests: the tests copy this assembly into the plugins folder for Project.Initialize().
+
+    internal static class TestProject
+    {
+        internal static readonly string PluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
+
+        /// <summary>Puts this assembly into the plugins folder beside the test host and registers its plug-ins, as the program does at start-up.</summary>
+        internal static void InstallPlugins()
+        {
+            Directory.CreateDirectory(PluginDirectory);
+            File.Copy(typeof(TestProject).Assembly.Location, Path.Combine(PluginDirectory, "TestPlugins.dll"), true);
+            Project.Initialize();
+        }
+
+        internal static void RemovePlugins()
+        {
+            if (Directory.Exists(PluginDirectory))
+                Directory.Delete(PluginDirectory, true);
+        }
+
+        /// <summary>An 8x6, 10 fps, 4 second composition drawn by <see cref="TestRenderer"/>.</summary>
+        internal static CompositionSetting Setting(string name)
+        {
+            return new CompositionSetting { Name = name, Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName };
+        }
+
+        internal static CompositionInput AddComposition(Project project, string name)
+        {
+            return (CompositionInput)project.AddComposition(typeof(TestRenderer), Setting(name));
+        }
+    }
 
     public class TestRenderer : RendererBase
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using NiVE2.Core;
@@ -15,7 +14,6 @@ namespace NiVE2.Tests
     [Collection("plugins")]
     public class TimelineControlTests : IDisposable
     {
-        private static readonly string PluginDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
         private readonly List<IHistory> history = new List<IHistory>();
         private readonly ICompositionProperty composition;
         private readonly ILayerProperty layer;
@@ -23,12 +21,10 @@ namespace NiVE2.Tests
 
         public TimelineControlTests()
         {
-            Directory.CreateDirectory(PluginDirectory);
-            File.Copy(typeof(TestEffect).Assembly.Location, Path.Combine(PluginDirectory, "TestPlugins.dll"), true);
-            Project.Initialize();
+            TestProject.InstallPlugins();
 
             var project = new Project();
-            var input = (CompositionInput)project.AddComposition(typeof(TestRenderer), new CompositionSetting { Name = "comp", Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName });
+            var input = TestProject.AddComposition(project, "comp");
             composition = input.Composition;
             var red = new ColorImageInput(Color.Red, new Size(4, 2));
             red.Initialize();
@@ -42,7 +38,7 @@ namespace NiVE2.Tests
         public void Dispose()
         {
             panel.Dispose();
-            Directory.Delete(PluginDirectory, true);
+            TestProject.RemovePlugins();
         }
 
         private static void Fire(Control control, string method, MouseButtons button, int x, int y)

@@ -1,4 +1,3 @@
-using System.Drawing;
 using NiVE2.Core;
 using NiVE2.Core.Input;
 using NiVE2.Data;
@@ -12,8 +11,7 @@ namespace NiVE2.Tests
     {
         private static ICompositionProperty Add(Project project, string name)
         {
-            var setting = new CompositionSetting { Name = name, Size = new Size(8, 6), FrameRate = 10, Length = 4, Renderer = typeof(TestRenderer).FullName };
-            return ((CompositionInput)project.AddComposition(typeof(TestRenderer), setting)).Composition;
+            return TestProject.AddComposition(project, name).Composition;
         }
 
         [Fact]
