@@ -137,9 +137,9 @@ namespace syreMex.Expression
         public static string GenerateName()
         {
             MD5 md5 = new MD5CryptoServiceProvider();
-            Random r = new Random();
+            RandomNumberGenerator r = new RNGCryptoServiceProvider();
             byte[] data = new byte[32767];
-            r.NextBytes(data);
+            r.GetBytes(data);
             byte[] hash = md5.ComputeHash(data);
 
             StringBuilder sb = new StringBuilder();
