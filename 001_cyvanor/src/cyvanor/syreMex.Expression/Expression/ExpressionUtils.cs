@@ -105,7 +105,7 @@ namespace syreMex.Expression
         public static int Ease(int frame1, int value1, int frame2, int value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
@@ -126,7 +126,7 @@ namespace syreMex.Expression
         public static float Ease(int frame1, float value1, int frame2, float value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
@@ -147,7 +147,7 @@ namespace syreMex.Expression
         public static double Ease(int frame1, double value1, int frame2, double value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
@@ -168,7 +168,7 @@ namespace syreMex.Expression
         public static Point Ease(int frame1, Point value1, int frame2, Point value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
@@ -192,7 +192,7 @@ namespace syreMex.Expression
         public static PointF Ease(int frame1, PointF value1, int frame2, PointF value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
@@ -216,7 +216,7 @@ namespace syreMex.Expression
         public static Size Ease(int frame1, Size value1, int frame2, Size value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
@@ -240,7 +240,7 @@ namespace syreMex.Expression
         public static SizeF Ease(int frame1, SizeF value1, int frame2, SizeF value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
@@ -264,7 +264,7 @@ namespace syreMex.Expression
         public static Color Ease(int frame1, Color value1, int frame2, Color value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
@@ -290,7 +290,7 @@ namespace syreMex.Expression
         public static Vertex Ease(int frame1, Vertex value1, int frame2, Vertex value2, int index, double ease)
         {
             if (index < frame1) return value1;
-            if (index > frame2) return value2;
+            if (index >= frame2) return value2;
 
             int length = frame2 - frame1;
             int length2 = index - frame1;
