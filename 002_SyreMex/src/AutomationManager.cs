@@ -194,7 +194,7 @@ namespace NiVE2
                     currentCompID = (layer[i]).CompositionProperty.ItemCode;
                 }
 
-                if (layer[i].InPoint < divideTime && layer[i].Duration > divideTime)
+                if (layer[i].InPoint < divideTime && layer[i].OutPoint > divideTime)
                 {
                     LayerData input = layer[i].SaveData();
                     input.InPoint = divideTime;
