@@ -344,6 +344,7 @@ namespace NiVE2 {
 				parents.Add( layer[i] );
 
 				layer[i].Parent = newParent;
+				layer[i].SetParentSetTime( setTime );
 			}
 
 			if( list.Count <= 0 ) {
