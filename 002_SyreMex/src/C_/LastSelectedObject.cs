@@ -19,7 +19,7 @@ namespace NiVE2
 {
     class LastSelectObject
     {
-        private static readonly LastSelectObject obj;
+        private static readonly LastSelectObject obj = new LastSelectObject(null);
 
         ObjectType selected;
         TimelinePanel curPanel;
