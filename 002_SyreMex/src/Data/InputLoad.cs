@@ -85,7 +85,7 @@ namespace syreMex
                                         Uri baseUri2 = new Uri(workstr2);//古いプロジェクトパス
                                         Uri uri = new Uri(data[k].Filename);//ファイルパス
                                         string str = baseUri2.MakeRelativeUri(uri).ToString();//URI上の相対パスを得る
-                                        str = HttpUtility.UrlDecode(str);//バーセンテージエンコードを戻す
+                                        str = Uri.UnescapeDataString(str);//バーセンテージエンコードを戻す
                                         str = str.Replace('/', @"\"[0]);//「/」を「\」に置き換える
                                         var absolute = new Uri(baseUri, str);//新しい位置を加える
                                         string s = absolute.LocalPath;//ローカルパスを得る
