@@ -520,7 +520,7 @@ namespace syreMex
                     for (int j = 0; j < keys.Length; j++)
                     {
                         IMediaInput key = keys[j].Key;
-                        if (key.FileName.Equals(data[i].Filename))
+                        if (key.FileName.Equals(data[i].Filename) || data[i].Filename.Equals(keys[j].Value))
                         {
                             byte[] audio = key.GetAudio();
                             AudioWrapper input = new AudioWrapper(audio, key);
