@@ -274,7 +274,7 @@ namespace NiVE2 {
                     text, m
                 }), HistoryMessage.ChangePropertyScriptCode));
 
-                if (error != m.ScriptManager.Error && m.ScriptManager.Error) {
+                if (m.ScriptManager != null && error != m.ScriptManager.Error && m.ScriptManager.Error) {
                     error = m.ScriptManager.Error;
                     ShowError(m.ScriptManager.LastError);
                     Refresh();
@@ -367,7 +367,7 @@ namespace NiVE2 {
         #region フレーム関係
         void control_EndLoadProperty(object sender, EventArgs e) {
             if (Visible == true) {
-                error = m.ScriptManager.Error;
+                error = m.ScriptManager != null && m.ScriptManager.Error;
                 if (m.ScriptManager != null && m.ScriptManager.Error) {
                     ShowError(m.ScriptManager.LastError);
                 }
@@ -377,7 +377,7 @@ namespace NiVE2 {
         }
 
         void sc_FrameCursorChanged(object sender, EventArgs e) {
-            if (error != m.ScriptManager.Error && m.ScriptManager.Error) {
+            if (m.ScriptManager != null && error != m.ScriptManager.Error && m.ScriptManager.Error) {
                 error = m.ScriptManager.Error;
                 ShowError(m.ScriptManager.LastError);
                 Refresh();
