@@ -1175,6 +1175,8 @@ namespace NiVE2
 		#region エフェクト
 		private void SearchEffect(string text)
 		{
+			Thread caller = Thread.CurrentThread;
+			Action<string> add = (x) => { if (searchThread == caller) AddHitEffect(x); };
 			if (!string.IsNullOrEmpty(textBox1.Text))
 			{
 				if (radioButton1.Checked)
@@ -1183,7 +1185,7 @@ namespace NiVE2
 					{
 						if (((PluginInfoData)Project.EffectInfo[effect[i]]).PluginName.ToUpperInvariant().StartsWith(text))
 						{
-							Invoke(new Action<string>(AddHitEffect), effect[i]);
+							Invoke(add, effect[i]);
 						}
 					}
 				}
@@ -1193,7 +1195,7 @@ namespace NiVE2
 					{
 						if (((PluginInfoData)Project.EffectInfo[effect[i]]).PluginName.ToUpperInvariant().Contains(text))
 						{
-							Invoke(new Action<string>(AddHitEffect), effect[i]);
+							Invoke(add, effect[i]);
 						}
 					}
 				}
@@ -1203,7 +1205,7 @@ namespace NiVE2
 					{
 						if (((PluginInfoData)Project.EffectInfo[effect[i]]).PluginName.ToUpperInvariant().EndsWith(text))
 						{
-							Invoke(new Action<string>(AddHitEffect), effect[i]);
+							Invoke(add, effect[i]);
 						}
 					}
 				}
@@ -1212,7 +1214,7 @@ namespace NiVE2
 			{
 				for (int i = 0; i < effect.Length; i++)
 				{
-					Invoke(new Action<string>(AddHitEffect), effect[i]);
+					Invoke(add, effect[i]);
 				}
 			}
 		}
