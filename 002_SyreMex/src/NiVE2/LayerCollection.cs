@@ -383,7 +383,7 @@ namespace NiVE2
                     {
                         move = Math.Min(move, this.composition.Count - select[select.Length - 1].Turn - 1);
                         var count = select[select.Length - 1].Turn + 1;
-                        for (i = 0; i < -move && count < this.composition.Count; i++, count++)
+                        for (i = 0; i < move && count < this.composition.Count; i++, count++)
                         {
                             if (!this.controls[layer[count]].Visible)
                             {
@@ -403,7 +403,7 @@ namespace NiVE2
                     else
                     {
                         move = Math.Max(move, -select[0].Turn);
-                        var count = select[select.Length - 1].Turn - 1;
+                        var count = select[0].Turn - 1;
                         for (i = 0; i >= move && count > -1; count--, i--)
                         {
                             if (!this.controls[layer[count]].Visible)
