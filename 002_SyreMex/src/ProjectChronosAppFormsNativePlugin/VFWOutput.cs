@@ -143,7 +143,15 @@ namespace syreMex.InOut
         {
             if (writedData != null)
             {
-                manager.CreateAudioStream(writedData.Count, 16, Marshal.UnsafeAddrOfPinnedArrayElement(PluginUtils.GetFormatData(ReferenceData.WaveFormat, IntPtr.Zero, writedData.Count, true), 0));
+                GCHandle formatHandle = GCHandle.Alloc(PluginUtils.GetFormatData(ReferenceData.WaveFormat, IntPtr.Zero, writedData.Count, true), GCHandleType.Pinned);
+                try
+                {
+                    manager.CreateAudioStream(writedData.Count, 16, formatHandle.AddrOfPinnedObject());
+                }
+                finally
+                {
+                    formatHandle.Free();
+                }
                 manager.AddAudioFrame(writedData.ToArray());
             }
             manager.Dispose();
