@@ -101,6 +101,10 @@ namespace syreMex
                 gl.Hint (GLFlags.PolygonSmoothHint, GLFlags.Nicest);
                 gl.Hint (GLFlags.PerspectiveCorrectionHint, GLFlags.Nicest);
             }
+            else
+            {
+                gl.Disable (GLFlags.PolygonSmooth);
+            }
             for (int i = 0; i < panels.Count; i++)
             {
                 if (panels[i].IsSet ())

@@ -11,6 +11,9 @@ namespace syreMex._3DUtils {
 		[DllImport(Dll, EntryPoint = "glEnable")]
 		public static extern void Enable(GLFlags cap);
 
+		[DllImport(Dll, EntryPoint = "glDisable")]
+		public static extern void Disable(GLFlags cap);
+
 		[DllImport(Dll, EntryPoint = "glDepthFunc")]
 		public static extern void DepthFunc(GLFlags func);
 
