@@ -540,7 +540,7 @@ namespace NiVE2
             try
             {
                 SettingManager sm = null;
-                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     BinaryFormatter b = new BinaryFormatter();
                     sm = (SettingManager)b.Deserialize(fs);
@@ -596,6 +596,14 @@ namespace NiVE2
 
             }
             catch (IOException ex)
+            {
+                System.Windows.Forms.MessageBox.Show("設定の読み込みに失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            catch (SerializationException ex)
+            {
+                System.Windows.Forms.MessageBox.Show("設定の読み込みに失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            catch (InvalidCastException ex)
             {
                 System.Windows.Forms.MessageBox.Show("設定の読み込みに失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
