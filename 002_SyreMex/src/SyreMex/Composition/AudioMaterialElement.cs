@@ -128,7 +128,7 @@ namespace syreMex
 				}
 				else
 				{
-					parentGain=100f;
+					parentGain=1f;
 				}
 			}
 			return ((SingleProperty)ExpressionUtils.GetProperty(expProp,"ボリューム:右")).TypeSafeValue/100f*parentGain;
@@ -160,7 +160,7 @@ namespace syreMex
 				}
 				else
 				{
-					parentGain=100f;
+					parentGain=1f;
 				}
 			}
 			return ((SingleProperty)ExpressionUtils.GetProperty(expProp,"ボリューム:左")).TypeSafeValue/100f*parentGain;
