@@ -20,6 +20,7 @@ namespace syreMex
 		private IExpressionTextMaterial material;
 		private List<AnimatorTimeline> animators = new List<AnimatorTimeline>();
 		private int length, position, cursor, split, scale = 1, code;
+		private static readonly Random codeRandom = new Random();
 
 		/// <summary>
 		/// コントロールの高さが変わった時に発生します
@@ -316,10 +317,9 @@ namespace syreMex
 		// 重ならないアニメータのコード
 		private int NewCode()
 		{
-			Random r = new Random();
 			while (true)
 			{
-				int c = r.Next();
+				int c = codeRandom.Next();
 				bool used = false;
 				foreach (AnimatorTimeline a in animators) used |= a.ItemCode == c;
 				if (!used) return c;
