@@ -362,8 +362,17 @@ namespace syreMex.InOut
         /// </summary>
         public void AddAudioFrame(byte[] audio)
         {
-            AviMethods.AVIStreamWrite(audioStream, audioIndex, audio.Length, Marshal.UnsafeAddrOfPinnedArrayElement(audio, 0), audio.Length, 0, 0, 0);
-            audioIndex += audio.Length;
+            int samples = audio.Length / audioStreamInfo.dwSampleSize;
+            GCHandle handle = GCHandle.Alloc(audio, GCHandleType.Pinned);
+            try
+            {
+                AviMethods.AVIStreamWrite(audioStream, audioIndex, samples, handle.AddrOfPinnedObject(), audio.Length, 0, 0, 0);
+            }
+            finally
+            {
+                handle.Free();
+            }
+            audioIndex += samples;
         }
 
         internal BITMAPINFOHEADER GetBITMAPINFOHEADER(int index)
