@@ -231,7 +231,10 @@ namespace NiVE2
             }
             else
             {
-                script.Visible = false;
+                if (script != null)
+                {
+                    script.Visible = false;
+                }
                 this.Height = control.Height;
             }
 
