@@ -794,7 +794,7 @@ namespace syreMex
                     if (Path.GetExtension(args[i]).Equals(".nvp"))
                     {
                         splash.ShowText("プロジェクトの読み込み中...\r\n\r\n" + args[i]);
-                        LoadProject(args[i]);
+                        if (!LoadProject(args[i])) break;
                         プロジェクトの保存SToolStripMenuItem.Enabled = true;
                         別名で保存AToolStripMenuItem.Enabled = true;
                         読み込みIToolStripMenuItem.Enabled = true;
@@ -1660,9 +1660,9 @@ namespace syreMex
                                 filePath = Path.Combine(pw.Path, pw.ProjectName + ".nvp");
                                 history.AddHistory(HistoryFactory.MakeSingle(null).History);
                                 openProject = true;
+                                Changed = false;
                                 State = PresentState.Ready;
                             }
-                            Changed = false;
                             break;
                     }
                 }
@@ -1751,7 +1751,7 @@ namespace syreMex
                             SaveProject();
                             ofd = new OpenFileDialog();
                             ofd.Filter = "プロジェクトファイル(*.nvp)|*.nvp";
-                            if (ofd.ShowDialog() == DialogResult.OK)
+                            if (ofd.ShowDialog() == DialogResult.OK && new ProjectData().Load(ofd.FileName))
                             {
                                 State = PresentState.Closing;
                                 preview.ResetBuffer();
@@ -1773,7 +1773,7 @@ namespace syreMex
                         case DialogResult.No:
                             ofd = new OpenFileDialog();
                             ofd.Filter = "プロジェクトファイル(*.nvp)|*.nvp";
-                            if (ofd.ShowDialog() == DialogResult.OK)
+                            if (ofd.ShowDialog() == DialogResult.OK && new ProjectData().Load(ofd.FileName))
                             {
                                 State = PresentState.Closing;
                                 preview.ResetBuffer();
@@ -1798,7 +1798,7 @@ namespace syreMex
                 {
                     OpenFileDialog ofd = new OpenFileDialog();
                     ofd.Filter = "プロジェクトファイル(*.nvp)|*.nvp";
-                    if (ofd.ShowDialog() == DialogResult.OK)
+                    if (ofd.ShowDialog() == DialogResult.OK && new ProjectData().Load(ofd.FileName))
                     {
                         State = PresentState.Closing;
                         preview.ResetBuffer();
@@ -1886,9 +1886,9 @@ namespace syreMex
                 input.Dispose();
                 foreach (string item in ofd.FileNames)
                 {
+                    input = (IMediaInput)Activator.CreateInstance(t);
                     if (!this.item.Contains(item))
                     {
-                        input = (IMediaInput)Activator.CreateInstance(t);
                         input.Initialize(this);
                         if (input.LoadFile(item))
                         {
