@@ -258,13 +258,16 @@ namespace syreMex
                 if (enableExpression != value)
                 {
                     enableExpression = value;
+                    エクスプレッションを使用するXToolStripMenuItem.Checked = value;
                     if (value)
                     {
+                        this.Controls.Add(expression);
                         expression.Visible = true;
                         extendHeight += expression.Height;
                     }
                     else
                     {
+                        this.Controls.Remove(expression);
                         expression.Visible = false;
                         extendHeight -= expression.Height;
                     }
