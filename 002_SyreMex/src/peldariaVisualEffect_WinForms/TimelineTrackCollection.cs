@@ -1145,7 +1145,7 @@ namespace syreMex
                             var u1 = new Uri(host.ProjectPath.TrimEnd('\\') + "\\");
                             var u2 = new Uri(basePath.TrimEnd('\\') + "\\");
                             var u3 = u2.MakeRelativeUri(new Uri(datas[i].Filename));
-                            var u4 = new Uri(u1, HttpUtility.UrlDecode(u3.ToString()).Replace('/', '\\'));
+                            var u4 = new Uri(u1, Uri.UnescapeDataString(u3.ToString()).Replace('/', '\\'));
                             var s = u4.LocalPath;
                             if (s.Equals(inputs[j].FileName) && datas[i].PluginName.Equals(inputs[j].GetType().FullName))
                             {
@@ -1295,7 +1295,7 @@ namespace syreMex
             track.TimelineEnableChanged += new EventHandler(track_TimelineEnableChanged);
             track.ShyChanged += new EventHandler(track_ShyChanged);
             track.Maximum = max;
-            track.Position = this.hScrollBar1.Value;
+            track.Position = this.hScrollBar1.Value * scale;
             track.CursorPoint = cursorPosition;
             track.SplitterDistance = splitContainer1.SplitterDistance;
             track.TimelineScale = scale;
