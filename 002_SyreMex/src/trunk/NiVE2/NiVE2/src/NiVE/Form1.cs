@@ -537,7 +537,9 @@ namespace NiVE2 {
             timer1.Stop();
             project = new Project();
             item.Project = project;
-            automationManager.Project = project;
+            if (automationManager != null) {
+                automationManager.Project = project;
+            }
             project.RequestFindFile += project_RequestFindFile;
             if (SettingManager.Manager.AutoBackup) {
                 timer1.Start();
