@@ -716,7 +716,7 @@ namespace syreMex
                                     {
                                         Uri baseFile = new Uri(host.ProjectPath.TrimEnd('\\') + "\\");
                                         Uri projPath = new Uri(basePath.TrimEnd('\\') + "\\");
-                                        file = new Uri(baseFile, HttpUtility.UrlDecode(projPath.MakeRelativeUri(new Uri(data[i].Filename)).ToString()).Replace('/', '\\')).LocalPath;
+                                        file = new Uri(baseFile, Uri.UnescapeDataString(projPath.MakeRelativeUri(new Uri(data[i].Filename)).ToString()).Replace('/', '\\')).LocalPath;
                                     }
                                     catch
                                     {
@@ -749,7 +749,7 @@ namespace syreMex
                                                     {
                                                         Uri baseFile = new Uri(host.ProjectPath.TrimEnd('\\') + "\\");
                                                         Uri projPath = new Uri(basePath.TrimEnd('\\') + "\\");
-                                                        file = new Uri(baseFile, HttpUtility.UrlDecode(projPath.MakeRelativeUri(new Uri(file)).ToString()).Replace('/', '\\')).LocalPath;
+                                                        file = new Uri(baseFile, Uri.UnescapeDataString(projPath.MakeRelativeUri(new Uri(file)).ToString()).Replace('/', '\\')).LocalPath;
                                                         if (File.Exists(file))
                                                         {
                                                             f = true;
@@ -777,7 +777,7 @@ namespace syreMex
                                                         {
                                                             Uri baseFile = new Uri(host.ProjectPath.TrimEnd('\\') + "\\");
                                                             Uri projPath = new Uri(basePath.TrimEnd('\\') + "\\");
-                                                            file = new Uri(baseFile, HttpUtility.UrlDecode(projPath.MakeRelativeUri(new Uri(file)).ToString()).Replace('/', '\\')).LocalPath;
+                                                            file = new Uri(baseFile, Uri.UnescapeDataString(projPath.MakeRelativeUri(new Uri(file)).ToString()).Replace('/', '\\')).LocalPath;
                                                             if (File.Exists(file))
                                                             {
                                                                 f = true;
