@@ -885,7 +885,7 @@ namespace NiVE2
         {
             try
             {
-                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     BinaryFormatter b = new BinaryFormatter();
                     ShortcutKeySetting skSetting = (ShortcutKeySetting)b.Deserialize(fs);
