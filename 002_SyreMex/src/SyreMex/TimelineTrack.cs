@@ -30,6 +30,7 @@ namespace syreMex
 		MediaInfo info;
 		MaterialTimeline material;
 		List<EffectTimeline> effects = new List<EffectTimeline>();
+		static readonly Random codeRandom = new Random();
 
 		// 編集した値(タイムライン上のフレーム。終了位置は含まない)
 		int duration, start, end, mediaPosition;
@@ -616,10 +617,9 @@ namespace syreMex
 
 		int NewEffectCode()
 		{
-			Random r = new Random();
 			while (true)
 			{
-				int c = r.Next();
+				int c = codeRandom.Next();
 				bool used = false;
 				for (int i = 0; i < effects.Count; i++) used |= effects[i].ItemCode == c;
 				if (!used) return c;
