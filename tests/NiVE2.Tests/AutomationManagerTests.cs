@@ -66,6 +66,13 @@ namespace NiVE2.Tests
             states.Add(State(composition.Composition));
             ILayer second = m.DivideLayer(layer, 2.5);
             states.Add(State(composition.Composition));
+            // アウト点より後ろでは分けない
+            Assert.Empty(m.DivideLayer(new ILayer[] { layer }, 3.0));
+            states.Add(State(composition.Composition));
+            // 親を設定した時間は、最初の適用でもやり直しと同じ
+            m.ChangeParent(second, layer, 1.0);
+            Assert.Equal(1.0, ((ILayerProperty)second).ParentMatrixSetTime);
+            states.Add(State(composition.Composition));
             IEffect effect = m.AddEffect(layer, typeof(TestEffect));
             states.Add(State(composition.Composition));
             m.PasteEffect(second, m.CopyEffect(effect));

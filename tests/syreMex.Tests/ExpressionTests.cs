@@ -66,6 +66,9 @@ namespace syreMex.Tests
             ExpressionException e = Assert.Throws<ExpressionException>(() => Render(control, -1));
             Assert.IsType<ArgumentException>(e.Exception);
             Assert.Equal(255, Render(control, 2).GetPixel(1, 1).A);
+
+            // 始点と終点が同じフレームなら、その値は終点の値
+            Assert.Equal(5f, ExpressionUtils.Ease(2, 1f, 2, 5f, 2, 2.0));
         }
 
         [Fact]
