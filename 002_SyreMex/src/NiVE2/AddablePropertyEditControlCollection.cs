@@ -291,13 +291,13 @@ namespace NiVE2 {
                 int top = y + this.restHeight;
                 for (int i = 0; i < this.controls.Count; i++) {
                     if (this.controls[i].Visible) {
-                        int buttom = top + this.controls[i].Height;
+                        int bottom = top + this.controls[i].Height;
 
-                        if (top < parent.Height && buttom > 0 || this.controls[i].ForceRendering) {
+                        if (top < parent.Height && bottom > 0 || this.controls[i].ForceRendering) {
                             this.controls[i].RenderControl(g, top, parent);
                         }
 
-                        top = buttom;
+                        top = bottom;
                     }
                 }
             }
@@ -311,15 +311,15 @@ namespace NiVE2 {
                 int top = 0;
                 PropertyEditControlCollection find = null;
                 for (int i = 0; i < this.controls.Count; i++) {
-                    int buttom = top + this.controls[i].Height;
+                    int bottom = top + this.controls[i].Height;
 
-                    if (relTop > top && buttom > relTop && this.controls[i].FireMouseEvent) {
+                    if (relTop > top && bottom > relTop && this.controls[i].FireMouseEvent) {
                         find = this.controls[i];
                         relTop -= top;
 
                         break;
                     }
-                    top = buttom;
+                    top = bottom;
                 }
 
                 if (find != this.prevEventControl) {
@@ -347,15 +347,15 @@ namespace NiVE2 {
                 } else {
                     PropertyEditControlCollection find = null;
                     for (int i = 0; i < this.controls.Count; i++) {
-                        int buttom = top + this.controls[i].Height;
+                        int bottom = top + this.controls[i].Height;
 
-                        if (absTop > top && buttom > absTop && this.controls[i].FireMouseEvent) {
+                        if (absTop > top && bottom > absTop && this.controls[i].FireMouseEvent) {
                             find = this.controls[i];
                             absTop -= top;
 
                             break;
                         }
-                        top = buttom;
+                        top = bottom;
                     }
 
                     if (find != this.prevEventControl) {
@@ -384,15 +384,15 @@ namespace NiVE2 {
                 } else {
                     PropertyEditControlCollection find = null;
                     for (int i = 0; i < this.controls.Count; i++) {
-                        int buttom = top + this.controls[i].Height;
+                        int bottom = top + this.controls[i].Height;
 
-                        if (absTop > top && buttom > absTop && this.controls[i].FireMouseEvent) {
+                        if (absTop > top && bottom > absTop && this.controls[i].FireMouseEvent) {
                             find = this.controls[i];
                             absTop -= top;
 
                             break;
                         }
-                        top = buttom;
+                        top = bottom;
                     }
 
                     if (find != this.prevEventControl) {
@@ -413,15 +413,15 @@ namespace NiVE2 {
                 int top = 0;
                 PropertyEditControlCollection find = null;
                 for (int i = 0; i < this.controls.Count; i++) {
-                    int buttom = top + this.controls[i].Height;
+                    int bottom = top + this.controls[i].Height;
 
-                    if (relTop > top && buttom > relTop && this.controls[i].FireMouseEvent) {
+                    if (relTop > top && bottom > relTop && this.controls[i].FireMouseEvent) {
                         find = this.controls[i];
                         relTop -= top;
 
                         break;
                     }
-                    top = buttom;
+                    top = bottom;
                 }
 
                 if (find != null) {

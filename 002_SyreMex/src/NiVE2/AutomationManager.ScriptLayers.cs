@@ -144,7 +144,7 @@ namespace NiVE2
         /// <returns>ペーストしたレイヤー。</returns>
         public ILayer[] PasteLayer(IComposition composition, LayerData[] data)
         {
-            return this.ToILyaer(this.PasteLayerProperty((ICompositionProperty)composition, data));
+            return this.ToILayer(this.PasteLayerProperty((ICompositionProperty)composition, data));
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace NiVE2
         /// <returns>切り分けた名一個めのレイヤー。</returns>
         public ILayer[] DivideLayer(ILayer[] layer, double divideTime)
         {
-            return this.ToILyaer(this.DivideLayer(this.ToILayerProperty(layer),divideTime));
+            return this.ToILayer(this.DivideLayer(this.ToILayerProperty(layer),divideTime));
         }
 
         /// <summary>
@@ -447,7 +447,7 @@ namespace NiVE2
             return id;
         }
 
-        ILayer[] ToILyaer(ILayerProperty[] layer)
+        ILayer[] ToILayer(ILayerProperty[] layer)
         {
             var lyr = new ILayer[layer.Length];
             for (int c = 0; c < layer.Length; c++)

@@ -1868,7 +1868,7 @@ namespace NiVE2
             {
                 if (this.lastShowMenuControl.Selected)
                 {
-                    CopyData data = this.CopyEffecct();
+                    CopyData data = this.CopyEffect();
                     Clipboard.SetData(DataFormats.Serializable, data);
                 }
                 else
@@ -2104,7 +2104,7 @@ namespace NiVE2
             }
         }
 
-        public CopyData CopyEffecct()
+        public CopyData CopyEffect()
         {
             EffectControl[] controls = this.turnChangeablePanel1.GetSelected<EffectControl>();
             if (controls.Length > 0)

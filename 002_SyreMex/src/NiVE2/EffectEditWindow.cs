@@ -243,7 +243,7 @@ namespace NiVE2
 				}
 				else
 				{
-					return this.effectCollection.CopyEffecct();
+					return this.effectCollection.CopyEffect();
 				}
 			}
 			return null;

@@ -182,7 +182,7 @@ namespace NiVE2 {
             item.AddLayer += item_AddLayer;
             item.AddTab += item_AddTab;
             item.RemoveTab += item_RemoveTab;
-            item.ChangeRecentinputFile += item_ChangeRecentinputFile;
+            item.ChangeRecentInputFile += item_ChangeRecentInputFile;
             history.DoHistory += history_DoHistory;
             preview.StartCacheRam += preview_StartCacheRam;
             preview.EndCacheRam += preview_EndCacheRam;
@@ -494,7 +494,7 @@ namespace NiVE2 {
             やり直しRToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.Redo];
             オートメーションMToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.Automation];
             次のフレームNToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.NextFrame];
-            前のフレームBToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.PreviousvFrame];
+            前のフレームBToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.PreviousFrame];
             最初のフレームFToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.GotoFirstFrame];
             最後のフレームEToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.GotoLastFrame];
             再生PToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.PlayAndStop];
@@ -1103,7 +1103,7 @@ namespace NiVE2 {
             }
         }
 
-        private void item_ChangeRecentinputFile(object sender, EventArgs e) {
+        private void item_ChangeRecentInputFile(object sender, EventArgs e) {
             RefreshRecentInputFile();
         }
 
@@ -1274,7 +1274,7 @@ namespace NiVE2 {
 
         private void レンダーキューQToolStripMenuItem_Click(object sender, EventArgs e) {
             if (レンダーキューQToolStripMenuItem.Checked) {
-                timeline.AddRenderQuqueTab(project, renderQueue, Handle);
+                timeline.AddRenderQueueTab(project, renderQueue, Handle);
             } else {
                 timeline.RemoveRenderQueueTab();
             }
@@ -1601,7 +1601,7 @@ namespace NiVE2 {
 
         private void 前のフレームBToolStripMenuItem_Click(object sender, EventArgs e) {
             if (preview.Composition != null) {
-                preview.PreviousvFrame();
+                preview.PreviousFrame();
             }
         }
 
@@ -1859,7 +1859,7 @@ namespace NiVE2 {
                 if (!レンダーキューQToolStripMenuItem.Checked) {
                     レンダーキューQToolStripMenuItem.PerformClick();
                 } else {
-                    timeline.AddRenderQuqueTab(project, renderQueue, IntPtr.Zero);
+                    timeline.AddRenderQueueTab(project, renderQueue, IntPtr.Zero);
                 }
             } else {
                 MessageBox.Show("レンダリングの対象となるコンポジションがありません", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -432,7 +432,7 @@ namespace NiVE2
 		public event EventHandler<HaveValueEventArgs<Type[]>> AddEffect;
 		public event EventHandler<HaveValueEventArgs<ICompositionProperty>> AddTab;
 		public event EventHandler<HaveValueEventArgs<ICompositionProperty[]>> RemoveTab;
-		public event EventHandler ChangeRecentinputFile;
+		public event EventHandler ChangeRecentInputFile;
 		#endregion
 
 		#region プロパティ
@@ -537,7 +537,7 @@ namespace NiVE2
 						if (this.GetChildLoadFile(plugin, dir, f.FileNames).Length > 0)
 						{
 							SettingManager.Manager.AddRecentInputFile(f.FileName, plugin.FullName);
-							this.OnChangeRecentinputFile();
+							this.OnChangeRecentInputFile();
 							this.RefreshRecentInputFile();
 						}
 					}
@@ -1289,9 +1289,9 @@ namespace NiVE2
 		{
 			if (RemoveTab != null) RemoveTab(this, e);
 		}
-		private void OnChangeRecentinputFile()
+		private void OnChangeRecentInputFile()
 		{
-			if (ChangeRecentinputFile != null) ChangeRecentinputFile(this, EventArgs.Empty);
+			if (ChangeRecentInputFile != null) ChangeRecentInputFile(this, EventArgs.Empty);
 		}
 		#endregion
 
@@ -1384,14 +1384,14 @@ namespace NiVE2
 				SettingManager.Manager.RecentInputFile.Remove(recent);
 			}
 			this.RefreshRecentInputFile();
-			this.OnChangeRecentinputFile();
+			this.OnChangeRecentInputFile();
 		}
 
 		private void itemPanel1_ClearRecentInputFileRequest(object sender, EventArgs e)
 		{
 			SettingManager.Manager.RecentInputFile.Clear();
 			this.RefreshRecentInputFile();
-			this.OnChangeRecentinputFile();
+			this.OnChangeRecentInputFile();
 		}
 
 		private void listView_ColumnClick(object sender, ColumnClickEventArgs e)
@@ -1475,7 +1475,7 @@ namespace NiVE2
 		{
 			SettingManager.Manager.RecentInputFile.Clear();
 			this.RefreshRecentInputFile();
-			this.OnChangeRecentinputFile();
+			this.OnChangeRecentInputFile();
 		}
 
 		private void inputMenu_Click(object sender, EventArgs e)
@@ -1505,7 +1505,7 @@ namespace NiVE2
 				SettingManager.Manager.RecentInputFile.Remove(recent);
 			}
 			this.RefreshRecentInputFile();
-			this.OnChangeRecentinputFile();
+			this.OnChangeRecentInputFile();
 		}
 		#endregion
 	}

@@ -516,7 +516,7 @@ namespace NiVE2
 			}
 		}
 
-		public void PreviousvFrame()
+		public void PreviousFrame()
 		{
 			if (button2.Enabled)
 			{

@@ -812,7 +812,7 @@ namespace NiVE2
         public static readonly string Redo = "やり直し";
         public static readonly string Automation = "オートメーション";
         public static readonly string NextFrame = "次のフレーム";
-        public static readonly string PreviousvFrame = "前のフレーム";
+        public static readonly string PreviousFrame = "前のフレーム";
         public static readonly string GotoFirstFrame = "最初のフレーム";
         public static readonly string GotoLastFrame = "最後のフレーム";
         public static readonly string PlayAndStop = "再生/停止";
@@ -855,7 +855,7 @@ namespace NiVE2
             this.ShortcutKeys.Add(Redo, Keys.Y | Keys.Control);
             this.ShortcutKeys.Add(Automation, Keys.M | Keys.Control);
             this.ShortcutKeys.Add(NextFrame, Keys.RButton | Keys.Space | Keys.Control);
-            this.ShortcutKeys.Add(PreviousvFrame, Keys.LButton | Keys.Space | Keys.Control);
+            this.ShortcutKeys.Add(PreviousFrame, Keys.LButton | Keys.Space | Keys.Control);
             this.ShortcutKeys.Add(GotoFirstFrame, Keys.MButton | Keys.Space | Keys.Control);
             this.ShortcutKeys.Add(GotoLastFrame, Keys.LButton | Keys.RButton | Keys.Space | Keys.Control);
             this.ShortcutKeys.Add(PlayAndStop, Keys.Space | Keys.Control);

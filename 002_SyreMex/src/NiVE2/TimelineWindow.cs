@@ -217,7 +217,7 @@ namespace NiVE2
         /// <param name="project">書き出すコンポジションのあるプロジェクト</param>
         /// <param name="queue">レンダーキュー</param>
         /// <param name="owner">レンダーキューのダイアログの親ウィンドウ (IntPtr.Zero の場合はそのまま)</param>
-        public void AddRenderQuqueTab(Project project, RenderQueue queue, IntPtr owner)
+        public void AddRenderQueueTab(Project project, RenderQueue queue, IntPtr owner)
         {
             if (renderQueueTab == null)
             {

@@ -1545,7 +1545,7 @@ namespace syreMex
         #region PreviewWindow
         private void preview_ChangeFrame(object sender, FrameChangeEventArgs e)
         {
-            if (e.RequerImage)
+            if (e.RequireImage)
             {
                 preview.FrameImage = timeline.GetImage(e.Index, true);
             }
@@ -2113,10 +2113,10 @@ namespace syreMex
                 double d1 = rate;
                 int i1 = time;
                 IHistory[] ihs = SetProject(pw.ProjectSize, pw.FrameRate, pw.Time, projectPath, projectName, false, false);
-                history.AddHistory(HistoryFactory.MakeDual(new History.Action<Size, double, int, IHistory[]>((size, frameRate, projectTime, historys) =>
+                history.AddHistory(HistoryFactory.MakeDual(new History.Action<Size, double, int, IHistory[]>((size, frameRate, projectTime, histories) =>
                 {
                     SetProject(size, frameRate, projectTime, projectPath, projectName, false, true);
-                    for (int i = 0; i < historys.Length; i++) historys[i].Undo();
+                    for (int i = 0; i < histories.Length; i++) histories[i].Undo();
                 }), new History.Func<Size, double, int, string, string, bool, bool, IHistory[]>(SetProject), new object[] { s1, d1, i1, ihs }, new object[] { projectSize, rate, time, projectPath, projectName, false, true }).History);
                 Changed = true;
                 if (always) preview.Frame = preview.Frame;

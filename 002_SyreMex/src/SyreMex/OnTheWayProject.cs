@@ -91,10 +91,10 @@ namespace syreMex
         private int frame;
         private bool req;
 
-        public FrameChangeEventArgs(int index,bool requerImage)
+        public FrameChangeEventArgs(int index,bool requireImage)
         {
             frame = index;
-            req = requerImage;
+            req = requireImage;
         }
 
         public int Index
@@ -102,7 +102,7 @@ namespace syreMex
             get { return frame; }
         }
 
-        public bool RequerImage
+        public bool RequireImage
         {
             get { return req; }
         }

@@ -13,7 +13,7 @@ namespace syreMex
 	class PreviewWindow : Form
 	{
 		/// <summary>
-		/// フレームが変わったときに呼び出されます。RequerImage が true なら FrameImage に画像を設定して下さい
+		/// フレームが変わったときに呼び出されます。RequireImage が true なら FrameImage に画像を設定して下さい
 		/// </summary>
 		public event EventHandler<FrameChangeEventArgs> ChangeFrame;
 		/// <summary>

@@ -259,7 +259,7 @@ namespace syreMex
 		{
 			PreLoadProperty(frame);
 			SetExpressionProperty();
-			if (!ChackIndex()) return null;
+			if (!CheckIndex()) return null;
 			if (effect) return GetProcessedImage(frame);
 			return new AnchorImage(input.GetFrame(MediaIndex(frame)), new PointF());
 		}
@@ -909,7 +909,7 @@ namespace syreMex
 		/// <summary>
 		/// 読み込んだフレームがトラックの範囲(開始位置から終了位置の手前まで)にあるかどうかを調べます
 		/// </summary>
-		public bool ChackIndex()
+		public bool CheckIndex()
 		{
 			return expStart <= index && index < expEnd;
 		}
@@ -947,7 +947,7 @@ namespace syreMex
 		// 読み込んだフレームの音声(範囲外は1フレーム分の無音)
 		byte[] FrameAudio()
 		{
-			byte[] audio = ChackIndex() ? input.GetFrameAudio(MediaIndex(index)) : null;
+			byte[] audio = CheckIndex() ? input.GetFrameAudio(MediaIndex(index)) : null;
 			if (audio == null) audio = PluginUtils.TrimAudio(new byte[0], index, ReferenceData.WaveFormat, host.ProjectFrameRate);
 			return audio;
 		}

@@ -962,7 +962,7 @@ namespace syreMex
                     {
                         if ((track.Info.Type & MediaType.Audio) != MediaType.Audio)
                         {
-                            if (track.ChackIndex())
+                            if (track.CheckIndex())
                             {
                                 if ((track.Info.Type & MediaType.Camera) != MediaType.Camera)
                                 {
@@ -1345,18 +1345,18 @@ namespace syreMex
             }
             if (hist.Count > 0)
             {
-                Action<IHistory[]> h1 = (hista) =>
+                Action<IHistory[]> h1 = (histories) =>
                 {
-                    for (int j = 0; j < hista.Length; j++)
+                    for (int j = 0; j < histories.Length; j++)
                     {
-                        hista[j].Undo();
+                        histories[j].Undo();
                     }
                 };
-                Action<IHistory[]> h2 = (hista) =>
+                Action<IHistory[]> h2 = (histories) =>
                 {
-                    for (int j = 0; j < hista.Length; j++)
+                    for (int j = 0; j < histories.Length; j++)
                     {
-                        hista[j].Redo();
+                        histories[j].Redo();
                     }
                 };
                 OnHistoryRequest(this, HistoryFactory.MakeDual(h1, h2, new object[] { hist.ToArray() }, new object[] { hist.ToArray() }, HistoryType.Timeline_ParentRemove));

@@ -125,9 +125,9 @@ namespace syreMex.InOut
             loaded = LoadAvi(fileName);
         }
 
-        internal AviManager(string filename, double framerate, double scale, Size size, int colorDeepth)
+        internal AviManager(string filename, double framerate, double scale, Size size, int colorDepth)
         {
-            this.cdepth = colorDeepth;
+            this.cdepth = colorDepth;
 
             AviMethods.AVIFileOpen(ref aviFile, filename, (uint)0x00001000, IntPtr.Zero);
 
@@ -144,7 +144,7 @@ namespace syreMex.InOut
             aviStreamInfo.dwStart = 0;
             aviStreamInfo.dwLength = 0;
             aviStreamInfo.dwInitialFrames = 0;
-            aviStreamInfo.dwSuggestedBufferSize = size.Height * size.Width * colorDeepth;
+            aviStreamInfo.dwSuggestedBufferSize = size.Height * size.Width * colorDepth;
             aviStreamInfo.dwQuality = -1;
             aviStreamInfo.dwSampleSize = 0;
             aviStreamInfo.rcFrame.top = 0;

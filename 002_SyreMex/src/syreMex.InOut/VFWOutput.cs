@@ -18,7 +18,7 @@ namespace syreMex.InOut
         syreMex.Plugin.Interface.IHost ho;
         AviManager manager = null;
         bool notSuccess = false;
-        List<byte> writedData = null;
+        List<byte> writtenAudio = null;
         bool downmix = false;
 		public VFWOutput()
 		{
@@ -132,27 +132,27 @@ namespace syreMex.InOut
 
         public void AddFrameAudio(byte[] audio)
         {
-            if (writedData == null)
+            if (writtenAudio == null)
             {
-                writedData = new List<byte>();
+                writtenAudio = new List<byte>();
             }
-            writedData.AddRange(audio);
+            writtenAudio.AddRange(audio);
         }
 
         public void Close()
         {
-            if (writedData != null)
+            if (writtenAudio != null)
             {
-                GCHandle formatHandle = GCHandle.Alloc(PluginUtils.GetFormatData(ReferenceData.WaveFormat, IntPtr.Zero, writedData.Count, true), GCHandleType.Pinned);
+                GCHandle formatHandle = GCHandle.Alloc(PluginUtils.GetFormatData(ReferenceData.WaveFormat, IntPtr.Zero, writtenAudio.Count, true), GCHandleType.Pinned);
                 try
                 {
-                    manager.CreateAudioStream(writedData.Count, 16, formatHandle.AddrOfPinnedObject());
+                    manager.CreateAudioStream(writtenAudio.Count, 16, formatHandle.AddrOfPinnedObject());
                 }
                 finally
                 {
                     formatHandle.Free();
                 }
-                manager.AddAudioFrame(writedData.ToArray());
+                manager.AddAudioFrame(writtenAudio.ToArray());
             }
             manager.Dispose();
             if (notSuccess)

@@ -314,7 +314,7 @@ namespace syreMex.Expression
         {
             if (oct < 0 || oct > 100) throw new ArgumentException("octの値が異常です");
 
-            PerlinNoize p = new PerlinNoize(seed);
+            PerlinNoise p = new PerlinNoise(seed);
             return (int)Math.Round(
                 p.Turbulence((new Random(seed).Next(360) + 1) * 0.1f, oct) * amp, 0, MidpointRounding.ToEven
             ) + value;
@@ -334,7 +334,7 @@ namespace syreMex.Expression
             if (oct < 0 || oct > 100) throw new ArgumentException("octの値が異常です");
             if (x < 0 || x > 360) throw new ArgumentException("xの値が異常です");
 
-            PerlinNoize p = new PerlinNoize(seed);
+            PerlinNoise p = new PerlinNoise(seed);
             return (int)Math.Round(p.Turbulence((x + 1) * 0.1f, oct) * amp, 0, MidpointRounding.ToEven) + value;
         }
 
@@ -350,7 +350,7 @@ namespace syreMex.Expression
         {
             if (oct < 0 || oct > 100) throw new ArgumentException("octの値が異常です");
 
-            PerlinNoize p = new PerlinNoize(seed);
+            PerlinNoise p = new PerlinNoise(seed);
             return p.Turbulence((new Random(seed).Next(360) + 1) * 0.1f, oct) * amp + value;
         }
 
@@ -368,7 +368,7 @@ namespace syreMex.Expression
             if (oct < 0 || oct > 100) throw new ArgumentException("octの値が異常です");
             if (x < 0 || x > 360) throw new ArgumentException("xの値が異常です");
 
-            PerlinNoize p = new PerlinNoize(seed);
+            PerlinNoise p = new PerlinNoise(seed);
             return p.Turbulence((x + 1) * 0.1f, oct) * amp + value;
         }
 
@@ -384,7 +384,7 @@ namespace syreMex.Expression
         {
             if (oct < 0 || oct > 100) throw new ArgumentException("octの値が異常です");
 
-            PerlinNoize p = new PerlinNoize(seed);
+            PerlinNoise p = new PerlinNoise(seed);
             return p.Turbulence((new Random(seed).Next(360) + 1) * 0.1f, oct) * amp + value;
         }
 
@@ -402,7 +402,7 @@ namespace syreMex.Expression
             if (oct < 0 || oct > 100) throw new ArgumentException("octの値が異常です");
             if (x < 0 || x > 360) throw new ArgumentException("xの値が異常です");
 
-            PerlinNoize p = new PerlinNoize(seed);
+            PerlinNoise p = new PerlinNoise(seed);
             return p.Turbulence((x + 1) * 0.1f, oct) * amp + value;
         }
 
@@ -579,7 +579,7 @@ namespace syreMex.Expression
     /// <summary>
     /// Perlin Noiseを生成するクラスです
     /// </summary>
-    internal class PerlinNoize
+    internal class PerlinNoise
     {
         private int[] p = new int[514];
         private float[] g = new float[514];
@@ -588,7 +588,7 @@ namespace syreMex.Expression
         /// Perlin Noiseのクラスを初期化します
         /// </summary>
         /// <param name="seed">シード値</param>
-        public PerlinNoize(int seed)
+        public PerlinNoise(int seed)
         {
             Random r = new Random(seed);
             for (int i = 0; i < 256; i++)
@@ -611,11 +611,11 @@ namespace syreMex.Expression
         }
 
         /// <summary>
-        /// Perlin Noizeを生成します
+        /// Perlin Noiseを生成します
         /// </summary>
         /// <param name="arg">引数</param>
-        /// <returns>生成したPerlin Noize値</returns>
-        private float GenerateNoize(float arg)
+        /// <returns>生成したPerlin Noise値</returns>
+        private float GenerateNoise(float arg)
         {
             float v = arg + 4096;
             int iv = (int)v & 255;
@@ -626,11 +626,11 @@ namespace syreMex.Expression
         }
 
         /// <summary>
-        /// Perlin Noizeを生成します
+        /// Perlin Noiseを生成します
         /// </summary>
         /// <param name="x">Perlin Noiseの基準値</param>
         /// <param name="oct">オクターブ</param>
-        /// <returns>Perlin Noize</returns>
+        /// <returns>Perlin Noise</returns>
         public float Turbulence(float x, int oct)
         {
             float p = x;
@@ -638,7 +638,7 @@ namespace syreMex.Expression
             float v = 0;
             for (int i = 0; i < oct; i++)
             {
-                float n = GenerateNoize(p);
+                float n = GenerateNoise(p);
                 v += f * n;
                 f *= 0.5f;
                 p *= 2;

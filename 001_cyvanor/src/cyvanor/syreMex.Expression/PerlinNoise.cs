@@ -36,7 +36,7 @@ namespace syreMex.Expression
             }
         }
 
-        private float GenerateNoize(float arg)
+        private float GenerateNoise(float arg)
         {
             float value;
             float t = arg + 4096.0f;
@@ -63,7 +63,7 @@ namespace syreMex.Expression
 
             for (i = 0; i < oct; i++)
             {
-                float val = GenerateNoize(arg);
+                float val = GenerateNoise(arg);
                 sum += fscale * val;
                 fscale *= 0.5f;
                 arg *= 2;
