@@ -18,13 +18,13 @@ namespace NiVE2.CodeDom.Expression
         /// </summary>
         /// <param name="mainCode">メインのコード</param>
         /// <param name="method">メソッド・フィールドのコード</param>
-        /// <param name="useNamespase">使う名前空間 (改行区切り)</param>
+        /// <param name="useNamespace">使う名前空間 (改行区切り)</param>
         /// <param name="referenceAssembly">参照するアセンブリ (改行区切り)</param>
-        public ExpressionData(string mainCode, string method, string useNamespase, string referenceAssembly)
+        public ExpressionData(string mainCode, string method, string useNamespace, string referenceAssembly)
         {
             this.mainCode = mainCode;
             this.method = method;
-            this.useNamespase = useNamespase;
+            this.useNamespase = useNamespace;
             this.referenceAssembly = referenceAssembly;
         }
 
@@ -47,7 +47,7 @@ namespace NiVE2.CodeDom.Expression
         /// <summary>
         /// 使う名前空間 (改行区切り) を取得します
         /// </summary>
-        public string UseNamespase
+        public string UseNamespace
         {
             get { return useNamespase; }
         }

@@ -34,7 +34,7 @@ namespace NiVE2.Data
 
         private string mainCode = "";
         private string method = "";
-        private string useNamespase = "";
+        private string useNamespace = "";
         private string referenceAssembly = "";
 
         private ExpressionBase instance;
@@ -67,10 +67,10 @@ namespace NiVE2.Data
         /// <summary>
         /// 使う名前空間 (using なし、改行区切り) を取得または設定します
         /// </summary>
-        public string UseNamespase
+        public string UseNamespace
         {
-            get { return useNamespase; }
-            set { useNamespase = value; }
+            get { return useNamespace; }
+            set { useNamespace = value; }
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace NiVE2.Data
 
             string name = AssemblyGenerator.GenerateName();
             StringBuilder source = new StringBuilder();
-            foreach (string line in Lines(BaseUseNamespace + "\n" + useNamespase))
+            foreach (string line in Lines(BaseUseNamespace + "\n" + useNamespace))
             {
                 source.AppendLine("using " + line + ";");
             }
@@ -184,7 +184,7 @@ namespace NiVE2.Data
         /// </summary>
         public ExpressionData SaveData()
         {
-            return new ExpressionData(mainCode, method, useNamespase, referenceAssembly);
+            return new ExpressionData(mainCode, method, useNamespace, referenceAssembly);
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace NiVE2.Data
         {
             mainCode = data.MainCode;
             method = data.Method;
-            useNamespase = data.UseNamespase;
+            useNamespace = data.UseNamespace;
             referenceAssembly = data.ReferenceAssembly;
             if (compile)
             {

@@ -236,7 +236,7 @@ namespace NiVE2
                 case ExpressionShowType.Using:
                     g.DrawString( "デフォルト\r\n" + Expression.BaseUseNamespace, this.Font, SystemBrushes.ControlText,
                                   new RectangleF( 3, y + 5, parent.Width * .5f - 7, Height - 9 ), expressionFormat );
-                    g.DrawString( "名前空間(usingなし、改行区切り)\r\n" + exp.UseNamespase, this.Font, SystemBrushes.ControlText,
+                    g.DrawString( "名前空間(usingなし、改行区切り)\r\n" + exp.UseNamespace, this.Font, SystemBrushes.ControlText,
                                   new RectangleF( parent.Width * .5f, y + 5, parent.Width * .5f - 11, Height - 9 ), expressionFormat );
                     g.DrawRectangle( SystemPens.ControlDark, new Rectangle( 1, y + 1, ( parent.Width >> 1 ) - 8, this.Height - 6 ) );
                     g.DrawRectangle( SystemPens.ControlDark, new Rectangle( ( parent.Width >> 1 ) - 4, y + 1, ( parent.Width >> 1 ) - 9, this.Height - 6 ) );
@@ -290,7 +290,7 @@ namespace NiVE2
                             textBox.Text = exp.Method;
                             break;
                         case ExpressionShowType.Using:
-                            textBox.Text = exp.UseNamespase;
+                            textBox.Text = exp.UseNamespace;
                             break;
                         case ExpressionShowType.Reference:
                             textBox.Text = exp.ReferenceAssembly;
@@ -666,11 +666,11 @@ namespace NiVE2
                 }
                 break;
             case ExpressionShowType.Using:
-                if ( !text.Equals( exp.UseNamespase ) ) {
-                    prev = exp.UseNamespase;
-                    exp.UseNamespase = text;
+                if ( !text.Equals( exp.UseNamespace ) ) {
+                    prev = exp.UseNamespace;
+                    exp.UseNamespace = text;
                     NiVE2.Utils.Action<Expression, IExpressionItem, int, string> usingChanger = ( expression, item, compositionCode, code ) => {
-                        expression.UseNamespase = code;
+                        expression.UseNamespace = code;
                         ExecuteCompile( expression, item, compositionCode );
                     };
                     h = HistoryFactory.MakeSingle( usingChanger,
@@ -856,7 +856,7 @@ namespace NiVE2
                             if ( c != null ) {
                                 main = c.MainCode;
                                 method = c.Method;
-                                u = c.UseNamespase;
+                                u = c.UseNamespace;
                                 r = c.ReferenceAssembly;
                             } else {
                                 MessageBox.Show( "エクスプレッションコードの読み込みに失敗しました",
@@ -892,12 +892,12 @@ namespace NiVE2
                     }
 
                     if ( !main.Equals( exp.MainCode ) || !method.Equals( exp.Method ) ||
-                         !u.Equals( exp.UseNamespase ) || !r.Equals( exp.ReferenceAssembly ) ) {
+                         !u.Equals( exp.UseNamespace ) || !r.Equals( exp.ReferenceAssembly ) ) {
                         ExpressionData pd = exp.SaveData();
 
                         exp.MainCode = main;
                         exp.Method = method;
-                        exp.UseNamespase = u;
+                        exp.UseNamespace = u;
                         exp.ReferenceAssembly = r;
 
                         error = false;
@@ -938,7 +938,7 @@ namespace NiVE2
                             f.WriteLine( methodCodeBlock );
                             f.WriteLine( exp.Method );
                             f.WriteLine( usingNamespaceBlock );
-                            f.WriteLine( exp.UseNamespase );
+                            f.WriteLine( exp.UseNamespace );
                             f.WriteLine( referenceBlock );
                             f.WriteLine( exp.ReferenceAssembly );
                         }
