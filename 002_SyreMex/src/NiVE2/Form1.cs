@@ -502,7 +502,7 @@ namespace NiVE2 {
             コンポジションの設定CToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.SettingComposition];
             レンダラの設定RToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.SettingRenderer];
             環境設定EToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.SettingEnvironment];
-            信頼済みアセンブリリストの編集RToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.ExpressionAssemblyList];
+            信頼済みアセンブリリストの編集RToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.TrustAssemblyList];
             ショートカットキーの設定KToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.SettingShortcutKey];
             テキストTToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.AddText];
             シェイプSToolStripMenuItem.ShortcutKeys = setting.ShortcutKeys[ShortcutKeySetting.AddShape];

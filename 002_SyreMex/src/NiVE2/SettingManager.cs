@@ -820,7 +820,7 @@ namespace NiVE2
         public static readonly string SettingComposition = "コンポジションの設定";
         public static readonly string SettingRenderer = "レンダラの設定";
         public static readonly string SettingEnvironment = "環境設定";
-        public static readonly string ExpressionAssemblyList = "信頼済みアセンブリリストの編集";
+        public static readonly string TrustAssemblyList = "信頼済みアセンブリリストの編集";
         public static readonly string SettingShortcutKey = "ショートカットキーの設定";
         public static readonly string AddText = "テキストレイヤーの追加";
         public static readonly string AddShape = "シェイプレイヤーの追加";
@@ -863,7 +863,7 @@ namespace NiVE2
             this.ShortcutKeys.Add(SettingComposition, Keys.Q | Keys.Control);
             this.ShortcutKeys.Add(SettingRenderer, Keys.R | Keys.Control);
             this.ShortcutKeys.Add(SettingEnvironment, Keys.E | Keys.Control);
-            this.ShortcutKeys.Add(ExpressionAssemblyList, Keys.T | Keys.Control);
+            this.ShortcutKeys.Add(TrustAssemblyList, Keys.T | Keys.Control);
             this.ShortcutKeys.Add(SettingShortcutKey, Keys.K | Keys.Control);
             this.ShortcutKeys.Add(AddText, Keys.T | Keys.Shift | Keys.Control);
             this.ShortcutKeys.Add(AddNullObject, Keys.N | Keys.Shift | Keys.Control);

@@ -128,7 +128,7 @@ namespace syreMex
         private string expDir = Path.Combine(Application.StartupPath, "Assembly");
 
         //設定
-        private bool resist;
+        private bool associate;
         private bool always;
         private bool tool;
         private bool wave;
@@ -396,7 +396,7 @@ namespace syreMex
             SettingData data = new SettingData();
             if (data.Load())
             {
-                resist = data.Resist;
+                associate = data.Resist;
                 always = data.AlwaysRefresh;
                 ToolStyle = data.ToolStyle;
                 WavePlayer = data.WavePlayer;
@@ -437,7 +437,7 @@ namespace syreMex
         private void SaveSetting()
         {
             SettingData data = new SettingData();
-            data.Resist = resist;
+            data.Resist = associate;
             data.AlwaysRefresh = always;
             data.ToolStyle = tool;
             data.WavePlayer = wave;
@@ -2129,7 +2129,7 @@ namespace syreMex
             #region 環境設定
             OptionWindow ow = new OptionWindow();
             ow.AlwaysRefresh = always;
-            ow.Resist = resist;
+            ow.Associate = associate;
             ow.ToolStyle = tool;
             ow.WavePlayer = wave;
             ow.MultiThread = multi;
@@ -2141,7 +2141,7 @@ namespace syreMex
                 WavePlayer = ow.WavePlayer;
                 multi = ow.MultiThread;
             }
-            resist = ow.Resist;
+            associate = ow.Associate;
 
             SaveSetting();
             #endregion

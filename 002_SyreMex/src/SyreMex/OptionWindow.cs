@@ -10,7 +10,7 @@ namespace syreMex
 	class OptionWindow : Form
 	{
 		CheckBox alwaysBox = new CheckBox();
-		CheckBox resistBox = new CheckBox();
+		CheckBox associateBox = new CheckBox();
 		CheckBox toolBox = new CheckBox();
 		CheckBox waveBox = new CheckBox();
 		CheckBox multiBox = new CheckBox();
@@ -20,7 +20,7 @@ namespace syreMex
 		/// </summary>
 		public OptionWindow()
 		{
-			CheckBox[] boxes = new CheckBox[] { alwaysBox, toolBox, waveBox, multiBox, resistBox };
+			CheckBox[] boxes = new CheckBox[] { alwaysBox, toolBox, waveBox, multiBox, associateBox };
 			string[] texts = new string[] { "操作のたびにプレビューを更新する", "ツールウインドウ形式で表示する",
 				"プレビューで音声を再生する", "マルチスレッドでレンダリングする", "プロジェクトファイル(*.nvp)を関連付ける" };
 			for (int i = 0; i < boxes.Length; i++)
@@ -62,10 +62,10 @@ namespace syreMex
 		/// <summary>
 		/// プロジェクトファイルを関連付けるかどうか
 		/// </summary>
-		public bool Resist
+		public bool Associate
 		{
-			get { return resistBox.Checked; }
-			set { resistBox.Checked = value; }
+			get { return associateBox.Checked; }
+			set { associateBox.Checked = value; }
 		}
 
 		/// <summary>
