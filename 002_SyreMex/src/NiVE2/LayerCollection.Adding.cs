@@ -26,11 +26,11 @@ namespace NiVE2
         {
             add
             {
-                wt += value;
+                historyRequest += value;
             }
             remove
             {
-                wt -= value;
+                historyRequest -= value;
             }
         }
 

@@ -12,19 +12,18 @@ using DrawingText = System.Drawing.Text;
 using NiVE2.Plugin;
 using NiVE2.Plugin.Interface;
 using NiVE2.Utils;
-using KLabel = NiVE2.LDListBox.LabelManager;
 using NiVE2.Properties;
 
 namespace NiVE2 {
 	internal partial class LayerCollection : UserControl, IRenderableControl, ITurnChangeableControl, IManagedControl, ICommonControl {
-		private EventHandler wl;
-		private EventHandler wm;
-		private EventHandler<HaveValueEventArgs<KeyValuePair<ILayerProperty[], ICompositionProperty>>> wn;
-		private EventHandler<HaveValueEventArgs<ILayerProperty[]>> wo;
-		private EventHandler<HaveValueEventArgs<Rectangle>> wq;
-		private EventHandler wr;
-		private EventHandler ws;
-		private EventHandler<HistoryEventArgs> wt;
+		private EventHandler realtimePropertyChange;
+		private EventHandler selectLayerChange;
+		private EventHandler<HaveValueEventArgs<KeyValuePair<ILayerProperty[], ICompositionProperty>>> precomposeRequest;
+		private EventHandler<HaveValueEventArgs<ILayerProperty[]>> itemChangeRequest;
+		private EventHandler<HaveValueEventArgs<Rectangle>> refreshRequest;
+		private EventHandler turnChanged;
+		private EventHandler heightChanged;
+		private EventHandler<HistoryEventArgs> historyRequest;
 		private const int timelineLeftPadding = 8;
 
 		#region プロパティフィールド
@@ -262,29 +261,29 @@ namespace NiVE2 {
 		/// PropertyManagerの値が有効範囲内で編集中に変化したときに発生します。
 		/// </summary>
 		public event EventHandler RealtimePropertyChange {
-			add { wl = (EventHandler)Delegate.Combine(wl, value); }
-			remove { wl = (EventHandler)Delegate.Remove(wl, value); }
+			add { realtimePropertyChange = (EventHandler)Delegate.Combine(realtimePropertyChange, value); }
+			remove { realtimePropertyChange = (EventHandler)Delegate.Remove(realtimePropertyChange, value); }
 		}
 
 		/// <summary>
 		/// 選択するレイヤーが切り替わったときに発生します。
 		/// </summary>
 		public event EventHandler SelectLayerChange {
-			add { wm = (EventHandler)Delegate.Combine(wm, value); }
-			remove { wm = (EventHandler)Delegate.Remove(wm, value); }
+			add { selectLayerChange = (EventHandler)Delegate.Combine(selectLayerChange, value); }
+			remove { selectLayerChange = (EventHandler)Delegate.Remove(selectLayerChange, value); }
 		}
 
 		/// <summary>
 		/// プリコンポーズの依頼が発生したときに発生します。
 		/// </summary>
 		public event EventHandler<HaveValueEventArgs<KeyValuePair<ILayerProperty[], ICompositionProperty>>> PrecomposeRequest {
-			add { wn = (EventHandler<HaveValueEventArgs<KeyValuePair<ILayerProperty[], ICompositionProperty>>>)Delegate.Combine(wn, value); }
-			remove { wn = (EventHandler<HaveValueEventArgs<KeyValuePair<ILayerProperty[], ICompositionProperty>>>)Delegate.Remove(wn, value); }
+			add { precomposeRequest = (EventHandler<HaveValueEventArgs<KeyValuePair<ILayerProperty[], ICompositionProperty>>>)Delegate.Combine(precomposeRequest, value); }
+			remove { precomposeRequest = (EventHandler<HaveValueEventArgs<KeyValuePair<ILayerProperty[], ICompositionProperty>>>)Delegate.Remove(precomposeRequest, value); }
 		}
 
 		public event EventHandler<HaveValueEventArgs<ILayerProperty[]>> ItemChangeRequest {
-			add { wo = (EventHandler<HaveValueEventArgs<ILayerProperty[]>>)Delegate.Combine(wo, value); }
-			remove { wo = (EventHandler<HaveValueEventArgs<ILayerProperty[]>>)Delegate.Remove(wo, value); }
+			add { itemChangeRequest = (EventHandler<HaveValueEventArgs<ILayerProperty[]>>)Delegate.Combine(itemChangeRequest, value); }
+			remove { itemChangeRequest = (EventHandler<HaveValueEventArgs<ILayerProperty[]>>)Delegate.Remove(itemChangeRequest, value); }
 		}
 		#endregion
 
@@ -304,8 +303,8 @@ namespace NiVE2 {
 			get { return false; }
 		}
 		public event EventHandler<HaveValueEventArgs<Rectangle>> RefreshRequest {
-			add { wq = (EventHandler<HaveValueEventArgs<Rectangle>>)Delegate.Combine(wq, value); }
-			remove { wq = (EventHandler<HaveValueEventArgs<Rectangle>>)Delegate.Remove(wq, value); }
+			add { refreshRequest = (EventHandler<HaveValueEventArgs<Rectangle>>)Delegate.Combine(refreshRequest, value); }
+			remove { refreshRequest = (EventHandler<HaveValueEventArgs<Rectangle>>)Delegate.Remove(refreshRequest, value); }
 		}
 		public void RenderControl(Graphics g, int y, RenderablePanel parent) {
 			if (su != null) {
@@ -330,12 +329,12 @@ namespace NiVE2 {
 			set { }
 		}
 		public event EventHandler TurnChanged {
-			add { wr = (EventHandler)Delegate.Combine(wr, value); }
-			remove { wr = (EventHandler)Delegate.Remove(wr, value); }
+			add { turnChanged = (EventHandler)Delegate.Combine(turnChanged, value); }
+			remove { turnChanged = (EventHandler)Delegate.Remove(turnChanged, value); }
 		}
 		public event EventHandler HeightChanged {
-			add { ws = (EventHandler)Delegate.Combine(ws, value); }
-			remove { ws = (EventHandler)Delegate.Remove(ws, value); }
+			add { heightChanged = (EventHandler)Delegate.Combine(heightChanged, value); }
+			remove { heightChanged = (EventHandler)Delegate.Remove(heightChanged, value); }
 		}
 		#endregion
 	}

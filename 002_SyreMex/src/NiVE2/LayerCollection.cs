@@ -252,41 +252,41 @@ namespace NiVE2
 
         private void OnHistoryRequest(object sender, HistoryEventArgs e)
         {
-            if (this.wt != null)
+            if (this.historyRequest != null)
             {
-                this.wt(sender, e);
+                this.historyRequest(sender, e);
             }
         }
 
         private void OnPrecomposeRequest(HaveValueEventArgs<KeyValuePair<ILayerProperty[], ICompositionProperty>> e)
         {
-            if (this.wn != null)
+            if (this.precomposeRequest != null)
             {
-                this.wn(this, e);
+                this.precomposeRequest(this, e);
             }
         }
 
         private void OnItemChangeRequest(object sender, HaveValueEventArgs<ILayerProperty[]> e)
         {
-            if (this.wo != null)
+            if (this.itemChangeRequest != null)
             {
-                this.wo(sender, e);
+                this.itemChangeRequest(sender, e);
             }
         }
 
         private void OnRealtimePropertyChange()
         {
-            if (this.wl != null)
+            if (this.realtimePropertyChange != null)
             {
-                this.wl(this, EventArgs.Empty);
+                this.realtimePropertyChange(this, EventArgs.Empty);
             }
         }
 
         private void OnSelectLayerChange()
         {
-            if (this.wm != null)
+            if (this.selectLayerChange != null)
             {
-                this.wm(this, EventArgs.Empty);
+                this.selectLayerChange(this, EventArgs.Empty);
             }
         }
 
