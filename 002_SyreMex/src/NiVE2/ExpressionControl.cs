@@ -115,35 +115,35 @@ namespace NiVE2
             monitor = new PropertyBase[0];
 
             editMenu = new ContextMenuStrip();
-            var temp41 = new ToolStripMenuItem( "元に戻す(&U)" );
-            var temp51 = new ToolStripSeparator();
-            var temp61 = new ToolStripMenuItem( "切り取り(&T)" );
-            var temp71 = new ToolStripMenuItem( "コピー(&C)" );
-            var temp81 = new ToolStripMenuItem( "貼り付け(&P)" );
-            var temp91 = new ToolStripMenuItem( "削除(&D)" );
-            var temp101 = new ToolStripSeparator();
-            var temp111 = new ToolStripMenuItem( "全て選択(&A)" );
-            temp41.ShortcutKeys = Keys.Control | Keys.Z;
-            temp61.ShortcutKeys = Keys.Control | Keys.X;
-            temp71.ShortcutKeys = Keys.Control | Keys.C;
-            temp81.ShortcutKeys = Keys.Control | Keys.V;
-            temp91.ShortcutKeys = Keys.Delete;
-            temp111.ShortcutKeys = Keys.Control | Keys.A;
-            temp41.Click += 元に戻すUToolStripMenuItem_Click;
-            temp61.Click += 切り取りTToolStripMenuItem_Click;
-            temp71.Click += コピーCToolStripMenuItem_Click;
-            temp81.Click += 貼り付けPToolStripMenuItem_Click;
-            temp91.Click += 削除DToolStripMenuItem_Click;
-            temp111.Click += 全て選択AToolStripMenuItem_Click;
+            var undoItem = new ToolStripMenuItem( "元に戻す(&U)" );
+            var separator1 = new ToolStripSeparator();
+            var cutItem = new ToolStripMenuItem( "切り取り(&T)" );
+            var copyItem = new ToolStripMenuItem( "コピー(&C)" );
+            var pasteItem = new ToolStripMenuItem( "貼り付け(&P)" );
+            var deleteItem = new ToolStripMenuItem( "削除(&D)" );
+            var separator2 = new ToolStripSeparator();
+            var selectAllItem = new ToolStripMenuItem( "全て選択(&A)" );
+            undoItem.ShortcutKeys = Keys.Control | Keys.Z;
+            cutItem.ShortcutKeys = Keys.Control | Keys.X;
+            copyItem.ShortcutKeys = Keys.Control | Keys.C;
+            pasteItem.ShortcutKeys = Keys.Control | Keys.V;
+            deleteItem.ShortcutKeys = Keys.Delete;
+            selectAllItem.ShortcutKeys = Keys.Control | Keys.A;
+            undoItem.Click += 元に戻すUToolStripMenuItem_Click;
+            cutItem.Click += 切り取りTToolStripMenuItem_Click;
+            copyItem.Click += コピーCToolStripMenuItem_Click;
+            pasteItem.Click += 貼り付けPToolStripMenuItem_Click;
+            deleteItem.Click += 削除DToolStripMenuItem_Click;
+            selectAllItem.Click += 全て選択AToolStripMenuItem_Click;
             editMenu.Items.AddRange( new ToolStripItem[] { 
-                temp41,
-                temp51,
-                temp61,
-                temp71,
-                temp81,
-                temp91,
-                temp101,
-                temp111
+                undoItem,
+                separator1,
+                cutItem,
+                copyItem,
+                pasteItem,
+                deleteItem,
+                separator2,
+                selectAllItem
             } );
             textBox.ContextMenuStrip = editMenu;
 

@@ -224,90 +224,90 @@ namespace NiVE2 {
 
             #region Input MenuItem
 
-            var num = 0;
-            var array = Project.InputPlugin.GetKeyArray();
-            var array2 = new ToolStripMenuItem[array.Length];
+            var obsoleteCount = 0;
+            var pluginNames = Project.InputPlugin.GetKeyArray();
+            var menuItems = new ToolStripMenuItem[pluginNames.Length];
 
-            for (int i = 0; i < array.Length; i++) {
-                splash.SetText("プラグインのロード中...\r\n" + array[i]);
-                if (!Project.ObsoletePlugin.Contains(Project.InputPlugin[array[i]])) {
-                    array2[i] = new ToolStripMenuItem(Project.InputInfo[array[i]].PluginName);
-                    array2[i].Tag = Project.InputPlugin[array[i]];
-                    array2[i].Click += inputMenu_Click;
+            for (int i = 0; i < pluginNames.Length; i++) {
+                splash.SetText("プラグインのロード中...\r\n" + pluginNames[i]);
+                if (!Project.ObsoletePlugin.Contains(Project.InputPlugin[pluginNames[i]])) {
+                    menuItems[i] = new ToolStripMenuItem(Project.InputInfo[pluginNames[i]].PluginName);
+                    menuItems[i].Tag = Project.InputPlugin[pluginNames[i]];
+                    menuItems[i].Click += inputMenu_Click;
                 } else {
-                    num++;
+                    obsoleteCount++;
                 }
             }
 
-            Array.Sort(array2, (x, y) => ((x == null) == (y == null)) ? 0 : ((x != null) ? -1 : 1));
-            Array.Resize(ref array2, array2.Length - num);
-            Array.Sort(array2, (x, y) => x.Text.CompareTo(y.Text));
+            Array.Sort(menuItems, (x, y) => ((x == null) == (y == null)) ? 0 : ((x != null) ? -1 : 1));
+            Array.Resize(ref menuItems, menuItems.Length - obsoleteCount);
+            Array.Sort(menuItems, (x, y) => x.Text.CompareTo(y.Text));
 
-            読み込みIToolStripMenuItem.DropDownItems.AddRange(array2);
+            読み込みIToolStripMenuItem.DropDownItems.AddRange(menuItems);
 
             #endregion
             #region Output MenuItem
 
-            num = 0;
-            array = Project.OutputPlugin.GetKeyArray();
-            array2 = new ToolStripMenuItem[array.Length];
+            obsoleteCount = 0;
+            pluginNames = Project.OutputPlugin.GetKeyArray();
+            menuItems = new ToolStripMenuItem[pluginNames.Length];
 
-            for (int i = 0; i < array.Length; i++) {
-                splash.SetText("プラグインのロード中...\r\n" + array[i]);
-                if (!Project.ObsoletePlugin.Contains(Project.OutputPlugin[array[i]])) {
-                    array2[i] = new ToolStripMenuItem(Project.OutputInfo[array[i]].PluginName);
-                    array2[i].Tag = Project.OutputPlugin[array[i]];
-                    array2[i].Click += outputMenu_Click;
+            for (int i = 0; i < pluginNames.Length; i++) {
+                splash.SetText("プラグインのロード中...\r\n" + pluginNames[i]);
+                if (!Project.ObsoletePlugin.Contains(Project.OutputPlugin[pluginNames[i]])) {
+                    menuItems[i] = new ToolStripMenuItem(Project.OutputInfo[pluginNames[i]].PluginName);
+                    menuItems[i].Tag = Project.OutputPlugin[pluginNames[i]];
+                    menuItems[i].Click += outputMenu_Click;
                 } else {
-                    num++;
+                    obsoleteCount++;
                 }
             }
 
-            Array.Sort(array2, (x, y) => ((x == null) == (y == null)) ? 0 : ((x != null) ? -1 : 1));
-            Array.Resize(ref array2, array2.Length - num);
-            Array.Sort(array2, (x, y) => x.Text.CompareTo(y.Text));
+            Array.Sort(menuItems, (x, y) => ((x == null) == (y == null)) ? 0 : ((x != null) ? -1 : 1));
+            Array.Resize(ref menuItems, menuItems.Length - obsoleteCount);
+            Array.Sort(menuItems, (x, y) => x.Text.CompareTo(y.Text));
 
-            書き出しMToolStripMenuItem.DropDownItems.AddRange(array2);
+            書き出しMToolStripMenuItem.DropDownItems.AddRange(menuItems);
 
             #endregion
             #region Effect MenuItem
 
-            array = Project.EffectPlugin.GetKeyArray();
-            var ary = new List<ToolStripMenuItem>();
-            for (int i = 0; i < array.Length; i++) {
-                splash.SetText("プラグインのロード中...\r\n" + array[i]);
-                if (!Project.ObsoletePlugin.Contains(Project.EffectPlugin[array[i]])) {
-                    var effectItem = new ToolStripMenuItem(Project.EffectInfo[array[i]].PluginName.Replace("&", "&&"));
-                    effectItem.Tag = Project.EffectPlugin[array[i]];
+            pluginNames = Project.EffectPlugin.GetKeyArray();
+            var categoryItems = new List<ToolStripMenuItem>();
+            for (int i = 0; i < pluginNames.Length; i++) {
+                splash.SetText("プラグインのロード中...\r\n" + pluginNames[i]);
+                if (!Project.ObsoletePlugin.Contains(Project.EffectPlugin[pluginNames[i]])) {
+                    var effectItem = new ToolStripMenuItem(Project.EffectInfo[pluginNames[i]].PluginName.Replace("&", "&&"));
+                    effectItem.Tag = Project.EffectPlugin[pluginNames[i]];
                     effectItem.Click += effectMenu_Click;
                     var added = false;
-                    for (int j = 0; j < ary.Count; j++) {
-                        if (ary[j].Text.Equals(Project.EffectInfo[array[i]].Category)) {
-                            ary[j].DropDownItems.Add(effectItem);
+                    for (int j = 0; j < categoryItems.Count; j++) {
+                        if (categoryItems[j].Text.Equals(Project.EffectInfo[pluginNames[i]].Category)) {
+                            categoryItems[j].DropDownItems.Add(effectItem);
                             added = true;
                             break;
                         }
                     }
                     if (!added) {
-                        var m = new ToolStripMenuItem(Project.EffectInfo[array[i]].Category.Replace("&", "&&"));
+                        var m = new ToolStripMenuItem(Project.EffectInfo[pluginNames[i]].Category.Replace("&", "&&"));
                         m.DropDownItems.Add(effectItem);
-                        ary.Add(m);
+                        categoryItems.Add(m);
                     }
                 }
             }
 
-            ary.Sort((x, y) => x.Text.CompareTo(y.Text));
-            for (int i = 0; i < ary.Count; i++) {
-                var arr = new ToolStripItem[ary[i].DropDownItems.Count];
+            categoryItems.Sort((x, y) => x.Text.CompareTo(y.Text));
+            for (int i = 0; i < categoryItems.Count; i++) {
+                var arr = new ToolStripItem[categoryItems[i].DropDownItems.Count];
                 if (arr.Length > 1) {
-                    ary[i].DropDownItems.CopyTo(arr, 0);
-                    ary[i].DropDownItems.Clear();
+                    categoryItems[i].DropDownItems.CopyTo(arr, 0);
+                    categoryItems[i].DropDownItems.Clear();
                     Array.Sort(arr, (x, y) => x.Text.CompareTo(y.Text));
-                    ary[i].DropDownItems.AddRange(arr);
+                    categoryItems[i].DropDownItems.AddRange(arr);
                 }
             }
 
-            エフェクトEToolStripMenuItem.DropDownItems.AddRange(ary.ToArray());
+            エフェクトEToolStripMenuItem.DropDownItems.AddRange(categoryItems.ToArray());
 
             #endregion
 
@@ -515,17 +515,17 @@ namespace NiVE2 {
         /// トラブル防止にプロジェクトをバックアップします
         /// </summary>
         public string SaveProjectForTrouble() {
-            var filen = Path.GetFullPath(projectPath);
-            filen = Path.Combine(Path.GetDirectoryName(filen), Path.GetFileNameWithoutExtension(filen) + "-backup.nvp2");
-            var prData = project.SaveData(Path.GetDirectoryName(filen));
+            var backupPath = Path.GetFullPath(projectPath);
+            backupPath = Path.Combine(Path.GetDirectoryName(backupPath), Path.GetFileNameWithoutExtension(backupPath) + "-backup.nvp2");
+            var prData = project.SaveData(Path.GetDirectoryName(backupPath));
             var uiData = new UIData();
             uiData.Composition = timeline.SaveUIData();
             uiData.Item = item.SaveUIData();
             prData.UIData = new DataBox();
             prData.UIData.SerializedData = DataController.Serialize(uiData, DataController.NewestUIDataVersion);
             prData.UIData.DataVersion = DataController.NewestUIDataVersion;
-            DataController.SaveData(prData, filen);
-            return filen;
+            DataController.SaveData(prData, backupPath);
+            return backupPath;
         }
         #endregion
         #region UI/Project
@@ -636,14 +636,14 @@ namespace NiVE2 {
                 DataController.SaveData(prData, file);
 
                 foreach (var item in Directory.GetFiles(this.autoBackupPath)) {
-                    var filen = Path.GetFileNameWithoutExtension(item);
-                    var start = filen.IndexOf("AutoBackup");
+                    var backupName = Path.GetFileNameWithoutExtension(item);
+                    var start = backupName.IndexOf("AutoBackup");
                     if (start < 0) {
                         continue;
                     }
-                    var x = filen.IndexOf(" ", start);
+                    var x = backupName.IndexOf(" ", start);
                     DateTime time;
-                    if (DateTime.TryParseExact(filen.Substring(x + 1), "yyyy-MM-dd HH-mm-ss", null, System.Globalization.DateTimeStyles.None, out time)) {
+                    if (DateTime.TryParseExact(backupName.Substring(x + 1), "yyyy-MM-dd HH-mm-ss", null, System.Globalization.DateTimeStyles.None, out time)) {
                         if (DateTime.Now.Subtract(time).Days > SettingManager.Manager.BackupRetentionPeriod) {
                             try {
                                 File.Delete(item);
@@ -846,20 +846,20 @@ namespace NiVE2 {
             var seq = 最近開いたファイルRToolStripMenuItem.DropDownItems[最近開いたファイルRToolStripMenuItem.DropDownItems.Count - 2];
             最近開いたファイルRToolStripMenuItem.DropDownItems.Clear();
             for (int i = 0; i < recent.Length; i++) {
-                var ary = recent[i];
-                if (Project.InputInfo.ContainsKey(ary.Value) && !Project.ObsoletePlugin.Contains(Project.InputPlugin[ary.Value])) {
-                    int index = Array.FindIndex(menuItems, x => x != null && ary.Equals(x.Tag));
+                var recentFile = recent[i];
+                if (Project.InputInfo.ContainsKey(recentFile.Value) && !Project.ObsoletePlugin.Contains(Project.InputPlugin[recentFile.Value])) {
+                    int index = Array.FindIndex(menuItems, x => x != null && recentFile.Equals(x.Tag));
                     if (index > -1) {
                         最近開いたファイルRToolStripMenuItem.DropDownItems.Add(menuItems[index]);
                         menuItems[index] = null;
                     } else {
-                        var item = new ToolStripMenuItem(ary.Key);
-                        item.Tag = ary;
+                        var item = new ToolStripMenuItem(recentFile.Key);
+                        item.Tag = recentFile;
                         item.Click += recentInputFile_Click;
                         最近開いたファイルRToolStripMenuItem.DropDownItems.Add(item);
                     }
                 } else {
-                    SettingManager.Manager.RecentInputFile.Remove(ary);
+                    SettingManager.Manager.RecentInputFile.Remove(recentFile);
                 }
             }
             for (int i = 0; i < menuItems.Length; i++) {
@@ -1221,11 +1221,11 @@ namespace NiVE2 {
 
         private void timeline_ItemChangeRequest(object sender, HaveValueEventArgs<ILayerProperty[]> e) {
             if (timeline.SelectComposition != null) {
-                var arry = item.GetInputChildWithName();
-                Array.Resize(ref arry, arry.Length + 2);
-                arry[arry.Length - 2] = new NiVE2.Utils.Tuple<string, InputChild>("テキスト", project.Input.GetText());
-                arry[arry.Length - 1] = new NiVE2.Utils.Tuple<string, InputChild>("シェイプ", project.Input.GetShape());
-                using (var win = new ItemSelectWindow(arry)) {
+                var items = item.GetInputChildWithName();
+                Array.Resize(ref items, items.Length + 2);
+                items[items.Length - 2] = new NiVE2.Utils.Tuple<string, InputChild>("テキスト", project.Input.GetText());
+                items[items.Length - 1] = new NiVE2.Utils.Tuple<string, InputChild>("シェイプ", project.Input.GetShape());
+                using (var win = new ItemSelectWindow(items)) {
                     if (win.ShowDialog() == DialogResult.OK) {
                         timeline.SelectComposition.ChangeInput(e.Value, win.SelectedInput, win.SelectedItemName);
                     }
@@ -1402,9 +1402,9 @@ namespace NiVE2 {
                     file.Filter = "ビットマップ(*.bmp)|*.bmp|JPEG(*.jpg)|*.jpg|GIF(*.gif)|*.gif|PNG(*.png)|*.png|TIFF(*.tiff)|*.tiff";
                     file.FileName = Path.Combine(SettingManager.Manager.DefaultOutputDirectory, cc.Composition.ItemName);
                     if (file.ShowDialog() == DialogResult.OK) {
-                        var arry = project.GetComposition();
-                        for (int i = 0; i < arry.Length; i++) {
-                            arry[i].State = CompositionState.Rendering;
+                        var compositions = project.GetComposition();
+                        for (int i = 0; i < compositions.Length; i++) {
+                            compositions[i].State = CompositionState.Rendering;
                         }
                         using (var img = cc.RenderingImage(cc.FrameCursor))
                         using (var bmp = img.ToBitmap()) {
@@ -1429,8 +1429,8 @@ namespace NiVE2 {
                             bmp.Save(file.FileName, type);
                             SettingManager.Manager.DefaultOutputDirectory = Path.GetDirectoryName(file.FileName);
                         }
-                        for (int i = 0; i < arry.Length; i++) {
-                            arry[i].State = CompositionState.Normal;
+                        for (int i = 0; i < compositions.Length; i++) {
+                            compositions[i].State = CompositionState.Normal;
                         }
                     }
                 }
@@ -1667,7 +1667,7 @@ namespace NiVE2 {
                 var before = SettingManager.Manager.ChildOutOfMainWindow;
                 if (setting.ShowDialog() == DialogResult.OK) {
                     SaveSetting();
-                    var bool2 = !Project.EnableExpression.Equals(SettingManager.Manager.EnableExpression);
+                    var expressionChanged = !Project.EnableExpression.Equals(SettingManager.Manager.EnableExpression);
                     Project.EnableExpression = SettingManager.Manager.EnableExpression;
                     Project.SkipAssemblyCheck = SettingManager.Manager.SkipAssemblyCheck;
                     timeline.Refresh();
@@ -1690,7 +1690,7 @@ namespace NiVE2 {
                             }
                         }
                     }
-                    if (bool2 && preview.Composition != null) {
+                    if (expressionChanged && preview.Composition != null) {
                         preview.Time = preview.Time;
                     }
                     timer1.Interval = SettingManager.Manager.AutoBackupInterval * 60 * 1000;
@@ -1849,13 +1849,13 @@ namespace NiVE2 {
                 renderQueue.Add(queue);
                 queue.StartTime = 0;
                 queue.EndTime = comp.Length - 1 / comp.FrameRate;
-                var filen = Path.Combine(SettingManager.Manager.DefaultOutputDirectory, comp.ItemName);
-                if (File.Exists(filen + queue.DefaultExtension)) {
+                var outputName = Path.Combine(SettingManager.Manager.DefaultOutputDirectory, comp.ItemName);
+                if (File.Exists(outputName + queue.DefaultExtension)) {
                     var i = 1;
-                    while (File.Exists(filen + "-" + i.ToString() + queue.DefaultExtension)) i++;
-                    filen = filen + "-" + i.ToString();
+                    while (File.Exists(outputName + "-" + i.ToString() + queue.DefaultExtension)) i++;
+                    outputName = outputName + "-" + i.ToString();
                 }
-                queue.FileName = filen + queue.DefaultExtension;
+                queue.FileName = outputName + queue.DefaultExtension;
                 if (!レンダーキューQToolStripMenuItem.Checked) {
                     レンダーキューQToolStripMenuItem.PerformClick();
                 } else {
