@@ -41,9 +41,9 @@ namespace NiVE2
                 c.AddLayer(l);
                 LayerCollection.RefreshCollection(c.ItemCode);
             };
-            var state_u = new object[] { prjcomposition, layer };
-            var state_r = new object[] { prjcomposition, layer };
-            OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, state_u, state_r), HistoryMessage.AddLayer));
+            var undoState = new object[] { prjcomposition, layer };
+            var redoState = new object[] { prjcomposition, layer };
+            OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, undoState, redoState), HistoryMessage.AddLayer));
 
             return (ILayer)layer;
         }
@@ -72,9 +72,9 @@ namespace NiVE2
                     l.AddEffect(e);
                     EffectCollection.RefreshCollection(l.CompositionProperty.ItemCode, l.ItemCode);
                 };
-                var state_u = new object[] { prjlayer, prjeffect };
-                var state_r = new object[] { prjlayer, prjeffect };
-                OnHistoryRequest(layer, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, state_u, state_r), HistoryMessage.AddEffect));
+                var undoState = new object[] { prjlayer, prjeffect };
+                var redoState = new object[] { prjlayer, prjeffect };
+                OnHistoryRequest(layer, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, undoState, redoState), HistoryMessage.AddEffect));
                 
                 return (IEffect)prjeffect;
             }

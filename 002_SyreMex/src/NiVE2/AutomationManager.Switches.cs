@@ -958,7 +958,7 @@ namespace NiVE2
         {
             if (!name.Equals(layer.ItemName))
             {
-                string cand = layer.ItemName;
+                string oldName = layer.ItemName;
                 layer.ItemName = name;
                 LayerCollection collection = LayerCollection.GetCollection(layer.CompositionProperty.ItemCode);
 
@@ -982,7 +982,7 @@ namespace NiVE2
                 this.OnHistoryRequest(layer,
                     new HistoryEventArgs(
                         HistoryFactory.MakeSingle(handler,
-                            new object[] { layer, cand }, new object[] { layer, name }),
+                            new object[] { layer, oldName }, new object[] { layer, name }),
                         HistoryMessage.ChangeLayerName));
             }
         }

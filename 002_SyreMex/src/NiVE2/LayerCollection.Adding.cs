@@ -80,34 +80,34 @@ namespace NiVE2
 
             //全てのレイヤー
             ILayerProperty[] all = composition.GetLayerProperty();
-            ILayerProperty[] all2 = composition.GetLayerProperty();
+            ILayerProperty[] ordered = composition.GetLayerProperty();
 
             List<ILayerProperty> belongNow = new List<ILayerProperty>(controls.Keys);
 
             //追加するプロパティを抜き出す
-            for (int i1 = 0; i1 < all.Length; i1++)
+            for (int i = 0; i < all.Length; i++)
             {
-                if (controls.ContainsKey(all[i1]))
+                if (controls.ContainsKey(all[i]))
                 {
-                    belongNow.Remove(all[i1]);
-                    all[i1] = null;
+                    belongNow.Remove(all[i]);
+                    all[i] = null;
                 }
             }
 
             //抜けたレイヤーを削除する
-            for (int i4 = 0; i4 < belongNow.Count; i4++)
-                RemoveLayerControl(belongNow[i4]);
+            for (int i = 0; i < belongNow.Count; i++)
+                RemoveLayerControl(belongNow[i]);
 
             //追加されたレイヤーを追加する
-            for (int i2 = 0; i2 < all.Length; i2++)
+            for (int i = 0; i < all.Length; i++)
             {
-                if (all[i2] != null)
-                    AddLayerControl(all[i2]);
+                if (all[i] != null)
+                    AddLayerControl(all[i]);
             }
 
             //レイヤーのTurnを入れ替える
-            for (int i3 = 0; i3 < all2.Length; i3++)
-                all2[i3].Turn = i3;
+            for (int i = 0; i < ordered.Length; i++)
+                ordered[i].Turn = i;
 
             //CompositionPropertyのレイヤーコレクションを入れ替える
             composition.SortLayer();

@@ -98,15 +98,15 @@ namespace NiVE2
             last = lastSelect;
 
             menu = new ContextMenuStrip();
-            ToolStripMenuItem ito1 = new ToolStripMenuItem("カーソルの位置に開始点を移動(&S)"),
-                ito2 = new ToolStripMenuItem("カーソルの位置に終了点を移動(&E)"),
-                ito3 = new ToolStripMenuItem("カーソルの位置に位置を移動(&P)"),
-                ito4 = new ToolStripMenuItem("指定位置に移動(&M)");
-            ito1.Click += new EventHandler(カーソルの位置に開始点を移動SToolStripMenuItem_Click);
-            ito2.Click += new EventHandler(カーソルの位置に終了点を移動EToolStripMenuItem_Click);
-            ito3.Click += new EventHandler(カーソルの位置に位置を移動PToolStripMenuItem_Click);
-            ito4.Click += new EventHandler(指定位置に移動MToolStripMenuItem_Click);
-            menu.Items.AddRange(new ToolStripItem[] { ito1, ito2, ito3, new ToolStripSeparator(), ito4 });
+            ToolStripMenuItem moveInItem = new ToolStripMenuItem("カーソルの位置に開始点を移動(&S)"),
+                moveOutItem = new ToolStripMenuItem("カーソルの位置に終了点を移動(&E)"),
+                movePositionItem = new ToolStripMenuItem("カーソルの位置に位置を移動(&P)"),
+                moveToItem = new ToolStripMenuItem("指定位置に移動(&M)");
+            moveInItem.Click += new EventHandler(カーソルの位置に開始点を移動SToolStripMenuItem_Click);
+            moveOutItem.Click += new EventHandler(カーソルの位置に終了点を移動EToolStripMenuItem_Click);
+            movePositionItem.Click += new EventHandler(カーソルの位置に位置を移動PToolStripMenuItem_Click);
+            moveToItem.Click += new EventHandler(指定位置に移動MToolStripMenuItem_Click);
+            menu.Items.AddRange(new ToolStripItem[] { moveInItem, moveOutItem, movePositionItem, new ToolStripSeparator(), moveToItem });
             
             parentList = new ContextMenuStrip();
             parentList.Items.Add(new ToolStripMenuItem("-1:なし"));
@@ -665,7 +665,7 @@ namespace NiVE2
                         }
                     }
 
-                    int pint = su.Position;
+                    int oldScroll = su.Position;
 
                     if (point.X < 0)
                     {
@@ -676,7 +676,7 @@ namespace NiVE2
                         su.Position += (point.X - parent.Width + 17);
                     }
 
-                    if (pint == su.Position)
+                    if (oldScroll == su.Position)
                     {
                         OnRefreshRequest(this, new Rectangle(0, 0, -1, restHeight));
                     }
@@ -2069,23 +2069,23 @@ namespace NiVE2
             {
                 parentList.Items[parentList.Items.Count - 1].Dispose();
             }
-            ToolStripMenuItem tito = null;
+            ToolStripMenuItem layerItem = null;
             for (int i = 0; i < layers.Length; i++)
             {
                 if (layerName)
                 {
-                    tito = new ToolStripMenuItem(layers[i].Turn + ":" + layers[i].ItemName);
+                    layerItem = new ToolStripMenuItem(layers[i].Turn + ":" + layers[i].ItemName);
                 }
                 else
                 {
-                    tito = new ToolStripMenuItem(layers[i].Turn + ":" + layers[i].BaseItemName);
+                    layerItem = new ToolStripMenuItem(layers[i].Turn + ":" + layers[i].BaseItemName);
                 }
-                tito.Padding = new Padding(0);
-                tito.Tag = layers[i];
-                tito.Enabled = layers[i].CheckParent(layerProperty);
-                tito.Checked = layers[i] == layerProperty.Parent;
-                tito.Click += new EventHandler(parentItem_Click);
-                parentList.Items.Add(tito);
+                layerItem.Padding = new Padding(0);
+                layerItem.Tag = layers[i];
+                layerItem.Enabled = layers[i].CheckParent(layerProperty);
+                layerItem.Checked = layers[i] == layerProperty.Parent;
+                layerItem.Click += new EventHandler(parentItem_Click);
+                parentList.Items.Add(layerItem);
             }
             ((ToolStripMenuItem)parentList.Items[0]).Checked = layerProperty.Parent == null;
             parentList.Show(Cursor.Position);
