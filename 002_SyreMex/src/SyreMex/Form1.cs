@@ -2109,15 +2109,15 @@ namespace syreMex
 
             if (pw.ShowDialog() == DialogResult.OK)
             {
-                Size s1 = projectSize;
-                double d1 = rate;
-                int i1 = time;
-                IHistory[] ihs = SetProject(pw.ProjectSize, pw.FrameRate, pw.Time, projectPath, projectName, false, false);
+                Size oldSize = projectSize;
+                double oldRate = rate;
+                int oldTime = time;
+                IHistory[] trackHistories = SetProject(pw.ProjectSize, pw.FrameRate, pw.Time, projectPath, projectName, false, false);
                 history.AddHistory(HistoryFactory.MakeDual(new History.Action<Size, double, int, IHistory[]>((size, frameRate, projectTime, histories) =>
                 {
                     SetProject(size, frameRate, projectTime, projectPath, projectName, false, true);
                     for (int i = 0; i < histories.Length; i++) histories[i].Undo();
-                }), new History.Func<Size, double, int, string, string, bool, bool, IHistory[]>(SetProject), new object[] { s1, d1, i1, ihs }, new object[] { projectSize, rate, time, projectPath, projectName, false, true }).History);
+                }), new History.Func<Size, double, int, string, string, bool, bool, IHistory[]>(SetProject), new object[] { oldSize, oldRate, oldTime, trackHistories }, new object[] { projectSize, rate, time, projectPath, projectName, false, true }).History);
                 Changed = true;
                 if (always) preview.Frame = preview.Frame;
             }

@@ -13,7 +13,7 @@ namespace syreMex
 	internal class OpenGLCompositionMaterial:MaterialTimeline
 	{
 		private System.ComponentModel.IContainer components;
-		private OpenGLMaterialElement open;
+		private OpenGLMaterialElement element;
 		private AudioMaterialElement audio;
 
 		/// <summary> 
@@ -54,10 +54,10 @@ namespace syreMex
 			//
 			InitializeComponent();
 
-			this.open=new OpenGLMaterialElement();
+			this.element=new OpenGLMaterialElement();
 			this.audio=new AudioMaterialElement();
 
-			AddEditControl(this.open,Keys.I);
+			AddEditControl(this.element,Keys.I);
 			AddEditControl(this.audio,Keys.A);
 
 			parentTracks=parents;
@@ -69,7 +69,7 @@ namespace syreMex
 		/// <param name="index">取得する頂点のインデックス。</param>
 		public syreMex._3DUtils.Vertex GetAnchor(int index)
 		{
-			return this.open.GetAnchor(index);
+			return this.element.GetAnchor(index);
 		}
 		/// <summary>
 		/// 座標変換式を指定された行列に追加します。
@@ -77,7 +77,7 @@ namespace syreMex
 		/// <param name="m">行列式を追加する行列。</param>
 		public void AppendTranslation(syreMex._3DUtils.Matrix4D m,int depth,int now)
 		{
-			this.open.AppendTranslation(m,depth,now,this.parent);
+			this.element.AppendTranslation(m,depth,now,this.parent);
 		}
 		/// <summary>
 		/// カメラを設定します。
@@ -85,7 +85,7 @@ namespace syreMex
 		/// <param name="camera">設定するカメラ。</param>
 		public void AppendCameraTranslation(syreMex._3DUtils.Camera camera,int depth,int now)
 		{
-			this.open.AppendCameraTranslation(camera,depth,now,this.parent);
+			this.element.AppendCameraTranslation(camera,depth,now,this.parent);
 		}
 		/// <summary>
 		/// 右側音声のボリュームを得る
@@ -110,7 +110,7 @@ namespace syreMex
 		{
 			return new Data.OpenGLCompositionMaterialData(base.SaveMaterial())
 			{
-				OpenGLData=this.open.SaveElement(),
+				OpenGLData=this.element.SaveElement(),
 				AudioData=this.audio.SaveElement()
 			};
 		}
@@ -121,7 +121,7 @@ namespace syreMex
 		public override void LoadMaterial(MaterialData data)
 		{
 			Data.OpenGLCompositionMaterialData odata=(Data.OpenGLCompositionMaterialData)data;
-			this.open.LoadElement(odata.OpenGLData);
+			this.element.LoadElement(odata.OpenGLData);
 			this.audio.LoadElement(odata.AudioData);
 			
 			base.LoadMaterial(data);
@@ -134,7 +134,7 @@ namespace syreMex
 		public override syreMex.Plugin.Interface.IEffectProperty[] PreLoadProperty(int index)
 		{
 			List<Plugin.Interface.IEffectProperty> results=new List<Plugin.Interface.IEffectProperty>();
-			results.AddRange(this.open.PreLoadProperty(index));
+			results.AddRange(this.element.PreLoadProperty(index));
 			results.AddRange(this.audio.PreLoadProperty(index));
 			return results.ToArray();
 		}
@@ -145,7 +145,7 @@ namespace syreMex
 		/// <param name="property">設定するプロパティ。</param>
 		public override void SetExpressionProperty(Plugin.Interface.IEffectProperty[] property)
 		{
-			this.open.SetExpressionProperty(property);
+			this.element.SetExpressionProperty(property);
 			this.audio.SetExpressionProperty(property);
 		}
 	}

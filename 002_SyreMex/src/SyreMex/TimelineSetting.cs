@@ -14,11 +14,11 @@ namespace syreMex
 
         public string Reference = "";
 
-        public ExpressionData(string main, string method, string usename, string reference)
+        public ExpressionData(string main, string method, string usingNamespace, string reference)
         {
             Main = main;
             Method = method;
-            UsingNamespace = usename;
+            UsingNamespace = usingNamespace;
             Reference = reference;
         }
     }

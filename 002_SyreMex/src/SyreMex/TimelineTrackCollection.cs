@@ -1024,34 +1024,34 @@ namespace syreMex
             {
                 if (list.Count > 1)
                 {
-                    float[] float1 = new float[list[0].Length / 2];
+                    float[] mixed = new float[list[0].Length / 2];
                     for (int j = 0; j < list.Count; j++)
                     {
                         if (list[j] != null)
                         {
-                            short[] short1 = new short[list[j].Length / 2];
-                            Buffer.BlockCopy(list[j], 0, short1, 0, list[j].Length);
+                            short[] samples = new short[list[j].Length / 2];
+                            Buffer.BlockCopy(list[j], 0, samples, 0, list[j].Length);
                             float l = leftList[j];
                             float r = rightList[j];
-                            for (int i = 0; i < float1.Length && i < short1.Length; i += 2)
+                            for (int i = 0; i < mixed.Length && i < samples.Length; i += 2)
                             {
-                                float1[i] += short1[i] * r;
-                                float1[i + 1] += short1[i + 1] * l;
+                                mixed[i] += samples[i] * r;
+                                mixed[i + 1] += samples[i + 1] * l;
                             }
                         }
                     }
                     //最大振幅探索
                     float maxRange = 0.0f;
                     float minRange = 0.0f;
-                    for (int i = 0; i < float1.Length; i++)
+                    for (int i = 0; i < mixed.Length; i++)
                     {
-                        if (maxRange < float1[i])
+                        if (maxRange < mixed[i])
                         {
-                            maxRange = float1[i];
+                            maxRange = mixed[i];
                         }
-                        else if (minRange > float1[i])
+                        else if (minRange > mixed[i])
                         {
-                            minRange = float1[i];
+                            minRange = mixed[i];
                         }
                     }
                     //ビット幅調整
@@ -1069,27 +1069,27 @@ namespace syreMex
                         gain = minRange / -32768;
                     }
                     //byteの生成
-                    short[] short2 = new short[float1.Length];
-                    for (int i = 0; i < float1.Length; i++)
+                    short[] result = new short[mixed.Length];
+                    for (int i = 0; i < mixed.Length; i++)
                     {
-                        short2[i] = (short)(float1[i] / gain);
+                        result[i] = (short)(mixed[i] / gain);
                     }
-                    byte[] byte1 = new byte[short2.Length * 2];
-                    Buffer.BlockCopy(short2, 0, byte1, 0, byte1.Length);
-                    return byte1;
+                    byte[] bytes = new byte[result.Length * 2];
+                    Buffer.BlockCopy(result, 0, bytes, 0, bytes.Length);
+                    return bytes;
                 }
                 else
                 {
-                    short[] short1 = new short[list[0].Length / 2];
-                    Buffer.BlockCopy(list[0], 0, short1, 0, list[0].Length);
+                    short[] samples = new short[list[0].Length / 2];
+                    Buffer.BlockCopy(list[0], 0, samples, 0, list[0].Length);
                     float left = leftList[0];
                     float right = rightList[0];
-                    for (int i = 0; i < short1.Length; i += 2)
+                    for (int i = 0; i < samples.Length; i += 2)
                     {
-                        short1[i] = (short)(short1[i] * right);
-                        short1[i + 1] = (short)(short1[i + 1] * left);
+                        samples[i] = (short)(samples[i] * right);
+                        samples[i + 1] = (short)(samples[i + 1] * left);
                     }
-                    Buffer.BlockCopy(short1, 0, list[0], 0, list[0].Length);
+                    Buffer.BlockCopy(samples, 0, list[0], 0, list[0].Length);
                     return list[0];
                 }
             }
@@ -1729,7 +1729,7 @@ namespace syreMex
                         {
                             if (i + selected.Count - n < tracks.Count)
                             {
-                                List<KeyValuePair<TimelineTrack, int>> thanList = new List<KeyValuePair<TimelineTrack, int>>();
+                                List<KeyValuePair<TimelineTrack, int>> greaterList = new List<KeyValuePair<TimelineTrack, int>>();
                                 List<KeyValuePair<TimelineTrack, int>> lessList = new List<KeyValuePair<TimelineTrack, int>>();
                                 for (int j = n + 1; j < selected.Count; j++)
                                 {
@@ -1737,7 +1737,7 @@ namespace syreMex
                                     int t2 = track.Turn + j + 1 - n;
                                     if (t1.Turn > t2)
                                     {
-                                        thanList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
+                                        greaterList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
                                     }
                                     else if (t1.Turn < t2)
                                     {
@@ -1753,9 +1753,9 @@ namespace syreMex
                                     KeyValuePair<TimelineTrack, int> k = lessList[j];
                                     TurnChangeNoReLayout(k.Key, k.Value);
                                 }
-                                for (int j = 0; j < thanList.Count; j++)
+                                for (int j = 0; j < greaterList.Count; j++)
                                 {
-                                    KeyValuePair<TimelineTrack, int> k = thanList[j];
+                                    KeyValuePair<TimelineTrack, int> k = greaterList[j];
                                     TurnChangeNoReLayout(k.Key, k.Value);
                                 }
                                 tracks[track.Turn + 1].Turn--;
@@ -1796,7 +1796,7 @@ namespace syreMex
                     {
                         if (i > n)
                         {
-                            List<KeyValuePair<TimelineTrack, int>> thanList = new List<KeyValuePair<TimelineTrack, int>>();
+                            List<KeyValuePair<TimelineTrack, int>> greaterList = new List<KeyValuePair<TimelineTrack, int>>();
                             List<KeyValuePair<TimelineTrack, int>> lessList = new List<KeyValuePair<TimelineTrack, int>>();
                             for (int k = n - 1; k > -1; k--)
                             {
@@ -1804,14 +1804,14 @@ namespace syreMex
                                 int t2 = track.Turn - n + k - 1;
                                 if (t1.Turn > t2)
                                 {
-                                    thanList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
+                                    greaterList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
                                 }
                                 else if (t1.Turn < t2)
                                 {
                                     lessList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
                                 }
                             }
-                            thanList.Sort((x, y) =>
+                            greaterList.Sort((x, y) =>
                             {
                                 return x.Value - y.Value;
                             });
@@ -1820,9 +1820,9 @@ namespace syreMex
                                 KeyValuePair<TimelineTrack, int> m = lessList[k];
                                 TurnChangeNoReLayout(m.Key, m.Value);
                             }
-                            for (int k = 0; k < thanList.Count; k++)
+                            for (int k = 0; k < greaterList.Count; k++)
                             {
-                                KeyValuePair<TimelineTrack, int> m = thanList[k];
+                                KeyValuePair<TimelineTrack, int> m = greaterList[k];
                                 TurnChangeNoReLayout(m.Key, m.Value);
                             }
                             tracks[track.Turn - 1].Turn++;
@@ -2064,7 +2064,7 @@ namespace syreMex
                         }
                         if (i + selected.Count - n < tracks.Count)
                         {
-                            List<KeyValuePair<TimelineTrack, int>> thanList = new List<KeyValuePair<TimelineTrack, int>>();
+                            List<KeyValuePair<TimelineTrack, int>> greaterList = new List<KeyValuePair<TimelineTrack, int>>();
                             List<KeyValuePair<TimelineTrack, int>> lessList = new List<KeyValuePair<TimelineTrack, int>>();
                             for (int j = n + 1; j < selected.Count; j++)
                             {
@@ -2072,7 +2072,7 @@ namespace syreMex
                                 int t2 = track.Turn + j + 1 - n;
                                 if (t1.Turn > t2)
                                 {
-                                    thanList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
+                                    greaterList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
                                 }
                                 else if (t1.Turn < t2)
                                 {
@@ -2088,9 +2088,9 @@ namespace syreMex
                                 KeyValuePair<TimelineTrack, int> k = lessList[j];
                                 TurnChangeNoReLayout(k.Key, k.Value);
                             }
-                            for (int j = 0; j < thanList.Count; j++)
+                            for (int j = 0; j < greaterList.Count; j++)
                             {
-                                KeyValuePair<TimelineTrack, int> k = thanList[j];
+                                KeyValuePair<TimelineTrack, int> k = greaterList[j];
                                 TurnChangeNoReLayout(k.Key, k.Value);
                             }
                             tracks[track.Turn + 1].Turn--;
@@ -2172,7 +2172,7 @@ namespace syreMex
                         }
                         if (i > n)
                         {
-                            List<KeyValuePair<TimelineTrack, int>> thanList = new List<KeyValuePair<TimelineTrack, int>>();
+                            List<KeyValuePair<TimelineTrack, int>> greaterList = new List<KeyValuePair<TimelineTrack, int>>();
                             List<KeyValuePair<TimelineTrack, int>> lessList = new List<KeyValuePair<TimelineTrack, int>>();
                             for (int j = n - 1; j > -1; j--)
                             {
@@ -2180,14 +2180,14 @@ namespace syreMex
                                 int t2 = track.Turn - n + j - 1;
                                 if (t1.Turn > t2)
                                 {
-                                    thanList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
+                                    greaterList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
                                 }
                                 else if (t1.Turn < t2)
                                 {
                                     lessList.Add(new KeyValuePair<TimelineTrack, int>(t1, t2));
                                 }
                             }
-                            thanList.Sort((x, y) =>
+                            greaterList.Sort((x, y) =>
                             {
                                 return x.Value - y.Value;
                             });
@@ -2196,9 +2196,9 @@ namespace syreMex
                                 KeyValuePair<TimelineTrack, int> k = lessList[j];
                                 TurnChangeNoReLayout(k.Key, k.Value);
                             }
-                            for (int j = 0; j < thanList.Count; j++)
+                            for (int j = 0; j < greaterList.Count; j++)
                             {
-                                KeyValuePair<TimelineTrack, int> k = thanList[j];
+                                KeyValuePair<TimelineTrack, int> k = greaterList[j];
                                 TurnChangeNoReLayout(k.Key, k.Value);
                             }
                             tracks[track.Turn - 1].Turn++;

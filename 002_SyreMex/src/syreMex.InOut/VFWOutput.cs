@@ -50,23 +50,23 @@ namespace syreMex.InOut
             file = filename;
             tempFile = file + "-temp.avi";
             ho = host;
-            long now;
-            int ten;
-            PluginUtils.SeparationPoint(ho.ProjectFrameRate, out now, out ten);
+            long rate;
+            int digits;
+            PluginUtils.SeparationPoint(ho.ProjectFrameRate, out rate, out digits);
             Int64 scale = 1;
-            for (int i = 0; i < ten; i++)
+            for (int i = 0; i < digits; i++)
             {
                 scale *= 10;
             }
-            Int64 theory,theory2;
+            Int64 size24,size32;
                 if (MessageBox.Show("32bitARGBのまま書き出すとアルファが反映されず、不正なレンダリング結果になることがあります。24bitRGBに変換しますか?", "確認", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                 {
-                    theory = (Int64)ho.ProjectSize.Width * (Int64)ho.ProjectSize.Height * ho.ProjectLength * 3;
-                    if (theory >= Int32.MaxValue - ReferenceData.WaveFormat.nAvgBytesPerSec / ho.ProjectFrameRate * ho.ProjectLength)
+                    size24 = (Int64)ho.ProjectSize.Width * (Int64)ho.ProjectSize.Height * ho.ProjectLength * 3;
+                    if (size24 >= Int32.MaxValue - ReferenceData.WaveFormat.nAvgBytesPerSec / ho.ProjectFrameRate * ho.ProjectLength)
                     {
-                        if (MessageBox.Show("このプロジェクトは無圧縮時で" + (theory / 1073741824.0).ToString("f3") + "GBあります。書き出しに対応しているサイズは2GBまでです。書き出しますか?", "確認", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+                        if (MessageBox.Show("このプロジェクトは無圧縮時で" + (size24 / 1073741824.0).ToString("f3") + "GBあります。書き出しに対応しているサイズは2GBまでです。書き出しますか?", "確認", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                         {
-                            manager = new AviManager(tempFile, now, scale, ho.ProjectSize, 24);
+                            manager = new AviManager(tempFile, rate, scale, ho.ProjectSize, 24);
                             downmix = true;
                         }
                         else
@@ -76,18 +76,18 @@ namespace syreMex.InOut
                     }
                     else
                     {
-                        manager = new AviManager(tempFile, now, scale, ho.ProjectSize, 24);
+                        manager = new AviManager(tempFile, rate, scale, ho.ProjectSize, 24);
                         downmix = true;
                     }
                 }
             else
             {
-                theory2 = (Int64)ho.ProjectSize.Width * (Int64)ho.ProjectSize.Height * ho.ProjectLength * 4;
-                if (theory2 >= Int32.MaxValue - ReferenceData.WaveFormat.nAvgBytesPerSec / ho.ProjectFrameRate * ho.ProjectLength)
+                size32 = (Int64)ho.ProjectSize.Width * (Int64)ho.ProjectSize.Height * ho.ProjectLength * 4;
+                if (size32 >= Int32.MaxValue - ReferenceData.WaveFormat.nAvgBytesPerSec / ho.ProjectFrameRate * ho.ProjectLength)
                 {
-                    if (MessageBox.Show("このプロジェクトは無圧縮時で" + (theory2 / 1073741824.0).ToString("f3") + "GBあります。書き出しに対応しているサイズは2GBまでです。書き出しますか?", "確認", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+                    if (MessageBox.Show("このプロジェクトは無圧縮時で" + (size32 / 1073741824.0).ToString("f3") + "GBあります。書き出しに対応しているサイズは2GBまでです。書き出しますか?", "確認", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                     {
-                        manager = new AviManager(tempFile, now, scale, ho.ProjectSize, 32);
+                        manager = new AviManager(tempFile, rate, scale, ho.ProjectSize, 32);
                     }
                     else
                     {
@@ -96,7 +96,7 @@ namespace syreMex.InOut
                 }
                 else
                 {
-                    manager = new AviManager(tempFile, now, scale, ho.ProjectSize, 32);
+                    manager = new AviManager(tempFile, rate, scale, ho.ProjectSize, 32);
                 }
             }
         }
