@@ -679,7 +679,7 @@ namespace NiVE2
 				this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, undoValue,
 						new object[] { layer, composition }), HistoryMessage.RemoveLayerForPrecompose));
 
-				NiVE2.Utils.Action<ILayerProperty, ICompositionProperty, InputChild, ItemElementBase> undo2 = (added, comp, child, element) =>
+				NiVE2.Utils.Action<ILayerProperty, ICompositionProperty, InputChild, ItemElementBase> undoPrecompose = (added, comp, child, element) =>
 				{
 					comp.RemoveLayer(added);
 					LayerCollection.RefreshCollection(comp.ItemCode);
@@ -690,7 +690,7 @@ namespace NiVE2
 					this.itemPanel1.Remove(element);
 					this.CheckComposition();
 				};
-				NiVE2.Utils.Action<ILayerProperty, ICompositionProperty, InputChild, ItemElementBase, ItemDirectoryElement> redo2 = (added, comp, child, element, directory) =>
+				NiVE2.Utils.Action<ILayerProperty, ICompositionProperty, InputChild, ItemElementBase, ItemDirectoryElement> redoPrecompose = (added, comp, child, element, directory) =>
 				{
 					this.inputChildren.Add(child);
 					this.manager.AddInput(child.Parent);
@@ -701,8 +701,8 @@ namespace NiVE2
 					LayerCollection.RefreshCollection(comp.ItemCode);
 				};
 
-				object[] undoValue2 = new object[] { temp, composition, ichild, ie };
-				this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undo2, redo2, undoValue2, 
+				object[] precomposeValue = new object[] { temp, composition, ichild, ie };
+				this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undoPrecompose, redoPrecompose, precomposeValue, 
 					new object[] { temp, composition, ichild, ie, dir }), HistoryMessage.Precompose));
 			}
 		}
@@ -710,9 +710,9 @@ namespace NiVE2
 		//入力とその展開されたチャイルドを新しく生成する
 		public InputChild[] GetChildLoadFile(Type plugin, ItemDirectoryElement dir, string[] file)
 		{
-			List<ItemElementBase> ie_undo = new List<ItemElementBase>();
-			List<InputBase> ib_undo = new List<InputBase>();
-			List<InputChild> ic_undo = new List<InputChild>();
+			List<ItemElementBase> addedElements = new List<ItemElementBase>();
+			List<InputBase> addedInputs = new List<InputBase>();
+			List<InputChild> addedChildren = new List<InputChild>();
 			for (int i = 0; i < file.Length; i++)
 			{
 				InputBase ib = this.manager.FindInputBase(file[i], plugin);
@@ -721,13 +721,13 @@ namespace NiVE2
 					InputChild[] ichild = this.manager.AddInput(file[i], plugin);
 					if (ichild != null && ichild.Length > 0)
 					{
-						ib_undo.Add(ichild[0].Parent);
+						addedInputs.Add(ichild[0].Parent);
 						for (int j = 0; j < ichild.Length; j++)
 						{
-							ie_undo.Add(this.itemPanel1.Add(ichild[j], dir));
+							addedElements.Add(this.itemPanel1.Add(ichild[j], dir));
 						}
 						this.inputChildren.AddRange(ichild);
-						ic_undo.AddRange(ichild);
+						addedChildren.AddRange(ichild);
 					}
 					else
 					{ //プラグイン側のIOエラー?
@@ -742,7 +742,7 @@ namespace NiVE2
 			
 			//一つでも読み込みに成功した場合
 			//アンドゥ･リドゥ
-			if (ib_undo.Count > 0)
+			if (addedInputs.Count > 0)
 			{
 				NiVE2.Utils.Action<InputBase[], ItemElementBase[]> undo = (inputBase, elements) =>
 				{
@@ -768,12 +768,12 @@ namespace NiVE2
 						this.manager.AddInput(inputBase[i]);
 					}
 				};
-				object[] undoValue = new object[] { ib_undo.ToArray(), ie_undo.ToArray() };
+				object[] undoValue = new object[] { addedInputs.ToArray(), addedElements.ToArray() };
 				this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, undoValue,
-						new object[] { ib_undo.ToArray(), ie_undo.ToArray(), dir }), HistoryMessage.AddItem));
+						new object[] { addedInputs.ToArray(), addedElements.ToArray(), dir }), HistoryMessage.AddItem));
 			}
 			
-			return ic_undo.ToArray();
+			return addedChildren.ToArray();
 		}
 		
 		//カラーイメージを新しく生成する
@@ -798,8 +798,8 @@ namespace NiVE2
 		//コンポジションを新しく生成する
 		public InputChild[] GetChildNewComposition(ItemDirectoryElement dir, CompositionSetting setting)
 		{
-			InputBase compos = this.proj.AddComposition(Project.RendererPlugin[setting.Renderer], setting);
-			InputChild child = this.manager.AddInput(compos)[0];
+			InputBase compositionInput = this.proj.AddComposition(Project.RendererPlugin[setting.Renderer], setting);
+			InputChild child = this.manager.AddInput(compositionInput)[0];
 			ItemElementBase ie = this.itemPanel1.Add(child, dir);
 			this.inputChildren.Add(child);
 			this.CheckComposition();
@@ -825,7 +825,7 @@ namespace NiVE2
 			this.OnHistoryRequest(this, new HistoryEventArgs(HistoryFactory.MakeDual(undo, redo, undoValue,
 					new object[] { child, ie, dir }), HistoryMessage.NewComposition));
 				
-			this.OnAddTab(new HaveValueEventArgs<ICompositionProperty>(((CompositionInput)compos).Composition));
+			this.OnAddTab(new HaveValueEventArgs<ICompositionProperty>(((CompositionInput)compositionInput).Composition));
 			return new InputChild[] { child };
 		}
 		#endregion
@@ -980,10 +980,10 @@ namespace NiVE2
 				this.CheckComposition();
 
                 //アンドゥ･リドゥ登録
-                NiVE2.Utils.Action<InputChild[], InputChild[], InputBase[], KeyValuePair<ItemElementBase, ItemDirectoryElement>[]> undo = (child, remove2, input, item) =>
+                NiVE2.Utils.Action<InputChild[], InputChild[], InputBase[], KeyValuePair<ItemElementBase, ItemDirectoryElement>[]> undo = (child, removedChildren, input, item) =>
 				{
 					inputChildren.AddRange(child);
-                    removed.AddRange(remove2);
+                    removed.AddRange(removedChildren);
                     for (int i = 0; i < input.Length; i++)
                     {
 	                    manager.AddInput(input[i]);
@@ -996,12 +996,12 @@ namespace NiVE2
 					{ itemPanel1.Add(item[i].Key, item[i].Value); }
 					this.CheckComposition();
 				};
-                NiVE2.Utils.Action<InputChild[], InputChild[], InputBase[], KeyValuePair<ItemElementBase, ItemDirectoryElement>[]> redo = (child, remove2, input, item) =>
+                NiVE2.Utils.Action<InputChild[], InputChild[], InputBase[], KeyValuePair<ItemElementBase, ItemDirectoryElement>[]> redo = (child, removedChildren, input, item) =>
 				{
 					for (int i = 0; i < child.Length; i++)
 					{ inputChildren.Remove(child[i]); }
-                    for (int i = 0; i < remove2.Length; i++)
-                    {	removed.Remove(remove2[i]); }
+                    for (int i = 0; i < removedChildren.Length; i++)
+                    {	removed.Remove(removedChildren[i]); }
                     for (int i = 0; i < input.Length; i++)
                     {
                         manager.RemoveInput(input[i]);
@@ -1037,40 +1037,40 @@ namespace NiVE2
 			ItemDirectoryElement[] dir = Array.ConvertAll(Array.FindAll(items, (x) => x is ItemDirectoryElement), (x) => (ItemDirectoryElement)x);
 			ItemElement[] ie = Array.ConvertAll(Array.FindAll(items, (x) => !(x is ItemDirectoryElement)), (x) => (ItemElement)x);
 
-			ItemDirectoryUIData[] diruse = new ItemDirectoryUIData[dir.Length];
+			ItemDirectoryUIData[] directoryData = new ItemDirectoryUIData[dir.Length];
 			for (int i = 0; i < dir.Length; i++)
 			{
-				diruse[i] = new ItemDirectoryUIData();
-				diruse[i].Name = dir[i].ItemName;
-				diruse[i].Path = dir[i].ItemDirectory;
-				diruse[i].Turn = dir[i].Turn;
+				directoryData[i] = new ItemDirectoryUIData();
+				directoryData[i].Name = dir[i].ItemName;
+				directoryData[i].Path = dir[i].ItemDirectory;
+				directoryData[i].Turn = dir[i].Turn;
 			}
-			Array.Sort(diruse, (x, y) =>
+			Array.Sort(directoryData, (x, y) =>
 			{
 				int a;
 				if ((a = x.Path.Length.CompareTo(y.Path.Length)) != 0) { return a; }
 				return x.Turn.CompareTo(y.Turn);
 			});
 
-			ItemElementUIData[] ieuse = new ItemElementUIData[ie.Length];
+			ItemElementUIData[] elementData = new ItemElementUIData[ie.Length];
 			for (int i = 0; i < ie.Length; i++)
 			{
-				ieuse[i] = new ItemElementUIData();
-				ieuse[i].ChildCode = ie[i].Input.ChildCode;
-				ieuse[i].Filename = ie[i].Input.Parent.FileName;
-				ieuse[i].HaveAudio = ie[i].Input.HaveAudio;
-				ieuse[i].HaveVideo = ie[i].Input.HaveVideo;
-				ieuse[i].IsImage = ie[i].Input.IsImage;
-				ieuse[i].ItemDirectory = ie[i].ItemDirectory;
-				ieuse[i].ItemName = ie[i].ItemName;
-				ieuse[i].Turn = ie[i].Turn;
+				elementData[i] = new ItemElementUIData();
+				elementData[i].ChildCode = ie[i].Input.ChildCode;
+				elementData[i].Filename = ie[i].Input.Parent.FileName;
+				elementData[i].HaveAudio = ie[i].Input.HaveAudio;
+				elementData[i].HaveVideo = ie[i].Input.HaveVideo;
+				elementData[i].IsImage = ie[i].Input.IsImage;
+				elementData[i].ItemDirectory = ie[i].ItemDirectory;
+				elementData[i].ItemName = ie[i].ItemName;
+				elementData[i].Turn = ie[i].Turn;
 				if(ie[i].Input is UnknownFileInput)
 				{
-					ieuse[i].InputPlugin = ((UnknownFileInput)ie[i].Input).PluginTypeName;
+					elementData[i].InputPlugin = ((UnknownFileInput)ie[i].Input).PluginTypeName;
 				}
 				else
 				{
-					ieuse[i].InputPlugin = ie[i].Input.Parent.GetType().FullName;
+					elementData[i].InputPlugin = ie[i].Input.Parent.GetType().FullName;
 				}
 			}
 
@@ -1093,8 +1093,8 @@ namespace NiVE2
 				}
 			}
 
-			temp.Directories = diruse;
-			temp.Items = ieuse;
+			temp.Directories = directoryData;
+			temp.Items = elementData;
 			temp.Removed = removeCache;
 
 			return temp;
