@@ -42,7 +42,7 @@ namespace NiVE2
         {
             switch (m.Msg)
             {
-                case 0x020A:    //WM_MOUSEWHEEL
+                case (int)WindowMessage.WM.MOUSEWHEEL:
 
                     if (!KeyState.DownShift() && !KeyState.DownAlt() && vScrollBar1.Enabled)
                     {

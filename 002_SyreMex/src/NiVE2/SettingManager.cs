@@ -17,7 +17,7 @@ namespace NiVE2
     {
         private static readonly SettingManager manager = null;
 
-        public static readonly int DefaultAutoBackupInterval = recentMax;
+        public static readonly int DefaultAutoBackupInterval = 10;
         public static readonly int DefaultBackupRetentionPeriod = 7;
         public static readonly long DefaultRamPreviewCache = 268435456;
         public static readonly bool DefaultChildOutOfMainWindow = false;
@@ -84,10 +84,10 @@ namespace NiVE2
         private bool autoBackup = true;
 
         [OptionalField]
-        private int autoBackupInterval = 10;
+        private int autoBackupInterval = DefaultAutoBackupInterval;
 
         [OptionalField]
-        private int backupRetentionPeriod = 7;
+        private int backupRetentionPeriod = DefaultBackupRetentionPeriod;
 
         static SettingManager()
         {
@@ -578,7 +578,7 @@ namespace NiVE2
 
                 if (sm.AutoBackupInterval <= 0)
                 {
-                    this.AutoBackupInterval = SettingManager.recentMax;
+                    this.AutoBackupInterval = DefaultAutoBackupInterval;
                 }
                 else
                 {
@@ -587,7 +587,7 @@ namespace NiVE2
 
                 if (sm.BackupRetentionPeriod <= 0)
                 {
-                    this.BackupRetentionPeriod = 7;
+                    this.BackupRetentionPeriod = DefaultBackupRetentionPeriod;
                 }
                 else
                 {
