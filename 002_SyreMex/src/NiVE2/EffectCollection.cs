@@ -89,7 +89,7 @@ namespace NiVE2
 
             this.layer = parentLayer;
 
-            this.composition = (ICompositionProperty)this.layer.CompositionProperty;
+            this.composition = this.layer.CompositionProperty;
 
             this.controls=new List<EffectControl>();
 
@@ -2063,7 +2063,7 @@ namespace NiVE2
             if (datas != null)
             {
                 EffectData[] effects = Array.ConvertAll<object, EffectData>
-                ((object[])datas, delegate(object x) { return (EffectData)x; });
+                (datas, delegate(object x) { return (EffectData)x; });
 
                 IEffectProperty[] before = this.layer.PasteEffect(effects);
 
@@ -2153,7 +2153,7 @@ namespace NiVE2
             object[] objs = DataController.DeserializeArray(data.Data);
             if (objs != null)
             {
-                EffectData[] effectDatas = Array.ConvertAll<object, EffectData>((object[])objs,delegate(object x) { return (EffectData)x; });
+                EffectData[] effectDatas = Array.ConvertAll<object, EffectData>(objs,delegate(object x) { return (EffectData)x; });
                 IEffectProperty[] effect = this.layer.PasteEffect(effectDatas);
                 if (effect.Length > 0)
                 {
@@ -2215,7 +2215,7 @@ namespace NiVE2
                     data[i] = before[i].SaveData();
                     data[i].Turn++;
                 }
-                data = Array.ConvertAll<object, EffectData>((object[])DataController.DeepCopy(data
+                data = Array.ConvertAll<object, EffectData>(DataController.DeepCopy(data
                     , DataController.NewestProjectDataVersion), delegate(object x) { return (EffectData)x; });
 
                 before = this.layer.PasteEffect(data);

@@ -39,7 +39,7 @@ namespace NiVE2
 			List<ToolStripMenuItem> Items = new List<ToolStripMenuItem>();
 			for (int i = 0; i < EffectList.Length; i++)
 			{
-				ToolStripMenuItem Item = new ToolStripMenuItem(((PluginInfoData)Project.EffectInfo[EffectList[i]]).PluginName.Replace("&", "&&")); // "&"が入っているとメニューに正しく表示されないため
+				ToolStripMenuItem Item = new ToolStripMenuItem(Project.EffectInfo[EffectList[i]].PluginName.Replace("&", "&&")); // "&"が入っているとメニューに正しく表示されないため
 				Item.Tag = Project.EffectPlugin[EffectList[i]];
 				Item.Click += this.effectMenu_Click;
 				bool Add = false;

@@ -147,7 +147,7 @@ namespace NiVE2
             } );
             textBox.ContextMenuStrip = editMenu;
 
-            ImageTop = (int)( restHeight - ResourcesHelper.ExtendClose.Height ) / 2;
+            ImageTop = ( restHeight - ResourcesHelper.ExtendClose.Height ) / 2;
         }
 
 

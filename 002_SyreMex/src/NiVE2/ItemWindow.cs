@@ -1183,7 +1183,7 @@ namespace NiVE2
 				{
 					for (int i = 0; i < effect.Length; i++)
 					{
-						if (((PluginInfoData)Project.EffectInfo[effect[i]]).PluginName.ToUpperInvariant().StartsWith(text))
+						if (Project.EffectInfo[effect[i]].PluginName.ToUpperInvariant().StartsWith(text))
 						{
 							Invoke(add, effect[i]);
 						}
@@ -1193,7 +1193,7 @@ namespace NiVE2
 				{
 					for (int i = 0; i < effect.Length; i++)
 					{
-						if (((PluginInfoData)Project.EffectInfo[effect[i]]).PluginName.ToUpperInvariant().Contains(text))
+						if (Project.EffectInfo[effect[i]].PluginName.ToUpperInvariant().Contains(text))
 						{
 							Invoke(add, effect[i]);
 						}
@@ -1203,7 +1203,7 @@ namespace NiVE2
 				{
 					for (int i = 0; i < effect.Length; i++)
 					{
-						if (((PluginInfoData)Project.EffectInfo[effect[i]]).PluginName.ToUpperInvariant().EndsWith(text))
+						if (Project.EffectInfo[effect[i]].PluginName.ToUpperInvariant().EndsWith(text))
 						{
 							Invoke(add, effect[i]);
 						}
@@ -1221,7 +1221,7 @@ namespace NiVE2
 
 		private void AddHitEffect(string name)
 		{
-			ListViewItem item = new ListViewItem(new string[] { ((PluginInfoData)Project.EffectInfo[name]).PluginName, Project.EffectInfo[name].Category });
+			ListViewItem item = new ListViewItem(new string[] { Project.EffectInfo[name].PluginName, Project.EffectInfo[name].Category });
 			item.Tag = Project.EffectPlugin[name];
 			listView2.Items.Add(item);
 		}

@@ -692,7 +692,7 @@ namespace NiVE2
                     select[i] = selected[i].Layer;
 
                 LayerData[] layer = Array.ConvertAll<object, LayerData>(
-                    (object[])DataController.DeepCopy(composition.CopyLayer(select), DataController.NewestProjectDataVersion), x => (LayerData)x);
+                    DataController.DeepCopy(composition.CopyLayer(select), DataController.NewestProjectDataVersion), x => (LayerData)x);
 
                 for (int i = 0; i < layer.Length; i++)
                     layer[i].Turn += i + 1;

@@ -59,7 +59,7 @@ namespace NiVE2
         {
             if (Array.Exists(this.trPropertyName, x => "位置".Equals(x)) && Array.Exists(this.trPropertyName, x => "目標点".Equals(x)))
             {
-                var layer = (ILayerProperty)this.composition.GetActiveCamera(this.su.FrameCursor);
+                var layer = this.composition.GetActiveCamera(this.su.FrameCursor);
                 if (layer != null)
                 {
                     var targetManager = Array.Find(layer.GetLayerMaterialManager(), x => "位置".Equals(x.PropertyName));

@@ -160,7 +160,7 @@ namespace NiVE2
 		private void InitializeValue()
 		{
 			frame = (int)Math.Round(len / rate, 0, MidpointRounding.ToEven);
-			minRatio = (double)(w - 17) / (double)(frame * MaxFrameWidth);
+			minRatio = (double)(w - 17) / (frame * MaxFrameWidth);
 			if (double.IsInfinity(minRatio) || double.IsNaN(minRatio))
 				minRatio = 1.0;
 			InitializeRatio();
@@ -251,7 +251,7 @@ namespace NiVE2
 			{
 				w = value;
 				double position = (double)pos / this.perPixel * rate;
-				minRatio = (double)(Width - 17) / (double)(frame * MaxFrameWidth);
+				minRatio = (double)(Width - 17) / (frame * MaxFrameWidth);
 				if (double.IsInfinity(minRatio) || double.IsNaN(minRatio))
 					minRatio = 1.0;
 				InitializeRatio();

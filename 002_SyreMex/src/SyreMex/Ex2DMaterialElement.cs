@@ -185,24 +185,24 @@ namespace syreMex
         public Ex2DMaterialElementData SaveElement()
         {
             Ex2DMaterialElementData data = new Ex2DMaterialElementData();
-            data.Blend = ((PropertyEditSkeleton)this.blend).GetKeyFrames();
-            data.Anchor = ((PropertyEditSkeleton)this.anchor).GetKeyFrames();
-            data.Point = ((PropertyEditSkeleton)this.point).GetKeyFrames();
-            data.Size = ((PropertyEditSkeleton)this.size).GetKeyFrames();
-            data.Radian = ((PropertyEditSkeleton)this.radian).GetKeyFrames();
-            data.Interpolation = ((PropertyEditSkeleton)this.interpolation).GetKeyFrames();
+            data.Blend = this.blend.GetKeyFrames();
+            data.Anchor = this.anchor.GetKeyFrames();
+            data.Point = this.point.GetKeyFrames();
+            data.Size = this.size.GetKeyFrames();
+            data.Radian = this.radian.GetKeyFrames();
+            data.Interpolation = this.interpolation.GetKeyFrames();
 
             return data;
         }
 
         public void LoadElement(Ex2DMaterialElementData data)
         {
-            ((PropertyEditSkeleton)this.blend).SetKeyFrames(data.Blend);
-            ((PropertyEditSkeleton)this.anchor).SetKeyFrames(data.Anchor);
-            ((PropertyEditSkeleton)this.point).SetKeyFrames(data.Point);
-            ((PropertyEditSkeleton)this.size).SetKeyFrames(data.Size);
-            ((PropertyEditSkeleton)this.radian).SetKeyFrames(data.Radian);
-            ((PropertyEditSkeleton)this.interpolation).SetKeyFrames(data.Interpolation);
+            this.blend.SetKeyFrames(data.Blend);
+            this.anchor.SetKeyFrames(data.Anchor);
+            this.point.SetKeyFrames(data.Point);
+            this.size.SetKeyFrames(data.Size);
+            this.radian.SetKeyFrames(data.Radian);
+            this.interpolation.SetKeyFrames(data.Interpolation);
         }
 
         #endregion

@@ -68,7 +68,7 @@ namespace syreMex.InOut
             if (audio != null)
             {
                 WAVEFORMATEX w = ReferenceData.WaveFormat;
-                double f = (w.nAvgBytesPerSec / w.nChannels) / (double)ho.ProjectFrameRate;
+                double f = (w.nAvgBytesPerSec / w.nChannels) / ho.ProjectFrameRate;
                 int headersize = 44;
                 int i = headersize + (int)Math.Round(f * index, 0, MidpointRounding.ToEven) * w.nChannels;
                 byte[] b = new byte[(int)Math.Round(f * (index + 1) - f * index, 0, MidpointRounding.ToEven) * w.nChannels];
