@@ -222,8 +222,7 @@ namespace NiVE2
                                 pID = l[i].CompositionProperty.ItemCode;
                             }
 
-                            KeyValuePair<ILayerProperty, double> temp = o[l[i]];
-                            temp.Key.OutPoint = o[l[i]].Value;
+                            o[l[i]].Key.OutPoint = o[l[i]].Value;
 
                             l[i].CompositionProperty.RemoveLayer(l[i]);
                         }
@@ -242,8 +241,7 @@ namespace NiVE2
                                 pID = o[l[i]].Key.CompositionProperty.ItemCode;
                             }
 
-                            KeyValuePair<ILayerProperty, double> temp = o[l[i]];
-                            temp.Key.OutPoint = t;
+                            o[l[i]].Key.OutPoint = t;
 
                             o[l[i]].Key.CompositionProperty.AddLayer(l[i]);
                         }

@@ -142,9 +142,7 @@ namespace NiVE2
                 var index = manager.IndexOf(Math.Round(this.su.FrameCursor - layer.Position, Utils.ReferenceData.MinimumTimeDigit, MidpointRounding.ToEven));
                 if (index > -1)
                 {
-                    var oldKey = manager[index];
-                    var newKey = new KeyFrame(this.su.FrameCursor - layer.Position, property, manager[index].Type);
-                    manager[index] = newKey;
+                    manager[index] = new KeyFrame(this.su.FrameCursor - layer.Position, property, manager[index].Type);
                 }
                 else
                 {
@@ -164,7 +162,6 @@ namespace NiVE2
             }
             else
             {
-                var oldKey = manager.DefaultProperty;
                 manager.DefaultProperty = property;
             }
         }

@@ -65,12 +65,11 @@ namespace syreMex
 
         public override MaterialData SaveMaterial()
         {
-            AudioMaterialData audio = new AudioMaterialData(base.SaveMaterial())
+            return new AudioMaterialData(base.SaveMaterial())
             {
                 Right = right.GetKeyFrames(),
                 Left = left.GetKeyFrames()
             };
-            return audio;
         }
 
         public override void LoadMaterial(MaterialData data)
@@ -82,11 +81,10 @@ namespace syreMex
 
         public override IEffectProperty[] PreLoadProperty(int index)
         {
-            IEffectProperty[] property=new IEffectProperty[]{
+            return new IEffectProperty[]{
                 right.GetProperty(index),
                 left.GetProperty(index)
             };
-            return property;
         }
 
         public override void SetExpressionProperty(IEffectProperty[] property)
