@@ -171,7 +171,7 @@ namespace NiVE2 {
         }
         #endregion
 
-        #region terval
+        #region プロパティ
 
         public bool Extended {
             get { return this.extended; }

@@ -144,7 +144,7 @@ namespace NiVE2
 
 		#endregion
 
-		#region PubilcMethod
+		#region PublicMethod
 
 		public void ChangeProperty()
 		{

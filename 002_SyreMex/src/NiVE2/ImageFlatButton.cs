@@ -12,7 +12,7 @@ namespace NiVE2 {
 
 		private DialogResult result;
 
-		#region IButtonContorol メンバ
+		#region IButtonControl メンバ
 
 		public DialogResult DialogResult {
 			get {
