@@ -355,7 +355,6 @@ namespace NiVE2
             {
                 var c = (LayerControl)sender;
                 var select = this.turnChangeablePanel1.GetSelected<LayerControl>();
-                var layer = this.composition.GetLayerProperty();
                 Array.Sort(select, (x, y) => x.Turn.CompareTo(y.Turn));
                 int selfIndex = Array.FindIndex(select, x => c == x);
                 int move = (e.Y - this.sy) / (((ITurnChangeableControl)sender).RestoreHeight);
@@ -376,6 +375,7 @@ namespace NiVE2
                         i++; t++;
                     }
                     Array.Sort(select, (x, y) => x.Turn.CompareTo(y.Turn));
+                    var layer = this.composition.GetLayerProperty();
                     if (move > 0)
                     {
                         move = Math.Min(move, this.composition.Count - select[select.Length - 1].Turn - 1);
