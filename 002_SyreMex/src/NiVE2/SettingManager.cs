@@ -533,6 +533,10 @@ namespace NiVE2
             {
                 System.Windows.Forms.MessageBox.Show("設定の保存に失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
+            catch (UnauthorizedAccessException ex)
+            {
+                System.Windows.Forms.MessageBox.Show("設定の保存に失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
         }
 
         public void LoadSetting(string path)
