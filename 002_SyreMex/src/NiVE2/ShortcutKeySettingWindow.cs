@@ -160,7 +160,15 @@ namespace NiVE2
                 }
                 used.Add(pair.Value, pair.Key);
             }
-            setting.SaveSetting(path);
+            try
+            {
+                setting.SaveSetting(path);
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                MessageBox.Show("設定の保存に失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             DialogResult = DialogResult.OK;
         }
     }
