@@ -1190,7 +1190,7 @@ namespace NiVE2
                 EffectControl effect = (EffectControl)sender;
                 EffectControl[] controls = this.turnChangeablePanel1.GetSelected<EffectControl>();
                 Array.Sort<EffectControl>(controls, delegate(EffectControl x, EffectControl y) { return (x.Turn.CompareTo(y.Turn)); });
-                int select = Array.FindIndex<EffectControl>(controls, delegate(EffectControl x) { return ((object)effect == (object)x); });
+                int select = Array.FindIndex<EffectControl>(controls, delegate(EffectControl x) { return (effect == x); });
                 int diff = (e.Y - sy) / ((ITurnChangeableControl)sender).RestoreHeight;
 
                 if (diff != 0 && select > -1)//移動防止
@@ -1555,7 +1555,7 @@ namespace NiVE2
                     int select = Array.FindIndex<EffectControl>(controls,
                         delegate(EffectControl x)
                         {
-                            return ((object)this.lastShowMenuControl == (object)x);
+                            return (this.lastShowMenuControl == x);
                         });
 
                     //選択したものを下に動かす
@@ -1685,7 +1685,7 @@ namespace NiVE2
                     int select = Array.FindIndex<EffectControl>(controls,
                         delegate(EffectControl x)
                         {
-                            return ((object)this.lastShowMenuControl == (object)x);
+                            return (this.lastShowMenuControl == x);
                         });
 
                     //選択したものを下に動かす

@@ -545,13 +545,13 @@ namespace NiVE2 {
                 ItemElementBase[] items = data.ToArray();
                 List<KeyValuePair<ItemElementBase, ItemDirectoryElement>> movedir = new List<KeyValuePair<ItemElementBase, ItemDirectoryElement>>();
                 for(int i = 0; i < items.Length; ++i) {
-                    if((object)items[i] != this && items[i].ParentDirectory!=this) {
+                    if(items[i] != this && items[i].ParentDirectory!=this) {
                         bool valid = false;
                         if(items[i] is ItemDirectoryElement) {
                             valid = true;
                             // 移動元ディレクトリが親パス上に存在しないかを探索
                             for(ItemDirectoryElement d=ParentDirectory; d!=null; d=d.ParentDirectory) {
-                                if(d == (object)items[i]) {
+                                if(d == items[i]) {
                                     valid = false;
                                     break;
                                 }
