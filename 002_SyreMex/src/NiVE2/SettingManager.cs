@@ -529,11 +529,7 @@ namespace NiVE2
                     fs.Flush();
                 }
             }
-            catch (IOException ex)
-            {
-                System.Windows.Forms.MessageBox.Show("設定の保存に失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-            }
-            catch (UnauthorizedAccessException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 System.Windows.Forms.MessageBox.Show("設定の保存に失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
@@ -599,15 +595,7 @@ namespace NiVE2
                 }
 
             }
-            catch (IOException ex)
-            {
-                System.Windows.Forms.MessageBox.Show("設定の読み込みに失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-            }
-            catch (SerializationException ex)
-            {
-                System.Windows.Forms.MessageBox.Show("設定の読み込みに失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-            }
-            catch (InvalidCastException ex)
+            catch (Exception ex) when (ex is IOException || ex is SerializationException || ex is InvalidCastException)
             {
                 System.Windows.Forms.MessageBox.Show("設定の読み込みに失敗しました\r\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
