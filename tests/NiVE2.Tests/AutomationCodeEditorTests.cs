@@ -36,13 +36,19 @@ namespace NiVE2.Tests
         }
 
         [Fact]
-        public void CompilesTheCodeIntoAnAutomationThatRunsItsMainCode()
+        public void CompilesTheCodeIntoAnAutomationThatRunsItsMainCodeWithinItsTimeLimit()
         {
             using (var editor = Run("throw new ArgumentException(Text());", "string Text() { return \"ran\"; }"))
             {
                 Assert.Equal(DialogResult.OK, editor.DialogResult);
                 var automation = (IAutomation)AssemblyGenerator.GetObject(editor.Assembly, editor.AssemblyName);
                 Assert.Equal("ran", Assert.Throws<ArgumentException>(() => automation.Execute(null)).Message);
+            }
+            // code running past its time limit (here shortened through the template's timer) is stopped
+            using (var editor = Run("timer.Interval = 50; for (DateTime end = DateTime.Now.AddSeconds(5); DateTime.Now < end; ) { }", ""))
+            {
+                var automation = (IAutomation)AssemblyGenerator.GetObject(editor.Assembly, editor.AssemblyName);
+                Assert.Throws<CodeTimeoutException>(() => automation.Execute(null));
             }
         }
 

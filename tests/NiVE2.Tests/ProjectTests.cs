@@ -261,11 +261,12 @@ namespace NiVE2.Tests
         }
 
         [Fact]
-        public void SerializedArraysOfANewerVersionAndFilesThatAreNoProjectAreRefused()
+        public void SerializedArraysOfANewerVersionOrOfTypesNoProjectHoldsAndFilesThatAreNoProjectAreRefused()
         {
             var bytes = DataController.SerializeArray(new object[] { "x" }, DataController.NewestProjectDataVersion + 1);
             Assert.Null(DataController.DeserializeArray(bytes));
             Assert.Equal(new object[] { "x" }, DataController.DeserializeArray(DataController.SerializeArray(new object[] { "x" }, 1)));
+            Assert.Null(DataController.DeserializeArray(DataController.SerializeArray(new object[] { new System.Text.StringBuilder("x") }, 1)));
 
             var file = Path.Combine(work, "other.nvp2");
             File.WriteAllText(file, "NVP");

@@ -142,6 +142,9 @@ namespace syreMex.Tests
                 Assert.Equal(75f, ((SingleProperty)ExpressionUtils.GetProperty(effect.Properties, "不透明度")).TypeSafeValue, 3);
             }
             Assert.False(new ProjectData().Load(Path.Combine(dir, "red.png")));
+            // a project whose data holds a type that no project holds is refused
+            new ProjectData { ProjectSetting = new ProjectSetting { RendererSetting = new System.Text.StringBuilder("x") } }.Save(path);
+            Assert.False(new ProjectData().Load(path));
         }
 
         [Fact]

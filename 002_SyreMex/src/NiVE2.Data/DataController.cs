@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using NiVE2.Data.Project;
@@ -68,7 +71,7 @@ namespace NiVE2.Data
                     {
                         return null;
                     }
-                    return new BinaryFormatter().Deserialize(stream) as ProjectData;
+                    return new BinaryFormatter { Binder = new DataBinder() }.Deserialize(stream) as ProjectData;
                 }
             }
             catch (Exception)
@@ -228,7 +231,7 @@ namespace NiVE2.Data
             {
                 using (MemoryStream stream = new MemoryStream(data))
                 {
-                    return new BinaryFormatter().Deserialize(stream);
+                    return new BinaryFormatter { Binder = new DataBinder() }.Deserialize(stream);
                 }
             }
             catch (Exception)
@@ -254,6 +257,41 @@ namespace NiVE2.Data
         public static object[] DeepCopy(object[] data, int version)
         {
             return DeserializeArray(SerializeArray(data, version));
+        }
+
+        /// <summary>
+        /// 復元する型を、NiVE2 とプラグインの型と、それらのデータが持つ型に限ります
+        /// </summary>
+        private class DataBinder : SerializationBinder
+        {
+            private static readonly Type[] FrameworkTypes = {
+                typeof(string), typeof(Type), Type.GetType("System.UnitySerializationHolder"),
+                typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>), EqualityComparer<string>.Default.GetType().GetGenericTypeDefinition(),
+                typeof(Color), typeof(Point), typeof(Size) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsAllowed(type))
+                {
+                    throw new SerializationException("復元できない型です: " + typeName);
+                }
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsAllowed(type.GetElementType());
+                }
+                if (type.IsConstructedGenericType)
+                {
+                    return IsAllowed(type.GetGenericTypeDefinition()) && Array.TrueForAll(type.GetGenericArguments(), IsAllowed);
+                }
+                return type.IsPrimitive || type.IsEnum || Array.IndexOf(FrameworkTypes, type) >= 0
+                    || type.Assembly == typeof(DataController).Assembly || NiVE2.Project.FindAssembly(type.Assembly.GetName()) != null;
+            }
         }
 
         #endregion

@@ -27,9 +27,11 @@ namespace NiVE2./*Area:Namespace*/
     public class AutomationTemplate : IAutomation
     {
         System.Timers.Timer timer = null;
+        System.Threading.Thread thread = null;
 
         public void Execute(IAutomationManager manager)
         {
+            thread = System.Threading.Thread.CurrentThread;
             timer = new System.Timers.Timer();
             timer.Interval = 600000;
             timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
@@ -37,6 +39,11 @@ namespace NiVE2./*Area:Namespace*/
             try
             {
                 /*Area:MainMethod*/
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                System.Threading.Thread.ResetAbort();
+                throw new CodeTimeoutException();
             }
             catch (Exception e)
             {
@@ -53,7 +60,7 @@ namespace NiVE2./*Area:Namespace*/
         {
             timer.Stop();
             timer.Dispose();
-            throw new CodeTimeoutException();
+            thread.Abort();
         }
 
         /*Area:Method,Field*/
